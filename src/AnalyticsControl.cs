@@ -72,7 +72,7 @@ public class AnalyticsControl
 	/// If offline, or viewing another player's den, entries are only cached to disk. Otherwise
 	/// every entry is sent in sockets of up to BATCH_SIZE entries, and the store is then purged.
 	/// </summary>
-	public static void saveData(float deltaTime)
+	public static void saveData(float deltaTime = 0)
 	{
 		if (!recordAnalytics)
 			return;		

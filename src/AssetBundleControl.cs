@@ -155,6 +155,9 @@ public class AssetBundleItem
 
 public class AssetBundleControl : MonoSingleton<AssetBundleControl>
 {
+    // Bundle names and versions are joined with nothing between them, e.g. "Audio" + "12".
+    public const string AB_VERSION_DELIM = "";
+
     public bool reloadVersionNumbersFromServer = false;
 
     private bool _initted = false;
@@ -237,13 +240,13 @@ public class AssetBundleControl : MonoSingleton<AssetBundleControl>
             switch (assetBundleItem.quality)
             {
             case AssetBundleQuality.HighOnly:   
-                if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel < PlatformManager.QualityLevel.high)
+                if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel < PlatformQualityLevel.High)
                 {
                     cleanUpAssets.Add(assetBundleItem);
                 }
                 break;
             case AssetBundleQuality.LowOnly:
-                if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel > PlatformManager.QualityLevel.low)
+                if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel > PlatformQualityLevel.Low)
                 {
                     cleanUpAssets.Add(assetBundleItem);
                 }

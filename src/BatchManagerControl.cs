@@ -166,12 +166,12 @@ public class BatchManagerControl : MonoSingletonNoCreate<BatchManagerControl>
     /// <summary>
     /// Does nothing if the global state control has not been initialised.
     /// </summary>
-    public void addToGlobalStateBatchControl (string[] entryList, bool append)
+    public void addToGlobalStateBatchControl (string[] entryList, bool append = false)
 	{
 		addToEntryListBatch (_globalStateBatchControl, entryList, append);
 	}
 
-	public void addToSettingsBatchControl (string[] entryList, bool append)
+	public void addToSettingsBatchControl (string[] entryList, bool append = false)
 	{
 		addToEntryListBatch (_settingsBatchControl, entryList, append);
 	}

@@ -94,7 +94,7 @@ public class BugSpawner : MonoBehaviour
 		int xpos = (int)(Random.value * zone.gridSizeX);
 		int ypos = (int)(Random.value * (zone.gridSizeY-6)) + 2;
 		
-		if (zone.GetDigStateForTile(xpos, ypos) == Zone.TileDigState.UNDUG) {
+		if (zone.GetDigStateForTile(xpos, ypos) == DigStateEnum.Filled) {
 			if (zone.GetTile(xpos, ypos).bugCount == 0) {
 				GameObject newBug = (GameObject)Instantiate(BugData.instance.bugPrefab);
 				FSMBug fsmBug = newBug.transform.GetComponent<FSMBug>();

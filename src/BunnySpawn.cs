@@ -57,3 +57,13 @@ public class BunnySpawner : MonoSingleton<BunnySpawner> {
 	}
 	
 }
+
+/// <summary>
+/// A bunny placed at start-up from the inspector (Zone.bunnySpawns): item def id, name and tile.
+/// </summary>
+[System.Serializable]
+public class BunnySpawn {
+	public string bunnyID;
+	public string name;
+	public Vector2 tilePos;
+}

@@ -277,7 +277,7 @@ public class Button_Store : Button_RubberBandBase
 				iconGem.SetActiveRecursively(false);
 				iconStar.SetActiveRecursively(false);
 				iconCash.SetActiveRecursively(true);
-				val = ((Component)iconCash).GetComponent<exSprite>();
+				val = iconCash.GetComponent<exSprite>();
 				labelPrice.text = itemDef.starDollarCost.ToString("N2");
 			}
 			else if (itemDef.storeStarCost > 0 && !sellMode)
@@ -285,7 +285,7 @@ public class Button_Store : Button_RubberBandBase
 				iconGem.SetActiveRecursively(false);
 				iconStar.SetActiveRecursively(true);
 				iconCash.SetActiveRecursively(false);
-				val = ((Component)iconStar).GetComponent<exSprite>();
+				val = iconStar.GetComponent<exSprite>();
 				labelPrice.text = itemDef.storeStarCost.ToString("N0");
 			}
 			else
@@ -293,7 +293,7 @@ public class Button_Store : Button_RubberBandBase
 				iconGem.SetActiveRecursively(true);
 				iconStar.SetActiveRecursively(false);
 				iconCash.SetActiveRecursively(false);
-				val = ((Component)iconGem).GetComponent<exSprite>();
+				val = iconGem.GetComponent<exSprite>();
 				if (!sellMode)
 				{
 					// A cost of zero or less reads "FREE".

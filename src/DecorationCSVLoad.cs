@@ -56,7 +56,7 @@ public class DecorationCSVLoad : CSVReaderItemBase
 				itemDef.decorationMat2 = MonoSingleton<MaterialManager>.instance.GetMaterialWithID("Decorations:"+matName);
 			}
 		}
-		else if (itemDef.decorationType == DecorationType.Wall || itemDef.decorationType == DecorationType.Floor )	//wall or floor material
+		else if (itemDef.decorationType == DecorationType.Wallpaper || itemDef.decorationType == DecorationType.Floor )	//wall or floor material
 		{
 			string matName = LoadString("FloorMaterial");
 

@@ -218,7 +218,7 @@ public class FSMBug : SimpleState
 		ZoneGridElement checkElement = zone.GetTileAtPosition(transform.position);
 		// The bug stands on inverted-y world coordinates, so its tile is looked up by its world
 		// position.
-		if(checkElement == null || checkElement.digState != ZoneGridElement.DigState.UNEXCAVATED)
+		if(checkElement == null || checkElement.digState != DigStateEnum.Filled)
 		{
 			TouchRelease();
 		}
@@ -253,17 +253,17 @@ public class FSMBug : SimpleState
 		ZoneGridElement tmpUpElement 		= zone.GetTileAtPosition(transform.position + new Vector3(0,1,0));
 		ZoneGridElement tmpDownElement 		= zone.GetTileAtPosition(transform.position + new Vector3(0,-1,0));
 
-		if(tmpLeftElement != null && tmpLeftElement.digState == ZoneGridElement.DigState.UNEXCAVATED && tmpLeftElement.bugCount == 0)
+		if(tmpLeftElement != null && tmpLeftElement.digState == DigStateEnum.Filled && tmpLeftElement.bugCount == 0)
 		{ emptyTiles.Add(tmpLeftElement); }		
 
-		if(tmpRightElement != null && tmpRightElement.digState == ZoneGridElement.DigState.UNEXCAVATED && tmpRightElement.bugCount == 0)
+		if(tmpRightElement != null && tmpRightElement.digState == DigStateEnum.Filled && tmpRightElement.bugCount == 0)
 		{ emptyTiles.Add(tmpRightElement); }	
 
-		if(tmpUpElement != null && tmpUpElement.digState == ZoneGridElement.DigState.UNEXCAVATED && tmpUpElement.bugCount == 0)
+		if(tmpUpElement != null && tmpUpElement.digState == DigStateEnum.Filled && tmpUpElement.bugCount == 0)
 		{ emptyTiles.Add(tmpUpElement); }	
 
 		// The bottom four grid rows are excluded as destinations.
-		if(tmpDownElement != null && tmpDownElement.digState == ZoneGridElement.DigState.UNEXCAVATED && tmpDownElement.bugCount == 0 && tmpDownElement.position.y < Zone.instance.gridSizeY-4)
+		if(tmpDownElement != null && tmpDownElement.digState == DigStateEnum.Filled && tmpDownElement.bugCount == 0 && tmpDownElement.position.y < Zone.instance.gridSizeY-4)
 		{ emptyTiles.Add(tmpDownElement); }
 
 		if(emptyTiles.Count > 0)

@@ -294,10 +294,10 @@ public class FSMTutorial : SimpleState
 
 			undergroundCamLoc = undergroundCamLocTablet;
 			undergroundCamLoc = undergroundCamLocPhone4Series;
-			Transform arrowPrefab1 = HUDManager.instance.GetTemplatePrefabWithName("TutorialArrow1");
+			GameObject arrowPrefab1 = HUDManager.instance.GetTemplatePrefabWithName("TutorialArrow1");
             arrow = (Instantiate(arrowPrefab1) as GameObject).GetComponent<TutorialArrow>();
 
-			Transform arrowPrefab2 = HUDManager.instance.GetTemplatePrefabWithName("TutorialArrow2");
+			GameObject arrowPrefab2 = HUDManager.instance.GetTemplatePrefabWithName("TutorialArrow2");
             arrow2 = (Instantiate(arrowPrefab2) as GameObject).GetComponent<TutorialArrow>();
 
 			popupBunnyActions = (Popup_Bunny_Card)HUDManager.instance.GetPopupPrefabWithName("Bunny_Card");
@@ -632,7 +632,7 @@ public class FSMTutorial : SimpleState
 
 		PortalCamera(true);
 
-		MonoSingleton<FXManager>.instance.CreateDroppedEffect("Portal", 0.0f, 5.0f, 4.0f, portalEffectLoc);
+		MonoSingleton<FXManager>.instance.CreateDroppedEffect("Portal", 0.0f, 5.0f, 4.0f, portalEffectLoc, Quaternion.identity);
 	}
 
 	public void ShowPortal()
@@ -648,7 +648,7 @@ public class FSMTutorial : SimpleState
 		{
 			spawnedBunny = true;
 
-			MonoSingleton<FXManager>.instance.CreateDroppedEffect("Portal_Burst", 0.0f, 0.5f, 3.0f, portalEffectLoc);
+			MonoSingleton<FXManager>.instance.CreateDroppedEffect("Portal_Burst", 0.0f, 0.5f, 3.0f, portalEffectLoc, Quaternion.identity);
 
 			MonoSingleton<BunnySpawner>.instance.SpawnBunny(new BunnySpawnProps()
 			{
@@ -1102,7 +1102,7 @@ public class FSMTutorial : SimpleState
 	{
 		if (SequentialQueueIsEmpty_Query())
 		{
-			if (firstPatch.state == PlantPatchCurrentState.ReadyToPlant)
+			if (firstPatch.state == PlantPatchCurrentState.Clear)
 			{
 				// Show Seed Inventory
 				if (popupInventory.shown == false)
@@ -1638,7 +1638,7 @@ public class FSMTutorial : SimpleState
             MonoSingletonNoCreate<Camera_Underground>.instance.ReleaseGameControl();
             PortalCamera();
 			AudioManager.PlaySound("Portal");
-			MonoSingleton<FXManager>.instance.CreateDroppedEffect("Portal", 0.0f, 5.0f, 4.0f, portalEffectLoc);
+			MonoSingleton<FXManager>.instance.CreateDroppedEffect("Portal", 0.0f, 5.0f, 4.0f, portalEffectLoc, Quaternion.identity);
 
 			currentStateTime = 0.0f;
 
@@ -1649,7 +1649,7 @@ public class FSMTutorial : SimpleState
 		{
 			spawnedBunny = true;
 			
-			MonoSingleton<FXManager>.instance.CreateDroppedEffect("Portal_Burst", 0.0f, 0.5f, 3.0f, portalBurstEffectLoc);
+			MonoSingleton<FXManager>.instance.CreateDroppedEffect("Portal_Burst", 0.0f, 0.5f, 3.0f, portalBurstEffectLoc, Quaternion.identity);
 
 			FSMBunny cactusBunny = MonoSingleton<BunnySpawner>.instance.SpawnBunny(
 				new BunnySpawnProps()
@@ -1880,7 +1880,7 @@ public class FSMTutorial : SimpleState
 	{
 		if (SequentialQueueIsEmpty_Query())
 		{
-			if (firstPatch.state == PlantPatchCurrentState.ReadyToPlant)
+			if (firstPatch.state == PlantPatchCurrentState.Clear)
 			{
 				// Show Seed Inventory
 				if (popupInventory.shown == false)

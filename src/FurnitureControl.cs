@@ -23,11 +23,11 @@ public class FurnitureControl : MonoSingletonNoCreate<FurnitureControl>
     {
         zone = Zone.instance;
 
-        if(MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= QualityLevel.Lowest)
+        if(MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformQualityLevel.Low)
         {
             maxFurniturePerUpdate = 35f;
         }
-        else if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= QualityLevel.Low)
+        else if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformQualityLevel.Low)
         {
             maxFurniturePerUpdate = 50f;
         }
@@ -175,7 +175,7 @@ public class FurnitureControl : MonoSingletonNoCreate<FurnitureControl>
                             furniture.EnableTouch();
                             // Physics is paused off screen only on low quality levels; higher
                             // levels keep physics running everywhere.
-                            if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= QualityLevel.Low)
+                            if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformQualityLevel.Low)
                             {
                                 furniture.PausePhysics(false);
                             }
@@ -187,7 +187,7 @@ public class FurnitureControl : MonoSingletonNoCreate<FurnitureControl>
                         if (furniture.isOnCamera)
                         {
                             furniture.DisableTouch();
-                            if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= QualityLevel.Low)
+                            if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformQualityLevel.Low)
                             {
                                 furniture.PausePhysics(true);
                             }

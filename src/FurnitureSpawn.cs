@@ -63,3 +63,12 @@ public class FurnitureSpawner : MonoSingleton<FurnitureSpawner> {
 		return null;
 	}
 }
+
+/// <summary>
+/// A piece of furniture placed at start-up from the inspector (Zone.furnitureSpawns).
+/// </summary>
+[System.Serializable]
+public class FurnitureSpawn {
+	public string furnitureID;
+	public Vector2 tilePos;
+}

@@ -48,7 +48,7 @@ public class GemSpawner : MonoSingleton<GemSpawner> {
 			if (_randomGemsSpawned < _randomGemsLimit) {
 				for (int yy = 0; yy < zone.gridSizeY; ++yy) {
 					
-					if (zone.GetDigStateForTile(xx, yy) != Zone.TileDigState.UNDUG) {
+					if (zone.GetDigStateForTile(xx, yy) != DigStateEnum.Filled) {
 						
 						if (_randomGemsSpawned < _randomGemsLimit) {
 							SpawnRandomGemRarely(new Vector2(xx, yy));						

@@ -255,7 +255,7 @@ public class GiftingControl : MonoSingletonNoCreate<GiftingControl>
         }
         catch(System.Exception ex)
         {
-            MonoSingletonNoCreate<DebugManager>.instance.handleClientSilentlyException(ex, this, null);
+            MonoSingletonNoCreate<DebugManager>.instance.handleClientSilentlyException(ex, this);
             doneProcessingGiftsAwards();
         }
     }

@@ -368,7 +368,7 @@ public class GridSelectManager : MonoSingleton<GridSelectManager> {
 					chunk = null;
 				}
 			}
-			else if(element.digState == DigStateEnum.None && chunk == null) {
+			else if(element.digState == DigStateEnum.Filled && chunk == null) {
 				//Currently within a chunk of dig/grass
 				chunk = new GridChunk();
 				chunk.start = tile;
@@ -482,7 +482,7 @@ public class GridSelectManager : MonoSingleton<GridSelectManager> {
 			}
 			
 			// Floor mesh
-			if (zoneElem.digState != DigStateEnum.None && zoneElem.cTileType.roomType == TileRoomType.HasFloor) {
+			if (zoneElem.digState != DigStateEnum.Filled && zoneElem.cTileType.roomType == TileRoomType.HasFloor) {
 				for (int k = 0; k < 8; k++) {
 					floorColors[k + (i * 8)] = new Color(1,1,1, 0.25f);
 				}
@@ -507,7 +507,7 @@ public class GridSelectManager : MonoSingleton<GridSelectManager> {
 			// Digging needs the cell allowed and free of furniture. Undug cells are tinted for
 			// digging; dug ones are tinted for filling only when allowFilling is set.
 			if (zoneElem.allowDigging && zoneElem.furnitureCount <= 0) {
-				if (zoneElem.digState == DigStateEnum.None) {
+				if (zoneElem.digState == DigStateEnum.Filled) {
 					
 					for (int k = 0; k < 8; k++) {
 						digColors[k + (i * 8)] = new Color(1,1,1, 0.5f);

@@ -48,7 +48,7 @@ public class LogEntryBatchControl : BatchControlBase
 	/// Appends all cached entries in one write and then clears the cache, so each entry is written
 	/// once.
 	/// </summary>
-	public void writeCachedLogEntriesToDisk (float elapsedTime)
+	public void writeCachedLogEntriesToDisk (float elapsedTime = 0)
 	{
 		if (_entriesToWrite.Count > 0) {
 			writeToDisk (_entriesToWrite.ToArray (), true);

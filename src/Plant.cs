@@ -203,7 +203,7 @@ public class Plant : DragObject {
 				// this new food.
 				ssm.currentState.delayTimer=ssm.currentState.delayTime;
 				
-				fsm.AddEnergy(itemDef.plantGiveEnergy);
+				fsm.AddEnergy(itemDef.plantGiveEnergy, false);
 				
 				LoggingControl.logInventoryAction(guid, LogInvItemType.Food, itemDef.defID, LogInvAction.PlaceInWorldOrFeed, 0, fsm.guid);
 				CountData.instance.IncrementCount(itemDef.defID, CountType.PlantFed, 1);

@@ -45,9 +45,9 @@ public class Popup_Bugs : Popup
     {
         base.Show();
         
-		// On quality levels up to RETINA_UHD the backdrop goes fully opaque and the world camera
+		// On low quality the backdrop goes fully opaque and the world camera
 		// is switched off once it is covered.
-		if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformManager.QualityLevel.RETINA_UHD)
+		if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformQualityLevel.Low)
 		{
             HUDManager.instance.modalPopupBG.maxAlpha = 1.0f;
             StartCoroutine(DisableCamera());
@@ -76,7 +76,7 @@ public class Popup_Bugs : Popup
 	{
 		// Restores the 0.4 backdrop alpha and the world camera, stopping a fade wait still in
 		// progress so it cannot disable the camera afterwards.
-		if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformManager.QualityLevel.RETINA_UHD)
+		if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformQualityLevel.Low)
 		{
             StopAllCoroutines();
             HUDManager.instance.modalPopupBG.maxAlpha = 0.4f;

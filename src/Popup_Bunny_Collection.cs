@@ -42,9 +42,9 @@ public class Popup_Bunny_Collection : Popup
     {
         base.Show();
         
-		// On quality levels up to RETINA_UHD the backdrop goes opaque and the world camera stops
+		// On low quality the backdrop goes opaque and the world camera stops
 		// once it is covered.
-		if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformManager.QualityLevel.RETINA_UHD)
+		if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformQualityLevel.Low)
 		{
             HUDManager.instance.modalPopupBG.maxAlpha = 1.0f;
             StartCoroutine(DisableCamera());
@@ -65,7 +65,7 @@ public class Popup_Bunny_Collection : Popup
 	{
 		// Stops any pending fade wait first so it cannot turn the camera off after it has been
 		// restored.
-		if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformManager.QualityLevel.RETINA_UHD)
+		if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformQualityLevel.Low)
 		{
             StopAllCoroutines();
             HUDManager.instance.modalPopupBG.maxAlpha = 0.4f;

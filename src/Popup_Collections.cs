@@ -39,9 +39,9 @@ public class Popup_Collections : Popup
     {
         base.Show();
         
-		// On quality levels up to RETINA_UHD the backdrop goes opaque and the world camera stops
+		// On low quality the backdrop goes opaque and the world camera stops
 		// once it is covered.
-		if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformManager.QualityLevel.RETINA_UHD)
+		if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformQualityLevel.Low)
 		{
             HUDManager.instance.modalPopupBG.maxAlpha = 1.0f;
             StartCoroutine(DisableCamera());
@@ -60,7 +60,7 @@ public class Popup_Collections : Popup
 	
 	public override void Exit_Popup()
 	{
-		if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformManager.QualityLevel.RETINA_UHD)
+		if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformQualityLevel.Low)
 		{
             // Stops any pending fade wait first so it cannot disable the camera after it has been
             // re-enabled.

@@ -63,14 +63,14 @@ public class Popup_Furniture_Edit : Popup
 						pluralizationAffix = "s";
 					}
 					
-					SequentialPopupItem seqPopupItem_sellPopup = new SequentialPopupItem();
-					seqPopupItem_sellPopup.seqType = SequentialPopupType.YesNoDialog;
-					seqPopupItem_sellPopup.dialogText = "Use " + cost + " Star" + pluralizationAffix + " to upgrade speed?";
+					SequentialPopupItem seqPopupItem_upgradePopup = new SequentialPopupItem();
+					seqPopupItem_upgradePopup.seqType = SequentialPopupType.YesNoDialog;
+					seqPopupItem_upgradePopup.dialogText = "Use " + cost + " Star" + pluralizationAffix + " to upgrade speed?";
 					// The option is appended to the answer, so the reply arrives as
 					// "YesUpgradeSpeed" or "NoUpgradeSpeed".
-					seqPopupItem_sellPopup.yesNoOption = "UpgradeSpeed";
-					seqPopupItem_sellPopup.targetResponder = this;
-					MonoSingleton<SequentialPopupManager>.instance.QueuePopupItem(seqPopupItem_sellPopup);
+					seqPopupItem_upgradePopup.yesNoOption = "UpgradeSpeed";
+					seqPopupItem_upgradePopup.targetResponder = this;
+					MonoSingleton<SequentialPopupManager>.instance.QueuePopupItem(seqPopupItem_upgradePopup);
 				}
 			}
 			break;

@@ -105,7 +105,7 @@ public class Popup_ModeBar_Inventory : Popup
 			foreach (Transform patchT in Zone.instance.plantPatchesGroup)
 			{
 				PlantPatch patch = patchT.GetComponent<PlantPatch>();
-				if (patch.state == PlantPatchState.Fallow)
+				if (patch.state == PlantPatchCurrentState.Clear)
 				{
 					shouldClose = false;
 					break;
@@ -269,7 +269,7 @@ public class Popup_ModeBar_Inventory : Popup
 		}
 		
 		// Low-quality devices free unused assets after closing, which releases button icons.
-		if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= QualityLevel.Low)
+		if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformQualityLevel.Low)
 		{
 			Resources.UnloadUnusedAssets();
 		}

@@ -18,7 +18,7 @@ public class Popup_Quest_Items : Popup
 		base.Show();
 		// On low quality the popup background turns fully opaque and the world camera is switched
 		// off once it has faded in. Exit_Popup restores both.
-		if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformManager.QUALITY_LEVEL.Basic)
+		if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformQualityLevel.Low)
 		{
 			HUDManager.instance.modalPopupBG.maxAlpha = 1f;
 			StartCoroutine(DisableCamera());
@@ -123,7 +123,7 @@ public class Popup_Quest_Items : Popup
 	
 	public override void Exit_Popup()
 	{
-		if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformManager.QUALITY_LEVEL.Basic)
+		if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformQualityLevel.Low)
 		{
 			StopAllCoroutines();
 			HUDManager.instance.modalPopupBG.maxAlpha = 0.4f;

@@ -87,7 +87,7 @@ public class Popup_Store_Categories : Popup {
 		Popup_Quest_Items popup = (Popup_Quest_Items) HUDManager.instance.GetPopupPrefabWithName("Quest_Log");
 		popup.HideArrow();
 
-		if(PlatformManager.instance.qualityLevel <= PlatformManager.QualityLevel.LOW) {
+		if(PlatformManager.instance.qualityLevel <= PlatformQualityLevel.Low) {
 			// Our texture heavy scenes could hit the memory ceiling if there was stuff
 			// lingering before going to the shop
 			Resources.UnloadUnusedAssets();

@@ -115,7 +115,7 @@ public class SocialControl {
 		}
 	}
 
-	public static void ShowWarningPopup(string message, Action OnOkReleasedCallback) {
+	public static void ShowWarningPopup(string message, Action OnOkReleasedCallback = null) {
 		Popup_OK_Dialog popup = (Popup_OK_Dialog) HUDManager.instance.GetPopupPrefabWithName("Warning");
 		if (popup != null) {
 			popup.dialogText = message;

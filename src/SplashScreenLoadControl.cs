@@ -6,7 +6,7 @@ public class SplashScreenLoadControl : MonoSingleton<SplashScreenLoadControl>
 	
 	void Awake() {
 		if (inited == false) {
-			if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel == PlatformManager.QualityLevel.low) {
+			if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel == PlatformQualityLevel.Low) {
 				GameObject go = (GameObject)(MonoBehaviour.Instantiate(Resources.Load("SplashScreen_LQ")));
 				go.transform.position = new Vector3(16 * 48, 9 * 27, 80.0f);
 			}

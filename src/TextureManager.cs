@@ -30,7 +30,7 @@ public class TextureManager : MonoSingleton<TextureManager>
 
         Texture2D textureToLoad = null;
 
-        if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformManager.QualityLevel.MEDIUM)
+        if (MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformQualityLevel.Medium)
         {
             textureToLoad = LoadTextureWithID(inID + "_LQ");
         }

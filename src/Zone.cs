@@ -1936,7 +1936,7 @@ public class Zone : ButtonResponder
 		}
 	}
 	
-	public List<ZoneGridElement> AStarSearch(int startX, int startY, int goalX, int goalY, float heuristicWeight)
+	public List<ZoneGridElement> AStarSearch(int startX, int startY, int goalX, int goalY, float heuristicWeight = 0)
     {
         // Only the start is bounds-checked here. Out-of-range starts return an empty path.
         if (startX >= this.gridSizeX || startY >= this.gridSizeY || startX < 0 || startY < 0)

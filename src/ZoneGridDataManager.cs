@@ -82,9 +82,9 @@ public class ZoneGridDataManager : BaseDataManager<ZoneGridStateList>
 						// Tiles in row 0 are never saved.
 						if(zge.position.y>=1.0)
 						{
-							// Only dug or damaged tiles are saved; an intact strong tile drops any
+							// Only dug or damaged tiles are saved; an intact undug tile drops any
 							// entry it had, which keeps the saved list small.
-							if(zge.digState!=DigStateEnum.Strong || zge.hp < zge.maxHP)
+							if(zge.digState!=DigStateEnum.Filled || zge.hp < zge.maxHP)
 							{
 							DenScoreData.AddTileDug(zge);
 							parseChild( zge );

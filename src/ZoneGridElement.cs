@@ -11,7 +11,7 @@ public class ZoneGridElement : System.IComparable
 
     public Vector3 position; // global position for the map
 
-    public DigStateEnum digState = DigStateEnum.FullRock;
+    public DigStateEnum digState = DigStateEnum.Filled;
     public bool isPretty = false; // whether the world should render the pretty tiles in place of inventory.
 
     private bool _allowDigging = false;
@@ -160,7 +160,7 @@ public class ZoneGridElement : System.IComparable
     public void UpdateCrack( ZoneTileDirection inZoneTileDirection = ZoneTileDirection.DONT_CARE )
     {
         // A crack is shown only on undug rock that has taken damage; every other state removes it.
-        if( digState == DigStateEnum.FullRock && hp < maxHP )
+        if( digState == DigStateEnum.Filled && hp < maxHP )
         {
             if( crackInst == null)
             {

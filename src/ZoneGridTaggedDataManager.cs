@@ -134,7 +134,7 @@ public class ZoneGridTaggedDataManager : BaseDataManager<BVModels.ZoneGridTagged
                             if ((zge.position.x == zgt.position.x) &&
                                 (zge.position.y == zgt.position.y) &&
                                 (zge.position.z == zgt.position.z) &&
-                                ((int)zge.digState == (int)ZoneGridElement.DIG_STATES.NONE)) {
+                                (zge.digState == DigStateEnum.Filled)) {
 
                                 zge.tag_Dig = true;
                                 Zone.instance.digTiles.Add(zge);
@@ -148,7 +148,7 @@ public class ZoneGridTaggedDataManager : BaseDataManager<BVModels.ZoneGridTagged
 
             // This runs even after a caught exception, so tile colours refresh and the callback
             // fires once per call.
-            Zone.instance.UpdateTileColorsForDigTiles();
+            Zone.instance.UpdateTileColorsForDigTiles(false);
 
             callBack();
         }

@@ -61,7 +61,7 @@ public class ZoneTile : MonoBehaviour
 	{
 		// On low quality no mesh copies are made, so every method that uses the *MeshMesh fields
 		// must return early on low quality as well.
-		if(MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformBuildSettings.QUALITY.LOW)
+		if(MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformQualityLevel.Low)
 			return;
 
 		if(mainMesh != null)
@@ -98,7 +98,7 @@ public class ZoneTile : MonoBehaviour
 		if(MonoSingletonNoCreate<PlatformManager>.instance == null)
 			return;
 
-		if(MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformBuildSettings.QUALITY.LOW)
+		if(MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformQualityLevel.Low)
 			return;
 
 		// While the application is closing, the meshes are not destroyed one by one here.
@@ -149,7 +149,7 @@ public class ZoneTile : MonoBehaviour
 	
 	public void RotateAllUVs(ZoneTileDirection inDirection)
 	{
-		if(MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformBuildSettings.QUALITY.LOW)
+		if(MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformQualityLevel.Low)
 			return;
 
 		RotateUVs(inDirection,ZoneTileMeshType.Tunnel);
@@ -193,7 +193,7 @@ public class ZoneTile : MonoBehaviour
 	
 	public void RotateUVs(ZoneTileDirection inDirection,ZoneTileMeshType inMeshType)
 	{
-		if(MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformBuildSettings.QUALITY.LOW)
+		if(MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformQualityLevel.Low)
 			return;
 
 		Mesh oMesh = null;
@@ -542,7 +542,7 @@ public class ZoneTile : MonoBehaviour
 
 		if(MonoSingletonNoCreate<PlatformManager>.instance != null)
 		{
-			if(MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformBuildSettings.QUALITY.LOW)
+			if(MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformQualityLevel.Low)
 				oMesh.sharedMaterial = Zone.instance.layerLQMat;
 			else
 			{
@@ -564,7 +564,7 @@ public class ZoneTile : MonoBehaviour
 
 	public void RepaintAllVerts(bool inHighlight = false)
 	{
-		if(MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformBuildSettings.QUALITY.LOW)
+		if(MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformQualityLevel.Low)
 			return;
 
 		RepaintVerts(ZoneTileMeshType.Tunnel,inHighlight);
@@ -581,7 +581,7 @@ public class ZoneTile : MonoBehaviour
 	{
 
 
-		if(MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformBuildSettings.QUALITY.LOW)
+		if(MonoSingletonNoCreate<PlatformManager>.instance.qualityLevel <= PlatformQualityLevel.Low)
 			return;
 		
 

@@ -1,0 +1,8 @@
+namespace BVModels
+{
+	public class AudioState
+	{
+		public float musicVolume;
+		public float soundFXVolume;
+	}
+}

@@ -1,0 +1,8 @@
+namespace BVModels
+{
+	public class GameCameraState
+	{
+		public BVVector3 position;
+		public float zoom;
+	}
+}

@@ -1,0 +1,7 @@
+namespace BitsAndBytes
+{
+	// Scripts import this namespace; none of its types is used.
+	internal static class BitsAndBytesNamespace
+	{
+	}
+}

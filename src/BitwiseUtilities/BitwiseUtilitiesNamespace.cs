@@ -1,0 +1,7 @@
+namespace BitwiseUtilities
+{
+	// Scripts import this namespace; none of its types is used.
+	internal static class BitwiseUtilitiesNamespace
+	{
+	}
+}

@@ -1,0 +1,6 @@
+public enum BundleDownloadState
+{
+	Loading,
+	Success,
+	Failure
+}

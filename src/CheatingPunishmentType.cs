@@ -1,0 +1,6 @@
+public enum CheatingPunishmentType
+{
+	FirstWarning,
+	SecondaryWarning,
+	LockOut
+}

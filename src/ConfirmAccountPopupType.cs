@@ -1,0 +1,7 @@
+public enum ConfirmAccountPopupType
+{
+	LoadCloudBurrow,
+	LinkAccount,
+	UnLinkAccount,
+	LoadExisting
+}

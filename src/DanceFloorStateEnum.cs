@@ -1,0 +1,6 @@
+public enum DanceFloorStateEnum
+{
+	Empty,
+	BreedStart,
+	Breeding
+}

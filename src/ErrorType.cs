@@ -1,0 +1,7 @@
+public enum ErrorType
+{
+	ClientError,
+	ClientSilentException,
+	ClientErrorPrevention,
+	ClientGoalParsingError
+}

@@ -1,0 +1,7 @@
+public enum GiftTypes
+{
+	Star = 0,
+	Gems = 1,
+	Furniture = 2,
+	Bunny = 3
+}

@@ -1,0 +1,6 @@
+public enum GridTestLayout
+{
+	Blank,
+	EveryOther,
+	Room
+}

@@ -1,0 +1,6 @@
+public enum HTML_Popup_Type
+{
+	None,
+	Newspaper,
+	Feedback
+}

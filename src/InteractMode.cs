@@ -1,0 +1,11 @@
+public enum InteractMode
+{
+	Normal,
+	Popup,
+	Furniture,
+	Dig,
+	Fill,
+	Wallpaper,
+	Floor,
+	Pipe
+}

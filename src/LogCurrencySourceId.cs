@@ -1,0 +1,9 @@
+public enum LogCurrencySourceId
+{
+	None,
+	Bunny,
+	Decor,
+	Food,
+	Furniture,
+	Seed
+}

@@ -1,0 +1,5 @@
+public enum LogCurrencyType
+{
+	Gems,
+	Stars
+}

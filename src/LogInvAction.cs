@@ -1,0 +1,10 @@
+public enum LogInvAction
+{
+	Sell,
+	DailyGift,
+	PlaceInWorldOrFeed,
+	PlaceInInventoryOrHarvestOrRemove,
+	PlaceOnFurnitureInertOrSpeedUp,
+	PlaceOnFurnitureRestOrHarvestRotten,
+	PlaceOnGemDigOrHarvestBonus
+}

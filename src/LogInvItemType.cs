@@ -1,0 +1,7 @@
+public enum LogInvItemType
+{
+	Bunny,
+	Decor,
+	Food,
+	Furniture
+}

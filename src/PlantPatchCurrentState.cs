@@ -1,0 +1,9 @@
+public enum PlantPatchCurrentState
+{
+	FullGrownPlant = 0,
+	Overgrown,
+	Clear,
+	FallingSeeds,
+	GrowingPlant,
+	PaidPlant
+}

@@ -1,0 +1,6 @@
+public enum PlatformType
+{
+	iOS,
+	Android,
+	Web
+}

@@ -1,0 +1,6 @@
+public enum ScreenAnchorHoriz
+{
+	CENTER,
+	LEFT,
+	RIGHT
+}

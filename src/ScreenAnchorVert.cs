@@ -1,0 +1,6 @@
+public enum ScreenAnchorVert
+{
+	CENTER,
+	BOTTOM,
+	TOP
+}

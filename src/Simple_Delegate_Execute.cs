@@ -1,0 +1,1 @@
+public delegate void Simple_Delegate_Execute();

@@ -1,0 +1,5 @@
+public enum SliderColorType
+{
+	Hue,
+	Light
+}

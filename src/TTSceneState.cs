@@ -1,0 +1,7 @@
+public enum TTSceneState
+{
+	None,
+	SceneLoaded,
+	InitStarted,
+	InitFinished
+}

@@ -1,0 +1,8 @@
+public enum TileCollisionType
+{
+	Ground,
+	Tunnel,
+	Fall,
+	HopUp,
+	Obstacle
+}

@@ -1,0 +1,7 @@
+public enum TileRoomType
+{
+	None,
+	BackWallOnly,
+	HasFloor,
+	Pipe
+}

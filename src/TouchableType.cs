@@ -1,0 +1,7 @@
+public enum TouchableType
+{
+	Box,
+	Bunny,
+	Furniture,
+	PlantPatch
+}

@@ -1,0 +1,10 @@
+public enum ZoneTileDirection
+{
+	Left,
+	Right,
+	Up,
+	Down,
+	Toward,
+	Away,
+	DONT_CARE
+}

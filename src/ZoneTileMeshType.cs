@@ -1,0 +1,10 @@
+public enum ZoneTileMeshType
+{
+	Tunnel,
+	Skirt,
+	Wall,
+	Room,
+	PrettySide,
+	PrettyBottom,
+	PrettyWall
+}

@@ -1,0 +1,1 @@
+public delegate void delegateNetworkSendData(string command, System.Collections.Hashtable dataObj, delegateNetworkData callBack = null, delegateNetworkData failCallBack = null);

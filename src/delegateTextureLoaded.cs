@@ -1,0 +1,1 @@
+public delegate void delegateTextureLoaded(UnityEngine.Texture2D texture);
