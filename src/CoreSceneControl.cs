@@ -1,31 +1,11 @@
 using UnityEngine;
 
 /// <summary>
-/// Additive scene that is loaded once per launch: its objects are kept across later scene loads.
+/// Additive scene that is loaded once per launch, as the Control scene is.
 /// </summary>
-public class CoreSceneControl : BaseSceneControl
+public class CoreSceneControl : ControlSceneControl
 {
 	public CoreSceneControl()
 	{
-	}
-
-	protected override void Start()
-	{
-		base.Start();
-
-		// LoadDependencies of the launch scene may already have initialised it.
-		if (SceneControl.HasSceneInitStarted(_scene) == false)
-		{
-			InitScene();
-		}
-	}
-
-	public override void InitScene()
-	{
-		DontDestroyOnLoad(transform.root.gameObject);
-
-		base.InitScene();
-
-		SceneControl.SetSceneState(_scene, TTSceneState.InitFinished);
 	}
 }
