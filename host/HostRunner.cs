@@ -1,6 +1,10 @@
 // Stands in for the engine's player loop: starts the game, steps frames, delivers taps and typing.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
 using System.IO;
 using System.Threading;
 using UnityEngine;
@@ -12,34 +16,84 @@ namespace Host
 		/// <summary>Fixed frame time: 30 frames per second.</summary>
 		public const float FrameTime = 1f / 30f;
 
-		/// <summary>The server stand-in started by Start, if any.</summary>
+		/// <summary>The server stand-in the game talks to, if any.</summary>
 		public static GameServer server;
 
+		static bool _ownServer;
 		static readonly Stopwatch _clock = new Stopwatch();
 
-		/// <summary>Resets the engine stand-in, sets persistentDataPath, starts the server stand-in on the ports
-		/// that the conf file names, registers the scenes and queues 0_InitIntro (loaded by the first frame).</summary>
-		public static void Start(string dataPath, bool startServer = true)
+		/// <summary>Starts the game as a fresh process would: resets the engine stand-in and the static state
+		/// of the game and plug-ins, sets persistentDataPath, registers the scenes and queues 0_InitIntro
+		/// (loaded by the first frame). startServer: a server stand-in on the ports the conf file names.</summary>
+		public static void Start(string dataPath, bool startServer = true) => Start(dataPath, null, startServer);
+
+		/// <summary>As Start(dataPath), with the game talking to this server: the conf file's URLs point at it.</summary>
+		public static void Start(string dataPath, GameServer withServer) => Start(dataPath, withServer, false);
+
+		static void Start(string dataPath, GameServer withServer, bool startServer)
 		{
+			Stop(false);
 			EngineHost.Reset();
+			ResetStatics();
 			EngineHost.persistentDataPath = dataPath;
 			Directory.CreateDirectory(dataPath);
-			if (startServer)
+			Scenes.confText = null;
+			server = withServer;
+			_ownServer = startServer;
+			if (_ownServer)
 			{
 				(int http, int analytics) = Ports();
 				server = new GameServer(http, analytics);
 				server.Start();
 			}
+			else if (server != null)
+				Scenes.confText = string.Join("\n", ((TextAsset)Resources.Load(Scenes.ConfFile, typeof(TextAsset))).text.Split('\n')
+					.Select(l => l.StartsWith("ServerGateway=") ? "ServerGateway=" + server.GatewayURL : l.StartsWith("AssetURL=") ? "AssetURL=" + server.AssetURL
+						: l.StartsWith("AnalyticsURL=") ? "AnalyticsURL=" + server.AnalyticsURL : l));
 			Scenes.RegisterAll();
 			Application.LoadLevel("0_InitIntro");
 		}
 
-		/// <summary>Sends OnApplicationQuit and stops the server stand-in.</summary>
-		public static void Stop()
+		/// <summary>Sends OnApplicationQuit; stops the server stand-in if Start started it.</summary>
+		public static void Stop() => Stop(true);
+
+		static void Stop(bool quit)
 		{
-			EngineHost.ApplicationQuit();
-			server?.Stop();
+			if (quit)
+				EngineHost.ApplicationQuit();
+			if (_ownServer)
+				server?.Dispose();
 			server = null;
+			_ownServer = false;
+		}
+
+		// Every static field of the game and the plug-ins back to what a fresh process has: cleared, then
+		// the type initializer run again.
+		static void ResetStatics()
+		{
+			var types = new HashSet<Type>();
+			foreach (Type t in typeof(SceneControl).Assembly.GetTypes().Concat(typeof(Holoville.HOTween.HOTween).Assembly.GetTypes()))
+				for (Type b = t; b != null && b.Assembly != typeof(UnityEngine.Object).Assembly && b != typeof(object); b = b.BaseType)
+					if (!b.ContainsGenericParameters)
+						types.Add(b);
+			foreach (Type t in types)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (!f.IsLiteral && !f.IsInitOnly)
+						f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+				if (t.TypeInitializer != null)
+					RunAgain(t.TypeInitializer);
+			}
+		}
+
+		// Reflection will not invoke a type initializer a second time; a call from IL will.
+		static void RunAgain(ConstructorInfo cctor)
+		{
+			var method = new DynamicMethod("cctor", null, System.Type.EmptyTypes, cctor.Module, true);
+			ILGenerator il = method.GetILGenerator();
+			il.Emit(OpCodes.Call, cctor);
+			il.Emit(OpCodes.Ret);
+			((Action)method.CreateDelegate(typeof(Action)))();
 		}
 
 		/// <summary>One frame; with realTime it also waits out the rest of the frame, so that network

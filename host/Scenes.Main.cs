@@ -114,6 +114,7 @@ namespace Host
 			day.hoursInANight = 8f;
 			day.hoursToStayFullDark = 4f;
 			day.nightColor = new Color(0.4f, 0.4f, 0.6f, 1f);
+			SerializedDefs(root);
 		}
 
 		// Prefabs that scripts load by name with Resources.Load.

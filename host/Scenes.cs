@@ -11,6 +11,9 @@ namespace Host
 		/// <summary>Name of the conf file under Resources (ConfControl.confFile).</summary>
 		public const string ConfFile = "conf";
 
+		/// <summary>The conf file's text when the host points the game at other addresses; null: the file as it is.</summary>
+		public static string confText;
+
 		/// <summary>The charts of the CSVCharts bundle that the loaders ask for.</summary>
 		static readonly string[] Charts =
 		{
@@ -39,7 +42,7 @@ namespace Host
 			var debug = Child<DebugManager>(root, "DebugManager");
 			debug.releaseMode = true;
 			var conf = Child<ConfControl>(root, "ConfControl");
-			conf.confFile = (TextAsset)Resources.Load(ConfFile, typeof(TextAsset));
+			conf.confFile = confText != null ? new TextAsset(confText) { name = ConfFile } : (TextAsset)Resources.Load(ConfFile, typeof(TextAsset));
 			control.monoSingletonInitList = new List<MonoSingletonNoCreateMB>
 			{
 				Child<PlatformManager>(root, "PlatformManager"), debug, conf, Child<NetworkControl>(root, "NetworkControl"),
@@ -57,7 +60,7 @@ namespace Host
 				quality = AssetBundleQuality.BothQualities, splashDescription = "Downloading charts...",
 			};
 			foreach (string chart in Charts)
-				charts.assets.Add(new AssetBundleAssetItem { fileName = chart, itemType = AssetBundleAssetItemType.TextAsset });
+				charts.assets.Add(new AssetBundleAssetItem { fileName = chart, itemType = AssetBundleAssetItemType.TextAsset, localTextAsset = Chart(chart) });
 			bundles.bundleList = new List<AssetBundleItem> { charts };
 		}
 	}

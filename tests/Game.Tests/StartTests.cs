@@ -1,0 +1,45 @@
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>Issue 8: the host runs the game from its first scene, and a second start resumes from the save.</summary>
+	[Collection("game")]
+	public class StartTests
+	{
+		readonly GameStart _game;
+
+		public StartTests(GameStart game) => _game = game;
+
+		[Fact]
+		public void FirstLaunchReachesFullyLoadedWithASave()
+		{
+			Assert.True(_game.fullyLoaded, Tail(_game.log));
+			Assert.NotEmpty(_game.SaveFiles());
+			Assert.DoesNotContain("Exception", _game.log);
+		}
+
+		[Fact]
+		public void SecondStartResumesFromTheSave()
+		{
+			Assert.True(_game.fullyLoaded, Tail(_game.log));
+			int stars = PlayerData.instance.stars + 123;
+			PlayerData.instance.AddStars(123);
+			// Quitting saves to disk; the next start is a fresh process for the game, with the same data folder.
+			HostRunner.Stop();
+			string log = GameStart.Capture(() =>
+			{
+				HostRunner.Start(_game.dataPath, _game.server);
+				Assert.True(GameStart.RunUntilFullyLoaded(), "not fully loaded");
+			});
+			Assert.DoesNotContain("first time user", log);
+			Assert.Contains("Using LOCAL game state", log);
+			Assert.Equal(GameStart.PlayerName, UserControl.saveAliasOfCurrentPlayer);
+			Assert.Equal(stars, PlayerData.instance.stars);
+			Assert.DoesNotContain("Exception", log);
+		}
+
+		static string Tail(string log) => log.Length > 3000 ? log.Substring(log.Length - 3000) : log;
+	}
+}
