@@ -218,6 +218,10 @@ namespace Host
 				new Popup_ModeBar_Option { name = "Food", title = "Food", inventoryType = InventoryType.Plant, emptyStoreCategory = "Food" },
 				new Popup_ModeBar_Option { name = "Bunnies", title = "Bunnies", inventoryType = InventoryType.Bunny, emptyStoreCategory = "Bunnies" },
 			};
+			WireLists(popups);
 		}
+
+		// The list popups' button templates, pools and the store's categories.
+		static partial void WireLists(Dictionary<string, Popup> popups);
 	}
 }

@@ -114,8 +114,16 @@ namespace Host
 			day.hoursInANight = 8f;
 			day.hoursToStayFullDark = 4f;
 			day.nightColor = new Color(0.4f, 0.4f, 0.6f, 1f);
+			WireDen(root, zone);
+			WireGarden(root, zone);
+			WireSocial(root, zone);
 			SerializedDefs(root);
 		}
+
+		// The den's parts, each in its own file: bunnies, digging and breeding; plants, furniture, gems and bugs; buddies and gifts.
+		static partial void WireDen(Transform root, Zone zone);
+		static partial void WireGarden(Transform root, Zone zone);
+		static partial void WireSocial(Transform root, Zone zone);
 
 		// Prefabs that scripts load by name with Resources.Load.
 		static void RegisterPrefabs()
