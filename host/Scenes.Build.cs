@@ -99,7 +99,7 @@ namespace Host
 			foreach (FieldInfo f in SerializedFields(owner.GetType()))
 			{
 				Type t = f.FieldType;
-				if (f.GetValue(owner) as UnityEngine.Object != null || Unlinked.Contains(f.Name) || f.Name.StartsWith("follow") || f.Name.StartsWith("selected") || f.IsDefined(typeof(HideInInspector), true))
+				if (f.GetValue(owner) as UnityEngine.Object != null || Unlinked.Contains(f.Name) || f.Name.StartsWith("follow") || f.Name.StartsWith("selected") || IsRuntimeRef(f.Name) || f.IsDefined(typeof(HideInInspector), true))
 					continue;
 				if (t == typeof(Material))
 				{
@@ -126,6 +126,9 @@ namespace Host
 					Link(c, depth - 1);
 			}
 		}
+
+		// What a script points at while it runs (currentInteractFurniture, cWaterPatch), never set in the editor.
+		static bool IsRuntimeRef(string field) => field.StartsWith("current") || field.Length > 1 && field[0] == 'c' && char.IsUpper(field[1]);
 
 		// buttonPlay → Play, closeButton → Close.
 		static string ActionOf(string field)

@@ -88,7 +88,7 @@ namespace Host
 			foreach ((string name, int[] layers) in new[]
 			{
 				("HUD", new[] { 8 }), ("HUDLower", new[] { 8 }), ("HUDSplashOnly", new[] { 9 }), ("SplashScreen", new[] { 9 }),
-				("WorldUI", new[] { 14 }), ("Collectible", new[] { 14 }), ("Bunny", new[] { 0 }), ("Furniture", new[] { 12 }),
+				("WorldUI", new[] { 14 }), ("Collectible", new[] { 14 }), ("Bunny", new[] { 0 }), ("Furniture", new[] { 12, 13 }),
 			})
 				input.touchableLayerDefs.Add(new TouchableLayerDef { name = name, unityLayers = layers });
 
@@ -125,6 +125,7 @@ namespace Host
 
 			var modalBG = Child<TouchBlocker>(hud.transform, "modalPopupBG", new Vector3(0f, 0f, 50f));
 			modalBG.GetComponent<BoxCollider>().size = new Vector3(1024f, 768f, 1f);
+			modalBG.sprite = Child<exSprite>(modalBG.transform, "sprite");
 			modalBG.gameObject.SetActive(false);
 			hud.modalPopupBG = modalBG;
 			hud.leftButtons = HudButtons<HUD_LeftButtons>(hud, new Vector3(-460f, 0f, -2f),

@@ -81,6 +81,7 @@ namespace Host
 				new PrefabGroup { groupID = "Veggies", parentGroup = zone.plantPatchesGroup },
 				new PrefabGroup { groupID = "FX", parentGroup = zone.hudGroup },
 				new PrefabGroup { groupID = "World", parentGroup = underground.artTopLevelObject },
+				new PrefabGroup { groupID = "Accessories", parentGroup = zone.bunniesGroup },
 			};
 			foreach (PrefabGroup g in root.Find("PrefabManager").GetComponent<PrefabManager>().prefabGroups)
 				g.prefabs = new GameObject[0];
@@ -129,7 +130,7 @@ namespace Host
 		static void RegisterPrefabs()
 		{
 			foreach (string suffix in new[] { "", "_LQ" })
-				Prefab<FSMBunny>("Bunny_1" + suffix, b => b.gameObject.AddComponent<SimpleStateMachine>());
+				Prefab<FSMBunny>("Bunny_1" + suffix, BunnyPrefab);
 			// World art and chew effects the charts name (WorldChart, VeggieChart).
 			foreach (string name in new[] { "Appondale_Top", "Lava", "Chew_Carrot", "Chew_Lettuce" })
 				EngineHost.RegisterPrefab(name, Obj(name));

@@ -36,6 +36,12 @@ public class DragObject : Touchable
 		TouchUnregister();
 	}
 
+	public override bool TouchRelease()
+	{
+		(zone != null ? zone : Zone.instance).SelectTouchable(this);
+		return true;
+	}
+
 	public override void TouchDragStart()
 	{
 		isBeingDragged = true;

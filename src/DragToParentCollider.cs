@@ -33,6 +33,11 @@ public class DragToParentCollider : Touchable
 		return _target;
 	}
 
+	public void Start()
+	{
+		TouchRegister(usesTouchLayerName);
+	}
+
 	public override bool TouchPress()
 	{
 		Touchable target = Target();

@@ -73,6 +73,15 @@ public sealed class GameServer : IDisposable
 		get { return _analytics.Lines; }
 	}
 
+	/// <summary>
+	/// For tests, as if done elsewhere: the player with this alias gets a linked social account
+	/// (network null: none) and star gifts to share, handed over at that player's next login.
+	/// </summary>
+	public void Seed(string alias, string network, string socialId, int starGifts = 0)
+	{
+		_gateway.Seed(alias, network, socialId, starGifts);
+	}
+
 	public void Start()
 	{
 		_analytics.Start();

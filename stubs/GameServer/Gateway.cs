@@ -23,6 +23,9 @@ internal sealed class Gateway
 
 	private readonly object _lock = new object();
 	private readonly Dictionary<string, Account> _accounts = new Dictionary<string, Account>();
+	// Seeded by a test: social accounts (network, id) and star gifts to hand to the player with that alias.
+	private readonly Dictionary<string, string[]> _pendingLinks = new Dictionary<string, string[]>();
+	private readonly Dictionary<string, int> _pendingStarGifts = new Dictionary<string, int>();
 	private int _nextId = 1;
 
 	private sealed class Reply
@@ -51,7 +54,12 @@ internal sealed class Gateway
 		lock (_lock)
 		{
 			Account player = command == "pi" ? null : FindPlayer(form, request, command);
+			bool linked = (command == "li" || command == "ca" || command == "ali") && ApplySeeds(player);
 			Handle(command ?? "", form, request, player, reply);
+			if (linked)
+			{
+				reply.idSAccs = Identities(player);
+			}
 			if (player != null && player.messages.Count > 0)
 			{
 				reply.cM = reply.cM ?? new List<object>();
@@ -125,7 +133,7 @@ internal sealed class Gateway
 				reply.J["iapPd"] = Value(request, "iapPd");
 				break;
 			case "bi":
-				reply.J["bud"] = BuddyInfo(request);
+				reply.J["bud"] = BuddyInfo(player);
 				break;
 			case "sg":
 				SendGift(request, player);
@@ -192,6 +200,41 @@ internal sealed class Gateway
 		}
 		_accounts[account.bvId] = account;
 		return account;
+	}
+
+	public void Seed(string alias, string network, string socialId, int starGifts)
+	{
+		lock (_lock)
+		{
+			if (network != null)
+			{
+				_pendingLinks[alias] = new[] { network, socialId };
+			}
+			if (starGifts > 0)
+			{
+				_pendingStarGifts[alias] = starGifts;
+			}
+		}
+	}
+
+	// True when a social account was linked now: the reply then carries the player's identities.
+	private bool ApplySeeds(Account player)
+	{
+		int stars;
+		if (_pendingStarGifts.TryGetValue(player.alias, out stars))
+		{
+			_pendingStarGifts.Remove(player.alias);
+			Queue(player, ClientMessageTypeEnum.MESSAGE_TYPE_STARS_TO_GIVE, new Dictionary<string, object> { { "cMnS", stars } });
+		}
+		string[] link;
+		if (!_pendingLinks.TryGetValue(player.alias, out link))
+		{
+			return false;
+		}
+		_pendingLinks.Remove(player.alias);
+		player.socialIds[link[0]] = link[1];
+		player.socialAliases[link[0]] = player.alias;
+		return true;
 	}
 
 	private Account FindBySocial(string network, string socialId)
@@ -298,20 +341,22 @@ internal sealed class Gateway
 		reply.idSAccs = Identities(player);
 	}
 
-	private List<object> BuddyInfo(Dictionary<string, object> request)
+	/// <summary>
+	/// With no friends lists to go by (nobody is signed in), every other player with a linked
+	/// social account is a buddy, under the first of them.
+	/// </summary>
+	private List<object> BuddyInfo(Account player)
 	{
 		List<object> known = new List<object>();
-		List<object> buddies = request.ContainsKey("bud") ? request["bud"] as List<object> : null;
-		foreach (object entry in buddies ?? new List<object>())
+		foreach (Account account in _accounts.Values)
 		{
-			Dictionary<string, object> buddy = entry as Dictionary<string, object>;
-			Account account = buddy == null ? null : FindBySocial(Value(buddy, "dSiNet"), Value(buddy, "dSiD"));
-			if (account != null)
+			foreach (KeyValuePair<string, string> social in account.socialIds)
 			{
-				known.Add(new Dictionary<string, object>
+				if (account != player)
 				{
-					{ "dSiNet", buddy["dSiNet"] }, { "dSiD", buddy["dSiD"] }, { "dSA", account.alias }, { "pdL", account.level }
-				});
+					known.Add(new Dictionary<string, object> { { "dSiNet", social.Key }, { "dSiD", social.Value }, { "dSA", account.alias }, { "pdL", account.level } });
+				}
+				break;
 			}
 		}
 		return known;

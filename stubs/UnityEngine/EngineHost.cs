@@ -295,16 +295,30 @@ namespace UnityEngine
 				obj.destroyed = true;
 		}
 
+		// As in Unity, the whole hierarchy stays alive while its OnDisable/OnDestroy run, parents first.
 		static void Kill(GameObject go)
 		{
-			foreach (Transform child in go.transform.children.ToArray())
-				Kill(child.go);
-			foreach (Component c in go.components.ToArray())
-				KillComponent(c);
-			go.destroyed = true;
+			var hierarchy = new List<GameObject>();
+			Collect(go, hierarchy);
+			foreach (GameObject g in hierarchy)
+				foreach (Component c in g.components.ToArray())
+					KillComponent(c, false);
+			foreach (GameObject g in hierarchy)
+			{
+				foreach (Component c in g.components)
+					c.destroyed = true;
+				g.destroyed = true;
+			}
 		}
 
-		static void KillComponent(Component c)
+		static void Collect(GameObject go, List<GameObject> hierarchy)
+		{
+			hierarchy.Add(go);
+			foreach (Transform child in go.transform.children.ToArray())
+				Collect(child.go, hierarchy);
+		}
+
+		static void KillComponent(Component c, bool mark = true)
 		{
 			if (c.destroyed)
 				return;
@@ -320,7 +334,7 @@ namespace UnityEngine
 				if (mb.awoken)
 					Call(mb, "OnDestroy");
 			}
-			c.destroyed = true;
+			c.destroyed = c.destroyed || mark;
 		}
 	}
 }

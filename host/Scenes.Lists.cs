@@ -1,0 +1,110 @@
+// Stands in for the scene file 3_Core's list popups: their button templates, the spawn pools, the store's
+// categories and the dig bar's buttons.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Host
+{
+	public static partial class Scenes
+	{
+		static partial void WireLists(Dictionary<string, Popup> popups)
+		{
+			Transform core = popups["Popup_Shop"].transform.parent.parent;
+			foreach (string pool in new[] { "Button_QuestItem", "Button_Inventory", "Button_PaintSelectItem", "Button_BuddyItem" })
+				Child<SpawnPool>(core, pool);
+
+			var quest = (Popup_Quest_Items)popups["Popup_Quest_Items"];
+			quest.buttonTemplate = ListButton<Button_QuestItem>("Button_QuestItem", b =>
+			{
+				b.groupReqs = new GameObject[4];
+				b.iconReqs = new TextureLoader[4];
+				b.countReqs = new exSpriteFont[4];
+				b.checkReqs = new GameObject[4];
+				for (int i = 0; i < 4; i++)
+				{
+					b.groupReqs[i] = Obj("groupReq" + i, b.transform);
+					b.iconReqs[i] = Child<TextureLoader>(b.groupReqs[i].transform, "iconReq");
+					b.countReqs[i] = Child<exSpriteFont>(b.groupReqs[i].transform, "countReq");
+					b.checkReqs[i] = Obj("checkReq", b.groupReqs[i].transform);
+				}
+				Action(b.buttonCollect, "Collect", b);
+			});
+			((Popup_Bugs)popups["Popup_Bugs"]).buttonTemplate = ListButton<Button_BugItem>("Button_BugItem");
+			((Popup_Buddy_Items)popups["Popup_Buddy_List"]).buttonTemplate = ListButton<Button_BuddyItem>("Button_BuddyItem", b =>
+			{
+				Action(Add<Button>(b.buttonGift), "Gift", b);
+				Action(Add<Button>(b.buttonVisit), "Visit", b);
+			});
+			((Popup_ModeBar_Inventory)popups["Popup_ModeBar_Inventory"]).buttonTemplate = ListButton<Button_Inventory>("Button_Inventory", b => Add<MeshFilter>(b.iconQuad));
+			((Popup_Switch_Accounts)popups["Popup_MM_Switch_User"]).buttonTemplate = ListButton<Button_SwitchUserItem>("Button_SwitchUserItem", b =>
+			{
+				Action(Add<Button>(b.buttonPlay), "Play", b);
+				Action(Add<Button>(b.buttonDelete), "Delete", b);
+			});
+
+			var levelUp = (Popup_Level_Up)popups["Popup_Level_Up"];
+			levelUp.buttonTemplate = ListButton<Button_LevelUpItem>("Button_LevelUpItem", b => Add<MeshFilter>(b.iconDecoration));
+			levelUp.buttonStarTemplate = ListButton<Button_LevelUpItemStar>("Button_LevelUpItemStar");
+			levelUp.congratulationsList.Add("Congratulations!");
+
+			var category = (Popup_Store_Category)popups["Popup_ShopCategory"];
+			category.buttonTemplate = ListButton<Button_Store>("Button_Store", b =>
+			{
+				Action(b, "Select", b);
+				Add<MeshFilter>(b.iconQuad);
+				// Link gave the icon a Button_Store of its own; it belongs to this button.
+				UnityEngine.Object.DestroyImmediate(b.bonusAmountIcon.buttonStore.gameObject);
+				b.bonusAmountIcon.buttonStore = b;
+				foreach (GameObject icon in new[] { b.iconGem, b.iconCash, b.iconStar })
+					Add<exSprite>(icon);
+			});
+			var buy = (Popup_Store_Buy_Item)popups["Popup_Store_Buy_Item"];
+			Add<MeshFilter>(buy.iconQuad);
+			foreach (GameObject anim in new[] { buy.animPrice, buy.animQuantity, buy.animStarburst })
+				Add<Animation>(anim).AddClip(new AnimationClip { name = "buy_starburst", length = 1f }, "buy_starburst");
+			foreach ((string id, InventoryType type) in new[]
+			{
+				("Bunnies", InventoryType.Bunny), ("Seeds", InventoryType.SeedPacket), ("Furnishing", InventoryType.Furniture),
+				("Food", InventoryType.Plant), ("Remodeling", InventoryType.Decoration), ("Stars", InventoryType.StarStore),
+			})
+				category.categories.Add(new CategoryType { ID = id, labelName = id, inventoryType = type, showBuySell = type != InventoryType.StarStore });
+
+			// Each list shows one row across the middle of its popup, wide enough for a dozen buttons.
+			foreach (string name in new[] { "Popup_Quest_Items", "Popup_Bugs", "Popup_Buddy_List", "Popup_ModeBar_Inventory", "Popup_MM_Switch_User",
+				"Popup_Level_Up", "Popup_ShopCategory" })
+			{
+				Rubberband_Scroller scroller = popups[name].GetComponentsInChildren<Rubberband_Scroller>(true)[0];
+				scroller.transform.localPosition = new Vector3(0f, 0f, -1f);
+				scroller.GetComponent<BoxCollider>().size = new Vector3(900f, 160f, 1f);
+				scroller.buttonsGroup.localPosition = Vector3.zero;
+			}
+
+			// The buy popup and the dialogs stack over the popup that opened them instead of replacing it.
+			HUDManager hud = category.transform.parent.GetComponent<HUDManager>();
+			foreach (HUDPopupItem item in hud.popupList)
+				if (Array.IndexOf(new[] { "Store_Buy_Item", "OK_Dialog", "Warning", "No_OK_Dialog", "Generic_Dialog", "Bunny_Description", "YesNo_Dialog" }, item.name) >= 0)
+					item.hidesUI = false;
+
+			// The dig bar closes at once, so that its exit (interact mode back to normal) comes before the bar it opens.
+			var dig = (Popup_ModeBar_Dig)popups["Popup_ModeBar_Dig"];
+			dig.fadesIn = false;
+			Action(dig.buttonDig, "Show:ModeBar_Digging", hud);
+			Action(dig.buttonFill, "Show:ModeBar_Filling", hud);
+			// The bars it opens drill back down to it when they close.
+			popups["Popup_ModeBar_Digging"].previousPopup = popups["Popup_ModeBar_Filling"].previousPopup = "ModeBar_Dig";
+		}
+
+		// A list entry on the HUD layer, kept as a prefab that the popup copies or spawns.
+		static GameObject ListButton<T>(string name, Action<T> setup = null) where T : Button
+		{
+			T b = Add<T>(Obj(name, null, default, Layer("HUD")));
+			b.usesTouchLayerName = "HUD";
+			b.closesParent = false;
+			Link(b, 2);
+			setup?.Invoke(b);
+			EngineHost.RegisterPrefab(name, b.gameObject);
+			return b.gameObject;
+		}
+	}
+}

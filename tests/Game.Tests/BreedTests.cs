@@ -1,0 +1,96 @@
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>Breeding: two bunnies on a dance floor, breed, finish now, egg, hatch; cancel.</summary>
+	[Collection("den")]
+	public class BreedTests
+	{
+		public const string DanceFloorDef = "0x512bd78f001c0263";
+		readonly DenGame _den;
+
+		public BreedTests(DenGame den) => _den = den;
+
+		// A dance floor on the ground row with two bunnies dropped on it.
+		static DanceFloor FloorWithDancers(int x, out FSMBunny a, out FSMBunny b)
+		{
+			var floor = (DanceFloor)FurnitureSpawner.instance.SpawnFurniture(new FurnitureSpawnProps { furnitureDefID = DanceFloorDef, tilePos = new Vector2(x, 0), rotation = Quaternion.identity });
+			floor.name = "DanceFloor" + x;
+			HostRunner.Run(0.2f, false);
+			a = DenGame.Spawn("Mum" + x, x - 1, 0);
+			b = DenGame.Spawn("Dad" + x, x + 1, 0);
+			a.SetInteractFurniture(floor);
+			Assert.Equal(DanceFloorStateEnum.Empty, floor.state);
+			b.SetInteractFurniture(floor);
+			Assert.Equal(DanceFloorStateEnum.BreedStart, floor.state);
+			return floor;
+		}
+
+		static void Select(DanceFloor floor)
+		{
+			Zone.instance.SelectTouchable(null);
+			Zone.instance.SelectTouchable(floor);
+			HostRunner.Run(0.3f, false);
+		}
+
+		[Fact]
+		public void TwoBunniesOnADanceFloorBreedAnEggThatHatches()
+		{
+			string log = GameStart.Capture(() =>
+			{
+				DanceFloor floor = FloorWithDancers(6, out FSMBunny a, out FSMBunny b);
+				DenGame.Look(floor.transform.position);
+				GameStart.Tap(floor.name);
+				Assert.True(Zone.instance.popup_Breed_Start.shown);
+				int gems = PlayerData.instance.gems;
+				DenGame.Press("Object_BreedStart", "BreedStart");
+				Assert.Equal(DanceFloorStateEnum.Breeding, floor.state);
+				Assert.Equal(gems - BreedData.instance.breedingCost, PlayerData.instance.gems);
+				Assert.Equal(BreedData.instance.GetSpeciesDefWithID(floor.speciesId).breedingTime, floor.breedTime);
+
+				// Finish now: the breeding popup asks, Yes pays stars for the time left and lays the egg.
+				HostRunner.Run(1f, false);
+				Select(floor);
+				Assert.True(Zone.instance.popup_Breeding.shown);
+				int stars = PlayerData.instance.stars;
+				DenGame.Press("Object_Breeding", "FinishNowConfirmation");
+				DenGame.Press("YesNo_Dialog", "Yes");
+				Assert.True(floor.hasEgg);
+				Assert.Equal(DanceFloorStateEnum.Empty, floor.state);
+				Assert.True(PlayerData.instance.stars < stars);
+				Assert.Null(a.currentInteractFurniture);
+				Assert.Equal(1, Zone.instance.numEggsInWorld);
+
+				// Three taps hatch it into a new bunny.
+				var egg = (Egg)UnityEngine.Object.FindObjectOfType(typeof(Egg));
+				int bunnies = Zone.instance.numBunniesInWorld;
+				for (int i = 0; i < 3; i++)
+					egg.TouchRelease();
+				HostRunner.Run(0.5f, false);
+				Assert.Equal(bunnies + 1, Zone.instance.numBunniesInWorld);
+				Assert.False(floor.hasEgg);
+				Assert.Equal(0, Zone.instance.numEggsInWorld);
+				Assert.True(HUDManager.instance.GetPopupPrefabWithName("Bunny_Birth").shown);
+			});
+			Assert.DoesNotContain("Exception", log);
+		}
+
+		[Fact]
+		public void CancelKeepsTheGemsAndTheDancersReady()
+		{
+			DanceFloor floor = FloorWithDancers(11, out _, out _);
+			int fetuses = Zone.instance.numFetusesInWorld;
+			floor.StartBreeding(false);
+			int gems = PlayerData.instance.gems;
+			Assert.Equal(fetuses + 1, Zone.instance.numFetusesInWorld);
+			Select(floor);
+			DenGame.Press("Object_Breeding", "BreedStop");
+			Assert.Equal(DanceFloorStateEnum.BreedStart, floor.state);
+			Assert.Equal(gems, PlayerData.instance.gems);
+			Assert.Equal(fetuses, Zone.instance.numFetusesInWorld);
+			Assert.Equal("-1", floor.speciesId);
+		}
+	}
+}

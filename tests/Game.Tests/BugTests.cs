@@ -1,0 +1,33 @@
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	[Collection("garden")]
+	public class BugTests
+	{
+		public BugTests(GardenGame game) => Assert.True(game.fullyLoaded, game.log.Length > 3000 ? game.log.Substring(game.log.Length - 3000) : game.log);
+
+		[Fact]
+		public void BugSpawnedInTheRockIsCollectedByTappingIt()
+		{
+			string log = GameStart.Capture(() =>
+			{
+				// With the tutorial done the spawner's timer brings a bug into an undug tile.
+				Assert.True(HostRunner.RunUntil(() => Zone.instance.bugGroup.childCount > 0, 40f, false));
+				Transform bug = Zone.instance.bugGroup.GetChild(0);
+				int pattern = bug.GetComponent<FSMBug>().patternID;
+				BugPatternDef def = BugData.instance.GetPatternDefWithID(pattern);
+				int owned = def.ownedNumber;
+				GardenGame.Look(bug.position.x, bug.position.y);
+				Assert.True(GameStart.Tap(bug.name));
+				HostRunner.Run(0.1f, false);
+				Assert.Equal(owned + 1, def.ownedNumber);
+				Assert.Equal(0, Zone.instance.bugGroup.childCount);
+				Assert.True(PlayerData.instance.HasPutCollectedABug());
+			});
+			Assert.DoesNotContain("Exception", log);
+		}
+	}
+}

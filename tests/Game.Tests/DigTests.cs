@@ -1,0 +1,73 @@
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>Digging: tag tiles in dig mode, Go, a bunny digs them out.</summary>
+	[Collection("den")]
+	public class DigTests
+	{
+		readonly DenGame _den;
+
+		public DigTests(DenGame den) => _den = den;
+
+		// A touch on the tile (x, y) of the den grid, as the player taps the world.
+		static void TapTile(int x, int y)
+		{
+			Camera cam = Camera_Underground.instance.cam;
+			Vector3 p = cam.WorldToScreenPoint(new Vector3(x, -y, 0f));
+			EngineHost.TouchDown(new Vector2(p.x, p.y));
+			HostRunner.Run(0.1f, false);
+			EngineHost.TouchUp(new Vector2(p.x, p.y));
+			HostRunner.Run(0.1f, false);
+		}
+
+		[Fact]
+		public void TaggedTilesAreDugByABunnyAfterGo()
+		{
+			string log = GameStart.Capture(() =>
+			{
+				FSMBunny bunny = DenGame.Spawn("Digger", 3, 1, 0, 10f);
+				DenGame.Look(bunny.transform.position);
+				HUDManager.instance.ShowPopup("ModeBar_Digging");
+				HostRunner.Run(0.5f, false);
+				Assert.Equal(InteractMode.Dig, Zone.instance.interactMode);
+				DenGame.Look(new Vector3(3f, -2f, 0f));
+				// A tap on an open tile tags nothing (the first touch after the bar opens is lost to the host's input).
+				TapTile(3, 1);
+				TapTile(3, 2);
+				TapTile(3, 1);
+				ZoneGridElement tile = Zone.instance.GetTile(3, 2);
+				Assert.Same(tile, Assert.Single(Zone.instance.digTiles));
+				// Rows 0 and 1 are never tagged.
+				Zone.instance.TagTileForDig(Zone.instance.GetTile(4, 1), true);
+				Assert.Single(Zone.instance.digTiles);
+				int experience = PlayerData.instance.experience;
+				DenGame.Press("ModeBar_Digging", "Go");
+				Assert.True(HostRunner.RunUntil(() => tile.digState == DigStateEnum.Rough, 5f, false));
+				Assert.Empty(Zone.instance.digTiles);
+				Assert.Equal(InteractMode.Normal, Zone.instance.interactMode);
+				Assert.True(bunny.energy < 10f);
+				Assert.True(PlayerData.instance.experience > experience);
+			});
+			Assert.DoesNotContain("Exception", log);
+		}
+	
+		[Fact]
+		public void CancelUntagsOnlyTheTilesOfThisSession()
+		{
+			ZoneGridElement before = Zone.instance.GetTile(20, 5), now = Zone.instance.GetTile(21, 5);
+			Zone.instance.TagTileForDig(before, true);
+			HUDManager.instance.ShowPopup("ModeBar_Digging");
+			HostRunner.Run(0.5f, false);
+			Zone.instance.TagTileForDig(now, true);
+			DenGame.Press("ModeBar_Digging", "Cancel");
+			Assert.True(before.tag_Dig);
+			Assert.False(now.tag_Dig);
+			Assert.Same(before, Assert.Single(Zone.instance.digTiles));
+			Zone.instance.TagTileForDig(before, false);
+			DenGame.Press("ModeBar_Digging", "Go");
+		}
+	}
+}

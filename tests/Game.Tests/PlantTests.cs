@@ -1,0 +1,195 @@
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>A first launch with the tutorial skipped (TutorialManager.skipTutorial set as 5_Main loads), run until
+	/// fully loaded; and the touches the garden and furniture tests make.</summary>
+	public sealed class GardenGame : IDisposable
+	{
+		public readonly string dataPath = Path.Combine(Path.GetTempPath(), "garden-tests-" + Guid.NewGuid().ToString("N"));
+		public readonly GameServer server = new GameServer(0, 0);
+		public readonly bool fullyLoaded;
+		public readonly string log;
+
+		public GardenGame()
+		{
+			server.Start();
+			bool loaded = false;
+			log = GameStart.Capture(() =>
+			{
+				HostRunner.Start(dataPath, server);
+				loaded = HostRunner.RunUntil(() => GameObject.Find("buttonName") != null, 20f)
+					&& GameStart.Tap("buttonName") && HostRunner.Type(GameStart.PlayerName) && HostRunner.Tap("buttonPlay")
+					&& HostRunner.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(TutorialManager)) != null, 20f, false);
+				if (loaded)
+					((TutorialManager)UnityEngine.Object.FindObjectOfType(typeof(TutorialManager))).skipTutorial = true;
+				loaded = loaded && GameStart.RunUntilFullyLoaded();
+				// The daily bonus greets the player first; closed with its own Hide button, it frees the popup queue.
+				Popup daily = HUDManager.instance.GetPopupPrefabWithName("Daily_Bonus");
+				if (loaded && HostRunner.RunUntil(() => daily.shown, 10f))
+					CloseDialogs();
+			});
+			fullyLoaded = loaded;
+		}
+
+		/// <summary>Closes the queued dialogs in view (daily bonus, notices, level up) with their own Hide or Close button,
+		/// so that the next queued popup comes up.</summary>
+		public static bool CloseDialogs()
+		{
+			foreach (string name in new[] { "Daily_Bonus", "OK_Dialog", "No_OK_Dialog", "Level_Up", "Quest_Complete" })
+			{
+				Popup p = HUDManager.instance.GetPopupPrefabWithName(name);
+				Button close = p.shown ? Array.Find(p.GetComponentsInChildren<Button>(), b => b.releaseAction == "Hide" || b.releaseAction == "Close") : null;
+				if (close == null)
+					continue;
+				EngineHost.Touch(MonoSingletonNoCreate<HUDCamera>.instance.myCam.WorldToScreenPoint(close.GetComponent<Collider>().bounds.center));
+				HostRunner.Run(0.5f, false);
+			}
+			return true;
+		}
+
+		/// <summary>Points the den camera at a world point, as the game's scripted camera moves do.</summary>
+		public static void Look(float x, float y)
+		{
+			Camera_Underground cam = Camera_Underground.instance;
+			cam.SetGameControlledPosition(new Vector3(x, y, -cam.zoomDistance));
+			HostRunner.Run(0.1f, false);
+		}
+
+		public static Vector2 WorldScreen(Vector3 world) => Camera_Underground.instance.cam.WorldToScreenPoint(world);
+
+		public static Vector2 HudScreen(Transform t) => MonoSingletonNoCreate<HUDCamera>.instance.myCam.WorldToScreenPoint(t.GetComponent<Collider>().bounds.center);
+
+		/// <summary>The bar's button for that item (its name ends with the def name).</summary>
+		public static Button_Inventory BarButton(string defName)
+		{
+			foreach (Transform b in Popup_ModeBar_Inventory.instance.scroller.buttonsGroup)
+				if (b.name.EndsWith(defName))
+				{
+					// The template's inspector value: bar buttons are dragged off upward.
+					b.GetComponent<Button_Inventory>().draggable = true;
+					return b.GetComponent<Button_Inventory>();
+				}
+			return null;
+		}
+
+		/// <summary>A finger put down at from, moved up off the bar then on to to, and lifted there.</summary>
+		public static void Drag(Vector2 from, Vector2 to)
+		{
+			EngineHost.TouchDown(from);
+			HostRunner.Run(0.2f, false);
+			for (int i = 1; i <= 10; i++)
+			{
+				EngineHost.TouchMove(Vector2.Lerp(from + new Vector2(0f, 60f), to, (i - 1) / 9f));
+				HostRunner.Frame(false);
+			}
+			EngineHost.TouchUp(to);
+			HostRunner.Run(0.3f, false);
+		}
+
+		public void Dispose()
+		{
+			HostRunner.Stop();
+			server.Dispose();
+			try
+			{
+				Directory.Delete(dataPath, true);
+			}
+			catch (IOException)
+			{
+			}
+		}
+	}
+
+	[CollectionDefinition("garden")]
+	public class GardenCollection : ICollectionFixture<GardenGame>
+	{
+	}
+
+	[Collection("garden")]
+	public class PlantTests
+	{
+		const string CarrotSeeds = "CarrotSeeds", Carrot = "0x512bd78f001c0120";
+
+		readonly GardenGame _game;
+
+		public PlantTests(GardenGame game)
+		{
+			_game = game;
+			Assert.True(game.fullyLoaded, game.log.Length > 3000 ? game.log.Substring(game.log.Length - 3000) : game.log);
+		}
+
+		static PlantPatch Patch(int i) => Zone.instance.plantPatchesGroup.GetChild(i).GetComponent<PlantPatch>();
+
+		// Taps the clear patch (opens the seed bar) and drags the carrot packet from the bar to the world point `to`.
+		static void DragSeedsFromBarTo(PlantPatch patch, Vector3 to)
+		{
+			GardenGame.Look(patch.transform.position.x, -1f);
+			Assert.True(GameStart.Tap(patch.name));
+			HostRunner.Run(0.5f, false);
+			Assert.True(HUDManager.instance.GetPopupPrefabWithName("ModeBar_Seed").shown);
+			GardenGame.Drag(GardenGame.HudScreen(GardenGame.BarButton(CarrotSeeds).transform), GardenGame.WorldScreen(to));
+		}
+
+		[Fact]
+		public void SeedPacketOnAPatchGrowsAndThePickedVeggieGoesToTheInventory()
+		{
+			string log = GameStart.Capture(() =>
+			{
+				PlantPatch patch = Patch(0);
+				int gems = PlayerData.instance.gems;
+				DragSeedsFromBarTo(patch, patch.transform.position);
+				Assert.Equal(PlantPatchCurrentState.GrowingPlant, patch.state);
+				Assert.Equal(Carrot, patch.plantDef.defID);
+				Assert.Equal(gems - 2, PlayerData.instance.gems);
+				Assert.All(patch.plantSpotArray[2].plantSpots, spot => Assert.Equal(1, spot.childCount));
+
+				Assert.True(HostRunner.RunUntil(() => patch.state == PlantPatchCurrentState.FullGrownPlant, 40f, false));
+				Assert.True(GameStart.Tap("Carrot Patch"));
+				Assert.Equal(PlantPatchCurrentState.Clear, patch.state);
+				Assert.Contains(PlayerData.instance.inventoryItemList, i => i.itemDef.defID == Carrot);
+			});
+			Assert.DoesNotContain("Exception", log);
+		}
+
+		[Fact]
+		public void SeedPacketDroppedAwayFromAPatchIsNotCharged()
+		{
+			PlantPatch patch = Patch(1);
+			int gems = PlayerData.instance.gems;
+			DragSeedsFromBarTo(patch, patch.transform.position + new Vector3(0f, -3f, 0f));
+			Assert.Equal(PlantPatchCurrentState.Clear, patch.state);
+			Assert.Equal(gems, PlayerData.instance.gems);
+			Assert.Null(UnityEngine.Object.FindObjectOfType(typeof(SeedPacketDragObject)));
+		}
+
+		[Fact]
+		public void PlantingAnOvergrownPatchClearsTheOvergrowth()
+		{
+			// The last patch starts overgrown; a saved plant for it is set with PlantSeed when the den loads.
+			PlantPatch patch = Patch(3);
+			patch.CreateOvergrowth();
+			Assert.Equal(PlantPatchCurrentState.Overgrown, patch.state);
+			patch.PlantSeed(Carrot);
+			HostRunner.Run(0.1f, false);
+			Assert.Equal(PlantPatchCurrentState.GrowingPlant, patch.state);
+			Assert.DoesNotContain(patch.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("PlantPatch_Overgrowth"));
+		}
+
+		[Fact]
+		public void FinishingNowNeedsStarsCoveringTheCost()
+		{
+			PlantPatch patch = Patch(2);
+			patch.PlantSeed(Carrot);
+			int stars = PlayerData.instance.stars;
+			patch.FinishGrowingNow(stars + 1);
+			Assert.Equal(PlantPatchCurrentState.GrowingPlant, patch.state);
+			Assert.Equal(stars, PlayerData.instance.stars);
+			patch.FinishGrowingNow(stars);
+			Assert.Equal(PlantPatchCurrentState.FullGrownPlant, patch.state);
+			Assert.Equal(0, PlayerData.instance.stars);
+		}
+	}
+}

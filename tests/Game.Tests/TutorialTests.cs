@@ -1,0 +1,212 @@
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>A first launch with the tutorial on, run until fully loaded. Until the scene files carry them, it sets
+	/// the few inspector values the tutorial's first steps read: the bunny card's viewport camera, its rename button's
+	/// action, and the den tiles the guide marks out (a 4 x 4 block in view of the tutorial camera, rows 2 to 5).</summary>
+	public sealed class TutorialGame : IDisposable
+	{
+		readonly string _dataPath = Path.Combine(Path.GetTempPath(), "tut-tests-" + Guid.NewGuid().ToString("N"));
+		readonly GameServer _server = new GameServer(0, 0);
+		public readonly bool loaded;
+		public readonly string log;
+
+		public TutorialGame()
+		{
+			_server.Start();
+			bool ok = false;
+			log = GameStart.Capture(() =>
+			{
+				HostRunner.Start(_dataPath, _server);
+				HostRunner.RunUntil(() => GameObject.Find("buttonName") != null, 20f);
+				GameStart.Tap("buttonName");
+				HostRunner.Type(GameStart.PlayerName);
+				HostRunner.Tap("buttonPlay");
+				HostRunner.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(TutorialManager)) != null, 20f, false);
+				var tutorial = (TutorialManager)UnityEngine.Object.FindObjectOfType(typeof(TutorialManager));
+				var card = (Popup_Bunny_Card)HUDManager.instance.GetPopupPrefabWithName("Bunny_Card");
+				if (card.viewportCam.cam == null)
+					card.viewportCam.cam = card.viewportCam.gameObject.AddComponent<Camera>();
+				card.buttonNameEdit.releaseAction = "EditName";
+				tutorial.tutorialFSM.initialDenTiles = new List<Vector2>();
+				for (int i = 0; i < 16; i++)
+					tutorial.tutorialFSM.initialDenTiles.Add(new Vector2(4 + i % 4, 2 + i / 4));
+				ok = GameStart.RunUntilFullyLoaded();
+			});
+			loaded = ok;
+		}
+
+		public void Dispose()
+		{
+			HostRunner.Stop();
+			_server.Dispose();
+			try
+			{
+				Directory.Delete(_dataPath, true);
+			}
+			catch (IOException)
+			{
+			}
+		}
+	}
+
+	/// <summary>The tutorial (FSMTutorial) driven as a player drives it: the guide's dialogs answered with OK,
+	/// the bunny, the card's rename button, the shovel and the den tiles tapped.</summary>
+	public class TutorialTests : IClassFixture<TutorialGame>
+	{
+		const string MeetPeck = "0x512bd78f001c02b9", NameBunny = "0x512bd78f001c02ba", DigDen = "0x512bd78f001c02bb";
+		readonly TutorialGame _game;
+
+		public TutorialTests(TutorialGame game) => _game = game;
+
+		static FSMTutorial Fsm => TutorialManager.instance.tutorialFSM;
+		static string State => Fsm.GetComponent<SimpleStateMachine>().GetCurrentState().Replace(" ", "");
+		static bool Done(string quest) => MonoSingleton<QuestData>.instance.IsQuestComplete(quest);
+
+		// A touch at the screen point of this object, as HostRunner.Tap gives one for a name.
+		static void Tap(GameObject go)
+		{
+			Camera cam = MonoSingletonNoCreate<InputManager>.instance.hud_Camera;
+			var collider = go.GetComponent<Collider>();
+			Vector3 p = cam.WorldToScreenPoint(collider != null ? collider.bounds.center : go.transform.position);
+			EngineHost.Touch(new Vector2(p.x, p.y));
+			HostRunner.Run(0.1f, false);
+		}
+
+		// A touch on the den tile (x, row y), seen by the den camera.
+		static void TapTile(Vector2 tile)
+		{
+			Vector3 p = MonoSingletonNoCreate<Camera_Underground>.instance.cam.WorldToScreenPoint(new Vector3(tile.x, -tile.y, 0f));
+			EngineHost.Touch(new Vector2(p.x, p.y));
+			HostRunner.Run(0.1f, false);
+		}
+
+		static GameObject ChildOf(Component popup, string name) =>
+			Array.Find(popup.GetComponentsInChildren<Transform>(true), t => t.name == name).gameObject;
+
+		// Steps frames until done(), answering the guide's dialogs with OK and closing the bonus and level-up popups.
+		static bool Play(Func<bool> done, float seconds)
+		{
+			for (int frames = (int)(seconds / HostRunner.FrameTime); !done(); frames--)
+			{
+				if (frames <= 0)
+					return false;
+				Popup p = HUDManager.instance.activePopup;
+				if (p is Popup_Tutorial_Dialog && p.shown)
+					Tap(ChildOf(p, "buttonOK"));
+				else if ((p is Popup_Daily_Bonus || p is Popup_Level_Up || p is Popup_Quest_Complete) && p.shown)
+					Tap(ChildOf(p, "buttonHide"));
+				else
+					HostRunner.Frame(false);
+			}
+			return true;
+		}
+
+		[Fact]
+		public void FirstStepsPortalNameBunnyAndMarkTheDen()
+		{
+			Assert.True(_game.loaded);
+			string log = GameStart.Capture(() =>
+			{
+				Assert.True(TutorialManager.instance.tutorialMode);
+				// The portal drops Peck and counts the first quest; the state holds 8 seconds.
+				Assert.True(Play(() => State == "NameBunny", 15f), "state " + State);
+				Assert.True(Done(MeetPeck));
+				Assert.Equal(1, Zone.instance.bunniesGroup.childCount);
+				Transform peck = Zone.instance.bunniesGroup.GetChild(0);
+				Assert.Equal("0x512bd78f001c002b", peck.GetComponent<FSMBunny>().itemDef.defID);
+
+				// Two dialogs, then the arrow on the bunny: tap it, then the card's rename button, then type.
+				Assert.True(Play(() => Fsm.arrow.follow3DTransform == peck, 10f));
+				GameStart.Tap(peck.name);
+				Assert.True(Play(() => Fsm.popupBunnyActions.shown, 2f));
+				Assert.True(Play(() => Fsm.arrow.follow2DTransform == Fsm.popupBunnyActions.buttonNameEdit.transform, 2f));
+				Tap(Fsm.popupBunnyActions.buttonNameEdit.gameObject);
+				Assert.True(Play(() => Fsm.popupBunnyName.shown, 2f));
+				Assert.True(HostRunner.Type("Peck"));
+				Assert.True(Play(() => Done(NameBunny), 2f));
+				Assert.Equal("Peck", peck.name);
+
+				// The den: the arrow points at the shovel; the dig bar opens with Go and Cancel off.
+				Assert.True(Play(() => State == "DigDenBegin", 10f), "state " + State);
+				Assert.True(Play(() => Fsm.arrow.follow2DTransform == HUDManager.instance.rightButtons.digBtn.transform, 5f));
+				GameStart.Tap("digBtn");
+				Popup_ModeBar_Digging bar = Fsm.popupDigging;
+				Assert.True(Play(() => bar.shown && bar.buttonGo.disabled && SequentialPopupManager.instance.IsInactive(), 5f));
+				Assert.True(bar.buttonCancel.disabled);
+
+				// Go comes on only once every marked tile is tagged, and goes off again when one is untagged.
+				List<Vector2> den = Fsm.initialDenTiles;
+				for (int i = 0; i < den.Count - 1; i++)
+					TapTile(den[i]);
+				Assert.True(bar.buttonGo.disabled);
+				TapTile(den[den.Count - 1]);
+				Assert.Equal(16, Zone.instance.digTiles.Count);
+				Assert.False(bar.buttonGo.disabled);
+				TapTile(den[0]);
+				Assert.True(bar.buttonGo.disabled);
+				TapTile(den[0]);
+				Assert.False(bar.buttonGo.disabled);
+
+				// Go sends the dig off; closing the bar counts the quest and the tutorial waits for Peck to tire.
+				Tap(bar.buttonGo.gameObject);
+				Assert.True(Play(() => Done(DigDen), 3f));
+				Assert.True(Play(() => State == "OutOfEnergy", 5f), "state " + State);
+			});
+			Assert.DoesNotContain("Exception", log);
+		}
+	}
+
+	/// <summary>TutorialManager.init with skipTutorial set: the tutorial's quests are marked done and a new
+	/// player is bumped to level 4 with 1000 gems.</summary>
+	public class TutorialSkipTests
+	{
+		[Fact]
+		public void SkipCompletesTutorialQuestsAndBumpsToLevelFour()
+		{
+			string dataPath = Path.Combine(Path.GetTempPath(), "tut-skip-" + Guid.NewGuid().ToString("N"));
+			using var server = new GameServer(0, 0);
+			server.Start();
+			try
+			{
+				string log = GameStart.Capture(() =>
+				{
+					HostRunner.Start(dataPath, server);
+					HostRunner.RunUntil(() => GameObject.Find("buttonName") != null, 20f);
+					GameStart.Tap("buttonName");
+					HostRunner.Type(GameStart.PlayerName);
+					HostRunner.Tap("buttonPlay");
+					HostRunner.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(TutorialManager)) != null, 20f, false);
+					((TutorialManager)UnityEngine.Object.FindObjectOfType(typeof(TutorialManager))).skipTutorial = true;
+					Assert.True(GameStart.RunUntilFullyLoaded());
+					HostRunner.Run(1f, false);
+
+					Assert.False(TutorialManager.instance.tutorialMode);
+					Assert.False(TutorialManager.instance.tutorialMachine.enabled);
+					foreach (QuestDef q in MonoSingleton<QuestData>.instance.questDefs)
+						if (q.defName.StartsWith("Tutorial"))
+							Assert.True(q.isCompleted && q.isCollected, q.defName);
+					Assert.True(TutorialManager.instance.IsEntireTutorialCompleted());
+					Assert.Equal(4, PlayerData.instance.level);
+					Assert.True(PlayerData.instance.gems >= 1000);
+					Assert.Equal(0, Zone.instance.bunniesGroup.childCount);
+				});
+				Assert.DoesNotContain("Exception", log);
+			}
+			finally
+			{
+				HostRunner.Stop();
+				try
+				{
+					Directory.Delete(dataPath, true);
+				}
+				catch (IOException)
+				{
+				}
+			}
+		}
+	}
+}
