@@ -29,8 +29,8 @@ namespace Host
 			("Buddy_List", typeof(Popup_Buddy_Items), ""), ("Buddy_List_Offline", typeof(Popup), ""),
 			("Bug_Log", typeof(Popup_Bugs), ""), ("Bunny_Card", typeof(Popup_Bunny_Card), ""),
 			("Bunny_Name", typeof(Popup_Bunny_Name), ""), ("Bunny_Birth", typeof(Popup_Bunny_Birth), ""),
-			("ModeBar_Seed", typeof(Popup_ModeBar_Inventory), "Seed"), ("ModeBar_Furniture", typeof(Popup_ModeBar_Inventory), "Furniture"),
-			("ModeBar_Food", typeof(Popup_ModeBar_Inventory), "Food"), ("ModeBar_Bunnies", typeof(Popup_ModeBar_Inventory), "Bunnies"),
+			("ModeBar_Seed", typeof(Popup_ModeBar_Inventory), "SeedPacket"), ("ModeBar_Furniture", typeof(Popup_ModeBar_Inventory), "Furniture"),
+			("ModeBar_Food", typeof(Popup_ModeBar_Inventory), "Plant"), ("ModeBar_Bunnies", typeof(Popup_ModeBar_Inventory), "Bunnies"),
 			("ModeBar_Digging", typeof(Popup_ModeBar_Digging), ""), ("ModeBar_Dig", typeof(Popup_ModeBar_Dig), ""),
 			("ModeBar_Filling", typeof(Popup_ModeBar_Filling), ""), ("ModeBar_Paint", typeof(Popup_ModeBar_Paint), ""),
 			("Object_PlantPatch", typeof(Popup_PlantPatch_Edit), ""), ("Object_BreedStart", typeof(Popup_Breed_Start), ""),
@@ -214,9 +214,9 @@ namespace Host
 			var modeBar = (Popup_ModeBar_Inventory)popups["Popup_ModeBar_Inventory"];
 			modeBar.options = new[]
 			{
-				new Popup_ModeBar_Option { name = "Seed", title = "Seeds", inventoryType = InventoryType.SeedPacket, emptyStoreCategory = "Seeds" },
+				new Popup_ModeBar_Option { name = "SeedPacket", title = "Seeds", inventoryType = InventoryType.SeedPacket, emptyStoreCategory = "Seeds" },
 				new Popup_ModeBar_Option { name = "Furniture", title = "Furniture", inventoryType = InventoryType.Furniture, emptyStoreCategory = "Furnishing", interactMode = InteractMode.Furniture },
-				new Popup_ModeBar_Option { name = "Food", title = "Food", inventoryType = InventoryType.Plant, emptyStoreCategory = "Food" },
+				new Popup_ModeBar_Option { name = "Plant", title = "Food", inventoryType = InventoryType.Plant, emptyStoreCategory = "Food" },
 				new Popup_ModeBar_Option { name = "Bunnies", title = "Bunnies", inventoryType = InventoryType.Bunny, emptyStoreCategory = "Bunnies" },
 			};
 			WireLists(popups);

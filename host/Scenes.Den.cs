@@ -107,6 +107,8 @@ namespace Host
 			// Touches reach the bunny through its touch collider only.
 			Object.DestroyImmediate(bunny.GetComponent<BoxCollider>());
 			bunny.usesTouchLayerName = bunny.touchCollider.usesTouchLayerName = "Bunny";
+			// As wide as a bunny, not a whole tile: two dancers side by side leave the egg between them free.
+			bunny.touchCollider.GetComponent<BoxCollider>().size = new Vector3(0.6f, 1f, 1f);
 			foreach (Transform part in new[] { bunny.offsetBase, bunny.animatedCharacterBase.transform, bunny.touchCollider.transform, bunny.fxEatFoodSprayLocator })
 				part.localPosition = Vector3.zero;
 			bunny.shadowObject.AddComponent<MeshRenderer>();

@@ -93,7 +93,13 @@ namespace Host
 			Action(dig.buttonFill, "Show:ModeBar_Filling", hud);
 			// The bars it opens drill back down to it when they close.
 			popups["Popup_ModeBar_Digging"].previousPopup = popups["Popup_ModeBar_Filling"].previousPopup = "ModeBar_Dig";
+			var card = (Popup_Bunny_Card)popups["Popup_Bunny_Card"];
+			Action(card.buttonNameEdit, "EditName", card);
+			WirePaint(popups);
 		}
+
+		// The decorate bar's wallpaper, floor and pipe bars, the switch-user entry and the settings (Scenes.Paint.cs).
+		static partial void WirePaint(Dictionary<string, Popup> popups);
 
 		// A list entry on the HUD layer, kept as a prefab that the popup copies or spawns.
 		static GameObject ListButton<T>(string name, Action<T> setup = null) where T : Button

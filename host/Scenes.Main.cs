@@ -100,7 +100,7 @@ namespace Host
 			var tutorial = root.Find("TutorialManager").GetComponent<TutorialManager>();
 			tutorial.tutorialFSM.initialDenTiles = new List<Vector2>();
 			for (int i = 0; i < 16; i++)
-				tutorial.tutorialFSM.initialDenTiles.Add(new Vector2(14 + i % 4, 1 + i / 4));
+				tutorial.tutorialFSM.initialDenTiles.Add(new Vector2(3 + i % 4, 2 + i / 4));
 			var grid = root.Find("GridSelectManager").GetComponent<GridSelectManager>();
 			foreach (string name in new[] { "gridRowPrefab", "gridGroundRowPrefab" })
 			{

@@ -13,8 +13,15 @@ public class DragObject : Touchable
 
 	private bool _returnedToInventory = false;
 
+	// Placed in the world: touchable from the first frame (Furniture's camera check only registers
+	// a piece again after it has left the view). One without a collider of its own, as the bunny,
+	// is touched through a child's DragToParentCollider instead.
 	public virtual void Start()
 	{
+		if (collider != null)
+		{
+			TouchRegister(usesTouchLayerName);
+		}
 	}
 
 	public virtual void Init(int inGuid = -1)

@@ -9,7 +9,8 @@ using UnityEngine;
 /// as the fallback when no other state can be entered) leaves once its delay has run out and
 /// another state can be entered; one with only an enter query stays until SetState or
 /// ForceExitCurrentState. The best state is the one whose enter query turned true most recently,
-/// registration order breaking ties.
+/// registration order breaking ties. A resting state (a bunny's Idle, whose queries never let it
+/// go) gives way at once to the states listed for it when their enter query is true.
 /// Callers name states with spaces ("Move To Point") or by older names ("Idle Anim"), so names
 /// are matched ignoring spaces and case, with a few aliases.
 /// </summary>
@@ -39,6 +40,12 @@ public class SimpleStateMachine : MonoBehaviour
 	{
 		{ "Idle", "Idle Anim" },
 		{ "AttentionTranstion", "Attention Transition" },
+	};
+
+	// An idle bunny with nothing under it, as one dropped in the sky, falls.
+	private static readonly Dictionary<string, string[]> _givesWayTo = new Dictionary<string, string[]>()
+	{
+		{ "Idle", new string[] { "Fall" } },
 	};
 
 	// Seconds a state without queries keeps before it gives way to another.
@@ -99,6 +106,15 @@ public class SimpleStateMachine : MonoBehaviour
 				{
 					ExitCurrent();
 					Enter(Select(null), null);
+				}
+				else
+				{
+					string next = GivingWayTo(currentState.registeredName);
+					if (next != null)
+					{
+						ExitCurrent();
+						Enter(next, null);
+					}
 				}
 			}
 			else if (currentState.caller.enterQuery == null && currentState.delayTimer <= 0f)
@@ -176,6 +192,23 @@ public class SimpleStateMachine : MonoBehaviour
 		}
 		_lastQuery[name] = value;
 		return value;
+	}
+
+	private string GivingWayTo(string resting)
+	{
+		string[] names;
+		if (_givesWayTo.TryGetValue(resting, out names))
+		{
+			foreach (string name in names)
+			{
+				bool value;
+				if (_lastQuery.TryGetValue(name, out value) && value)
+				{
+					return name;
+				}
+			}
+		}
+		return null;
 	}
 
 	private string Select(string exclude)

@@ -11,7 +11,11 @@ namespace Game.Tests
 		public const string DanceFloorDef = "0x512bd78f001c0263";
 		readonly DenGame _den;
 
-		public BreedTests(DenGame den) => _den = den;
+		public BreedTests(DenGame den)
+		{
+			_den = den;
+			den.AssertLoaded();
+		}
 
 		// A dance floor on the ground row with two bunnies dropped on it.
 		static DanceFloor FloorWithDancers(int x, out FSMBunny a, out FSMBunny b)
@@ -41,7 +45,7 @@ namespace Game.Tests
 			string log = GameStart.Capture(() =>
 			{
 				DanceFloor floor = FloorWithDancers(6, out FSMBunny a, out FSMBunny b);
-				DenGame.Look(floor.transform.position);
+				DenGame.Look(floor.transform.position, true);
 				GameStart.Tap(floor.name);
 				Assert.True(Zone.instance.popup_Breed_Start.shown);
 				int gems = PlayerData.instance.gems;
@@ -65,9 +69,10 @@ namespace Game.Tests
 
 				// Three taps hatch it into a new bunny.
 				var egg = (Egg)UnityEngine.Object.FindObjectOfType(typeof(Egg));
+				egg.name = "Egg6";
 				int bunnies = Zone.instance.numBunniesInWorld;
 				for (int i = 0; i < 3; i++)
-					egg.TouchRelease();
+					Assert.True(GameStart.Tap(egg.name));
 				HostRunner.Run(0.5f, false);
 				Assert.Equal(bunnies + 1, Zone.instance.numBunniesInWorld);
 				Assert.False(floor.hasEgg);

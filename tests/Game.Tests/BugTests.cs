@@ -7,7 +7,7 @@ namespace Game.Tests
 	[Collection("garden")]
 	public class BugTests
 	{
-		public BugTests(GardenGame game) => Assert.True(game.fullyLoaded, game.log.Length > 3000 ? game.log.Substring(game.log.Length - 3000) : game.log);
+		public BugTests(GardenGame game) => game.AssertLoaded();
 
 		[Fact]
 		public void BugSpawnedInTheRockIsCollectedByTappingIt()
@@ -20,7 +20,7 @@ namespace Game.Tests
 				int pattern = bug.GetComponent<FSMBug>().patternID;
 				BugPatternDef def = BugData.instance.GetPatternDefWithID(pattern);
 				int owned = def.ownedNumber;
-				GardenGame.Look(bug.position.x, bug.position.y);
+				GardenGame.Look(bug.position);
 				Assert.True(GameStart.Tap(bug.name));
 				HostRunner.Run(0.1f, false);
 				Assert.Equal(owned + 1, def.ownedNumber);

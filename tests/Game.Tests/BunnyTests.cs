@@ -4,41 +4,11 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>One den shared by the dig, bunny and breed tests (each at its own tiles): a first start with the tutorial skipped (TutorialManager.skipTutorial set before its init), run until fully loaded.</summary>
-	public sealed class DenGame : IDisposable
+	/// <summary>One den shared by the dig, bunny and breed tests (each at its own tiles): JobGame's start, and the
+	/// bunnies they place.</summary>
+	public sealed class DenGame : JobGame
 	{
 		public const string PeckDef = "0x512bd78f001c002b", CarrotDef = "0x512bd78f001c0120";
-		readonly string _dataPath = Path.Combine(Path.GetTempPath(), "den-tests-" + Guid.NewGuid().ToString("N"));
-		readonly GameServer _server = new GameServer(0, 0);
-		public readonly string log;
-
-		public DenGame()
-		{
-			_server.Start();
-			log = GameStart.Capture(() =>
-			{
-				HostRunner.Start(_dataPath, _server);
-				HostRunner.RunUntil(() => GameObject.Find("buttonName") != null, 20f);
-				GameStart.Tap("buttonName");
-				HostRunner.Type(GameStart.PlayerName);
-				HostRunner.Tap("buttonPlay");
-				HostRunner.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(TutorialManager)) != null, 20f, false);
-				((TutorialManager)UnityEngine.Object.FindObjectOfType(typeof(TutorialManager))).skipTutorial = true;
-				Assert.True(GameStart.RunUntilFullyLoaded(), "not fully loaded");
-				// The daily bonus opens after the load; showing it would clear a selection.
-				HostRunner.RunUntil(() => HUDManager.instance.GetPopupPrefabWithName("Daily_Bonus").shown, 10f, false);
-				Press("Daily_Bonus", "Hide");
-			});
-		}
-
-		/// <summary>Taps the active button of that popup that sends this action.</summary>
-		public static void Press(string popup, string action)
-		{
-			Button button = Array.Find(HUDManager.instance.GetPopupPrefabWithName(popup).GetComponentsInChildren<Button>(), b => b.releaseAction == action && b.gameObject.activeInHierarchy);
-			Vector3 p = MonoSingletonNoCreate<InputManager>.instance.hud_Camera.WorldToScreenPoint(button.GetComponent<Collider>().bounds.center);
-			EngineHost.Touch(new Vector2(p.x, p.y));
-			HostRunner.Run(0.2f, false);
-		}
 
 		/// <summary>A bunny placed in the den as the save loader places one.</summary>
 		public static FSMBunny Spawn(string name, int x, int y, int experience = 0, float energy = 5f)
@@ -48,29 +18,7 @@ namespace Game.Tests
 			return bunny;
 		}
 
-		/// <summary>Pans the den camera onto a world point, as the player's drag would, so that a tap reaches it.</summary>
-		public static void Look(Vector3 at)
-		{
-			Transform rig = Camera_Underground.instance.parentTransform;
-			Camera_Underground.instance.SetGameControlledPosition(new Vector3(at.x, at.y, rig.position.z));
-			HostRunner.Frame(false);
-			Camera_Underground.instance.ReleaseGameControl();
-		}
-
 		public static string State(Component c) => c.GetComponent<SimpleStateMachine>().GetCurrentState();
-
-		public void Dispose()
-		{
-			HostRunner.Stop();
-			_server.Dispose();
-			try
-			{
-				Directory.Delete(_dataPath, true);
-			}
-			catch (IOException)
-			{
-			}
-		}
 	}
 
 	[CollectionDefinition("den")]
@@ -84,7 +32,11 @@ namespace Game.Tests
 	{
 		readonly DenGame _den;
 
-		public BunnyTests(DenGame den) => _den = den;
+		public BunnyTests(DenGame den)
+		{
+			_den = den;
+			den.AssertLoaded();
+		}
 
 		[Fact]
 		public void FeedLevelsUpThenTapAndPoke()
@@ -109,7 +61,7 @@ namespace Game.Tests
 				HostRunner.Run(3f, false);
 				Assert.Equal(20f, bunny.maxEnergy);
 				Assert.Equal(20f, bunny.energy);
-				DenGame.Look(bunny.transform.position);
+				DenGame.Look(bunny.transform.position, true);
 				GameStart.Tap("Bun");
 				Assert.Equal(bunny.transform, Zone.instance.selectedBunny);
 				HostRunner.Run(2f, false);

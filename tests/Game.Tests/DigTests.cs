@@ -10,7 +10,11 @@ namespace Game.Tests
 	{
 		readonly DenGame _den;
 
-		public DigTests(DenGame den) => _den = den;
+		public DigTests(DenGame den)
+		{
+			_den = den;
+			den.AssertLoaded();
+		}
 
 		// A touch on the tile (x, y) of the den grid, as the player taps the world.
 		static void TapTile(int x, int y)
@@ -29,14 +33,14 @@ namespace Game.Tests
 			string log = GameStart.Capture(() =>
 			{
 				FSMBunny bunny = DenGame.Spawn("Digger", 3, 1, 0, 10f);
-				DenGame.Look(bunny.transform.position);
+				DenGame.Look(bunny.transform.position, true);
 				HUDManager.instance.ShowPopup("ModeBar_Digging");
 				HostRunner.Run(0.5f, false);
 				Assert.Equal(InteractMode.Dig, Zone.instance.interactMode);
-				DenGame.Look(new Vector3(3f, -2f, 0f));
-				// A tap on an open tile tags nothing (the first touch after the bar opens is lost to the host's input).
-				TapTile(3, 1);
+				// Left of x = 6 the camera's limits would pull it back before the tap lands.
+				DenGame.Look(new Vector3(6f, -2f, 0f), true);
 				TapTile(3, 2);
+				// A tap on an open tile tags nothing.
 				TapTile(3, 1);
 				ZoneGridElement tile = Zone.instance.GetTile(3, 2);
 				Assert.Same(tile, Assert.Single(Zone.instance.digTiles));

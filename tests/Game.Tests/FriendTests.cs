@@ -34,17 +34,13 @@ namespace Game.Tests
 				return true;
 			HostRunner.Stop();
 			current = name;
-			bool known = _paths.ContainsKey(name);
-			if (!known)
-				_paths[name] = Path.Combine(Path.GetTempPath(), "social-tests-" + Guid.NewGuid().ToString("N"));
+			if (!_paths.ContainsKey(name))
+			{
+				_paths[name] = JobGame.NewDataPath();
+				return JobGame.FirstLaunch(_paths[name], server, name);
+			}
 			HostRunner.Start(_paths[name], server);
-			if (!known && !(HostRunner.RunUntil(() => GameObject.Find("buttonName") != null, 20f)
-				&& GameStart.Tap("buttonName") && HostRunner.Type(name) && GameStart.Tap("buttonPlay")
-				&& HostRunner.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(TutorialManager)) != null, 20f)))
-				return false;
-			if (!known)
-				((TutorialManager)UnityEngine.Object.FindObjectOfType(typeof(TutorialManager))).skipTutorial = true;
-			return GameStart.RunUntilFullyLoaded();
+			return JobGame.RunUntilFullyLoaded();
 		}
 
 		/// <summary>Waits for the popup, then taps its own button of that name.</summary>
@@ -53,8 +49,7 @@ namespace Game.Tests
 			GameObject go = null;
 			if (!HostRunner.RunUntil(() => (go = GameObject.Find(popup)) != null && go.transform.Find(button) != null, timeout, false))
 				return false;
-			Vector3 p = MonoSingletonNoCreate<InputManager>.instance.hud_Camera.WorldToScreenPoint(go.transform.Find(button).GetComponent<Collider>().bounds.center);
-			EngineHost.Touch(new Vector2(p.x, p.y));
+			JobGame.Tap(go.transform.Find(button).gameObject);
 			HostRunner.Run(0.5f);
 			return true;
 		}
@@ -70,13 +65,7 @@ namespace Game.Tests
 			HostRunner.Stop();
 			server.Dispose();
 			foreach (string path in _paths.Values)
-				try
-				{
-					Directory.Delete(path, true);
-				}
-				catch (IOException)
-				{
-				}
+				JobGame.DeleteFolder(path);
 		}
 	}
 

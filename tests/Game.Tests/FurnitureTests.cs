@@ -9,7 +9,7 @@ namespace Game.Tests
 	{
 		const string BlueBed = "0x512bd78f001c0270", Lamp = "0x512bd78f001c0272";
 
-		public FurnitureTests(GardenGame game) => Assert.True(game.fullyLoaded, game.log.Length > 3000 ? game.log.Substring(game.log.Length - 3000) : game.log);
+		public FurnitureTests(GardenGame game) => game.AssertLoaded();
 
 		static Furniture Placed(string inGameName)
 		{
@@ -35,7 +35,7 @@ namespace Game.Tests
 		static void DragFromBar(string defID, int x, int row)
 		{
 			PlayerData.instance.AddInventoryItemWithDefID(defID, true);
-			GardenGame.Look(x, -row);
+			GardenGame.Look(new Vector3(x, -row));
 			Assert.True(GameStart.Tap("decorateBtn"));
 			Assert.True(GameStart.Tap("buttonShow_ModeBar_Furniture"));
 			HostRunner.Run(0.5f, false);
@@ -87,7 +87,7 @@ namespace Game.Tests
 			Dig(21, 5);
 			Dig(22, 6);
 			Furniture lamp = Spawn(Lamp, 20, 5);
-			GardenGame.Look(21, -5);
+			GardenGame.Look(new Vector3(21f, -5f));
 			GardenGame.Drag(GardenGame.WorldScreen(lamp.transform.position), GardenGame.WorldScreen(new Vector3(22f, -6f, 0f)));
 			Assert.Equal(new Vector3(22f, -6f, 0f), lamp.transform.position);
 		}
@@ -98,7 +98,7 @@ namespace Game.Tests
 			Dig(25, 5);
 			Furniture bed = Spawn("0x512bd78f001c0271", 25, 5);
 			int gems = PlayerData.instance.gems;
-			GardenGame.Look(25, -5);
+			GardenGame.Look(new Vector3(25f, -5f));
 			Assert.True(GameStart.Tap("Green Bed"));
 			Assert.True(HUDManager.instance.GetPopupPrefabWithName("Object_Furniture").shown);
 			Assert.True(GameStart.Tap("buttonSell"));

@@ -7,7 +7,7 @@ namespace Game.Tests
 	[Collection("garden")]
 	public class GemTests
 	{
-		public GemTests(GardenGame game) => Assert.True(game.fullyLoaded, game.log.Length > 3000 ? game.log.Substring(game.log.Length - 3000) : game.log);
+		public GemTests(GardenGame game) => game.AssertLoaded();
 
 		[Fact]
 		public void TappingAGemCollectsIt()
@@ -22,7 +22,7 @@ namespace Game.Tests
 				MonoSingleton<GemSpawner>.instance.SpawnGem(new Vector2(12f, 3f), 1);
 				Transform gem = MonoSingleton<GemSpawner>.instance.gemGroup.GetChild(0);
 				GemStateDataControl.instance.autoSave(gem.GetComponent<Collectible>());
-				GardenGame.Look(12f, -3f);
+				GardenGame.Look(new Vector3(12f, -3f));
 				Assert.True(GameStart.Tap(gem.name));
 				Assert.Equal(gems + 5, PlayerData.instance.gems);
 				Assert.Equal(0, MonoSingleton<GemSpawner>.instance.gemGroup.childCount);

@@ -4,64 +4,9 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>A first launch with the tutorial skipped (TutorialManager.skipTutorial set as 5_Main loads), run until
-	/// fully loaded; and the touches the garden and furniture tests make.</summary>
-	public sealed class GardenGame : IDisposable
+	/// <summary>The start the garden and furniture tests share (JobGame's), and the drags off the item bars they make.</summary>
+	public sealed class GardenGame : JobGame
 	{
-		public readonly string dataPath = Path.Combine(Path.GetTempPath(), "garden-tests-" + Guid.NewGuid().ToString("N"));
-		public readonly GameServer server = new GameServer(0, 0);
-		public readonly bool fullyLoaded;
-		public readonly string log;
-
-		public GardenGame()
-		{
-			server.Start();
-			bool loaded = false;
-			log = GameStart.Capture(() =>
-			{
-				HostRunner.Start(dataPath, server);
-				loaded = HostRunner.RunUntil(() => GameObject.Find("buttonName") != null, 20f)
-					&& GameStart.Tap("buttonName") && HostRunner.Type(GameStart.PlayerName) && HostRunner.Tap("buttonPlay")
-					&& HostRunner.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(TutorialManager)) != null, 20f, false);
-				if (loaded)
-					((TutorialManager)UnityEngine.Object.FindObjectOfType(typeof(TutorialManager))).skipTutorial = true;
-				loaded = loaded && GameStart.RunUntilFullyLoaded();
-				// The daily bonus greets the player first; closed with its own Hide button, it frees the popup queue.
-				Popup daily = HUDManager.instance.GetPopupPrefabWithName("Daily_Bonus");
-				if (loaded && HostRunner.RunUntil(() => daily.shown, 10f))
-					CloseDialogs();
-			});
-			fullyLoaded = loaded;
-		}
-
-		/// <summary>Closes the queued dialogs in view (daily bonus, notices, level up) with their own Hide or Close button,
-		/// so that the next queued popup comes up.</summary>
-		public static bool CloseDialogs()
-		{
-			foreach (string name in new[] { "Daily_Bonus", "OK_Dialog", "No_OK_Dialog", "Level_Up", "Quest_Complete" })
-			{
-				Popup p = HUDManager.instance.GetPopupPrefabWithName(name);
-				Button close = p.shown ? Array.Find(p.GetComponentsInChildren<Button>(), b => b.releaseAction == "Hide" || b.releaseAction == "Close") : null;
-				if (close == null)
-					continue;
-				EngineHost.Touch(MonoSingletonNoCreate<HUDCamera>.instance.myCam.WorldToScreenPoint(close.GetComponent<Collider>().bounds.center));
-				HostRunner.Run(0.5f, false);
-			}
-			return true;
-		}
-
-		/// <summary>Points the den camera at a world point, as the game's scripted camera moves do.</summary>
-		public static void Look(float x, float y)
-		{
-			Camera_Underground cam = Camera_Underground.instance;
-			cam.SetGameControlledPosition(new Vector3(x, y, -cam.zoomDistance));
-			HostRunner.Run(0.1f, false);
-		}
-
-		public static Vector2 WorldScreen(Vector3 world) => Camera_Underground.instance.cam.WorldToScreenPoint(world);
-
-		public static Vector2 HudScreen(Transform t) => MonoSingletonNoCreate<HUDCamera>.instance.myCam.WorldToScreenPoint(t.GetComponent<Collider>().bounds.center);
-
 		/// <summary>The bar's button for that item (its name ends with the def name).</summary>
 		public static Button_Inventory BarButton(string defName)
 		{
@@ -88,19 +33,6 @@ namespace Game.Tests
 			EngineHost.TouchUp(to);
 			HostRunner.Run(0.3f, false);
 		}
-
-		public void Dispose()
-		{
-			HostRunner.Stop();
-			server.Dispose();
-			try
-			{
-				Directory.Delete(dataPath, true);
-			}
-			catch (IOException)
-			{
-			}
-		}
 	}
 
 	[CollectionDefinition("garden")]
@@ -118,7 +50,7 @@ namespace Game.Tests
 		public PlantTests(GardenGame game)
 		{
 			_game = game;
-			Assert.True(game.fullyLoaded, game.log.Length > 3000 ? game.log.Substring(game.log.Length - 3000) : game.log);
+			game.AssertLoaded();
 		}
 
 		static PlantPatch Patch(int i) => Zone.instance.plantPatchesGroup.GetChild(i).GetComponent<PlantPatch>();
@@ -126,7 +58,7 @@ namespace Game.Tests
 		// Taps the clear patch (opens the seed bar) and drags the carrot packet from the bar to the world point `to`.
 		static void DragSeedsFromBarTo(PlantPatch patch, Vector3 to)
 		{
-			GardenGame.Look(patch.transform.position.x, -1f);
+			GardenGame.Look(new Vector3(patch.transform.position.x, -1f));
 			Assert.True(GameStart.Tap(patch.name));
 			HostRunner.Run(0.5f, false);
 			Assert.True(HUDManager.instance.GetPopupPrefabWithName("ModeBar_Seed").shown);

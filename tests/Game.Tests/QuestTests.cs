@@ -13,7 +13,7 @@ namespace Game.Tests
 		public QuestTests(JobGame game)
 		{
 			_game = game;
-			Assert.True(game.fullyLoaded, game.log.Length > 3000 ? game.log.Substring(game.log.Length - 3000) : game.log);
+			game.AssertLoaded();
 		}
 
 		static QuestData Quests => MonoSingleton<QuestData>.instance;

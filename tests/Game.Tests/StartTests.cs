@@ -15,7 +15,7 @@ namespace Game.Tests
 		[Fact]
 		public void FirstLaunchReachesFullyLoadedWithASave()
 		{
-			Assert.True(_game.fullyLoaded, Tail(_game.log));
+			_game.AssertLoaded();
 			Assert.NotEmpty(_game.SaveFiles());
 			Assert.DoesNotContain("Exception", _game.log);
 		}
@@ -23,7 +23,7 @@ namespace Game.Tests
 		[Fact]
 		public void SecondStartResumesFromTheSave()
 		{
-			Assert.True(_game.fullyLoaded, Tail(_game.log));
+			_game.AssertLoaded();
 			int stars = PlayerData.instance.stars + 123;
 			PlayerData.instance.AddStars(123);
 			// Quitting saves to disk; the next start is a fresh process for the game, with the same data folder.
@@ -39,7 +39,5 @@ namespace Game.Tests
 			Assert.Equal(stars, PlayerData.instance.stars);
 			Assert.DoesNotContain("Exception", log);
 		}
-
-		static string Tail(string log) => log.Length > 3000 ? log.Substring(log.Length - 3000) : log;
 	}
 }

@@ -4,71 +4,6 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>A first launch with the tutorial skipped, run until fully loaded, the daily bonus closed by its own
-	/// button. Shared by the tests of one class; each test leaves no popup open.</summary>
-	public sealed class JobGame : IDisposable
-	{
-		readonly string _dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-		readonly GameServer _server = new GameServer(0, 0);
-		public readonly bool fullyLoaded;
-		public readonly string log;
-		/// <summary>Stars before and after the daily bonus was closed.</summary>
-		public readonly int starsBeforeBonus, starsAfterBonus;
-
-		public JobGame()
-		{
-			_server.Start();
-			bool loaded = false;
-			int before = 0, after = 0;
-			log = GameStart.Capture(() =>
-			{
-				HostRunner.Start(_dataPath, _server);
-				loaded = HostRunner.RunUntil(() => GameObject.Find("buttonName") != null, 20f)
-					&& GameStart.Tap("buttonName") && HostRunner.Type(GameStart.PlayerName) && GameStart.Tap("buttonPlay")
-					&& HostRunner.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(TutorialManager)) != null, 20f);
-				if (!loaded)
-					return;
-				((TutorialManager)UnityEngine.Object.FindObjectOfType(typeof(TutorialManager))).skipTutorial = true;
-				loaded = GameStart.RunUntilFullyLoaded() && HostRunner.RunUntil(() => Shown("Daily_Bonus"), 10f);
-				before = PlayerData.instance.stars;
-				Press(Popup("Daily_Bonus"), "Hide");
-				after = PlayerData.instance.stars;
-			});
-			fullyLoaded = loaded;
-			starsBeforeBonus = before;
-			starsAfterBonus = after;
-		}
-
-		public static Popup Popup(string name) => HUDManager.instance.GetPopupPrefabWithName(name);
-
-		public static bool Shown(string name) => Popup(name).shown && Popup(name).gameObject.activeInHierarchy;
-
-		/// <summary>Taps the active button under the popup that sends this action.</summary>
-		public static void Press(Component popup, string action) =>
-			Tap(Array.Find(popup.GetComponentsInChildren<Button>(), b => b.releaseAction == action && b.gameObject.activeInHierarchy).gameObject);
-
-		/// <summary>A touch at the screen point of this HUD object, as HostRunner.Tap does for a name.</summary>
-		public static void Tap(GameObject go)
-		{
-			Vector3 p = MonoSingletonNoCreate<InputManager>.instance.hud_Camera.WorldToScreenPoint(go.GetComponent<Collider>().bounds.center);
-			EngineHost.Touch(new Vector2(p.x, p.y));
-			HostRunner.Run(0.2f, false);
-		}
-
-		public void Dispose()
-		{
-			HostRunner.Stop();
-			_server.Dispose();
-			try
-			{
-				Directory.Delete(_dataPath, true);
-			}
-			catch (IOException)
-			{
-			}
-		}
-	}
-
 	/// <summary>The store: the shop's categories list their items; the buy popup pays with gems or stars through
 	/// PlayerData, refuses what the player may not buy, and a real-money pack goes to the billing stand-in.</summary>
 	public class StoreTests : IClassFixture<JobGame>
@@ -78,7 +13,7 @@ namespace Game.Tests
 		public StoreTests(JobGame game)
 		{
 			_game = game;
-			Assert.True(game.fullyLoaded, game.log.Length > 3000 ? game.log.Substring(game.log.Length - 3000) : game.log);
+			game.AssertLoaded();
 		}
 
 		static int Owned(string defName)

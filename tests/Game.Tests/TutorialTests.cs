@@ -4,57 +4,16 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>A first launch with the tutorial on, run until fully loaded. Until the scene files carry them, it sets
-	/// the few inspector values the tutorial's first steps read: the bunny card's viewport camera, its rename button's
-	/// action, and the den tiles the guide marks out (a 4 x 4 block in view of the tutorial camera, rows 2 to 5).</summary>
-	public sealed class TutorialGame : IDisposable
+	/// <summary>A first launch with the tutorial on, run until fully loaded.</summary>
+	public sealed class TutorialGame : JobGame
 	{
-		readonly string _dataPath = Path.Combine(Path.GetTempPath(), "tut-tests-" + Guid.NewGuid().ToString("N"));
-		readonly GameServer _server = new GameServer(0, 0);
-		public readonly bool loaded;
-		public readonly string log;
-
-		public TutorialGame()
+		public TutorialGame() : base(false, false)
 		{
-			_server.Start();
-			bool ok = false;
-			log = GameStart.Capture(() =>
-			{
-				HostRunner.Start(_dataPath, _server);
-				HostRunner.RunUntil(() => GameObject.Find("buttonName") != null, 20f);
-				GameStart.Tap("buttonName");
-				HostRunner.Type(GameStart.PlayerName);
-				HostRunner.Tap("buttonPlay");
-				HostRunner.RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(TutorialManager)) != null, 20f, false);
-				var tutorial = (TutorialManager)UnityEngine.Object.FindObjectOfType(typeof(TutorialManager));
-				var card = (Popup_Bunny_Card)HUDManager.instance.GetPopupPrefabWithName("Bunny_Card");
-				if (card.viewportCam.cam == null)
-					card.viewportCam.cam = card.viewportCam.gameObject.AddComponent<Camera>();
-				card.buttonNameEdit.releaseAction = "EditName";
-				tutorial.tutorialFSM.initialDenTiles = new List<Vector2>();
-				for (int i = 0; i < 16; i++)
-					tutorial.tutorialFSM.initialDenTiles.Add(new Vector2(4 + i % 4, 2 + i / 4));
-				ok = GameStart.RunUntilFullyLoaded();
-			});
-			loaded = ok;
-		}
-
-		public void Dispose()
-		{
-			HostRunner.Stop();
-			_server.Dispose();
-			try
-			{
-				Directory.Delete(_dataPath, true);
-			}
-			catch (IOException)
-			{
-			}
 		}
 	}
 
 	/// <summary>The tutorial (FSMTutorial) driven as a player drives it: the guide's dialogs answered with OK,
-	/// the bunny, the card's rename button, the shovel and the den tiles tapped.</summary>
+	/// the bunny, the card's rename button, the shovel, the den tiles and the garden patch tapped.</summary>
 	public class TutorialTests : IClassFixture<TutorialGame>
 	{
 		const string MeetPeck = "0x512bd78f001c02b9", NameBunny = "0x512bd78f001c02ba", DigDen = "0x512bd78f001c02bb";
@@ -106,9 +65,9 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void FirstStepsPortalNameBunnyAndMarkTheDen()
+		public void PortalNameBunnyDigTheDenUntilTiredThenTheSeedBar()
 		{
-			Assert.True(_game.loaded);
+			_game.AssertLoaded();
 			string log = GameStart.Capture(() =>
 			{
 				Assert.True(TutorialManager.instance.tutorialMode);
@@ -155,6 +114,19 @@ namespace Game.Tests
 				Tap(bar.buttonGo.gameObject);
 				Assert.True(Play(() => Done(DigDen), 3f));
 				Assert.True(Play(() => State == "OutOfEnergy", 5f), "state " + State);
+				// Peck digs until tired (under 1 energy), falls asleep, and the guide moves on to the garden.
+				FSMBunny fsmPeck = peck.GetComponent<FSMBunny>();
+				Assert.True(Play(() => State == "PlantCarrot", 60f), "state " + State + ", Peck " + DenGame.State(fsmPeck) + " at " + peck.position);
+				Assert.True(fsmPeck.energy < 1f);
+				Assert.Equal("Sleep", DenGame.State(fsmPeck));
+				Assert.True(Fsm.initialDenTiles.FindAll(t => Zone.instance.GetTile((int)t.x, (int)t.y).digState == DigStateEnum.Rough).Count >= 6);
+
+				// The arrow on the first patch: tap it, drag the carrot seeds from the bar onto it.
+				PlantPatch patch = Fsm.firstPatch;
+				Assert.True(Play(() => Fsm.arrow.follow3DTransform == patch.transform, 10f));
+				Assert.True(GameStart.Tap(patch.name));
+				Assert.True(Play(() => Fsm.popupInventory.shown && Fsm.popupInventory.managerOption == "SeedPacket", 3f));
+				Assert.True(Play(() => Fsm.arrow.follow2DTransform == GardenGame.BarButton("CarrotSeeds").transform, 3f));
 			});
 			Assert.DoesNotContain("Exception", log);
 		}

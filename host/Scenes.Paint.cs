@@ -1,0 +1,62 @@
+// Stands in for the scene file 3_Core's decorate bars: the wallpaper, floor and pipe bars that the decorate bar
+// (Popup_ModeBar_Paint) opens, all three options of the shared inventory bar; the switch-user
+// list's entry buttons and the settings' sliders.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace Host
+{
+	public static partial class Scenes
+	{
+		static partial void WirePaint(Dictionary<string, Popup> popups)
+		{
+			var bar = (Popup_ModeBar_Inventory)popups["Popup_ModeBar_Inventory"];
+			HUDManager hud = bar.transform.parent.GetComponent<HUDManager>();
+			foreach ((string popup, string option, DecorationType type, InteractMode mode) in new[]
+			{
+				("ModeBar_Wallpaper", "Wallpaper", DecorationType.Wallpaper, InteractMode.Wallpaper),
+				("ModeBar_Floors", "Floors", DecorationType.Floor, InteractMode.Floor),
+				("ModeBar_Pipes", "Pipes", DecorationType.Pipe, InteractMode.Pipe),
+			})
+			{
+				hud.popupList.Add(new HUDPopupItem { name = popup, popupPrefab = bar, option = option, hidesUI = true, useModalBackdrop = true });
+				// Opened from the decorate bar, which they drill back down to when they close.
+				bar.options = bar.options.Append(new Popup_ModeBar_Option
+				{
+					name = option, title = option, inventoryType = InventoryType.Decoration, decorationType = type,
+					emptyStoreCategory = "Remodeling", isDrilldown = true, interactMode = mode,
+				}).ToArray();
+			}
+			bar.previousPopup = "ModeBar_Paint";
+
+			// The decorate bar's own button fields are its buttons that open the bars.
+			var paint = (Popup_ModeBar_Paint)popups["Popup_ModeBar_Paint"];
+			// Closes at once, so that its exit (interact mode back to normal) comes before the bar it opens.
+			paint.fadesIn = false;
+			paint.furnitureButton = PaintButton(paint, paint.furnitureButton, "Furniture");
+			paint.wallButton = PaintButton(paint, paint.wallButton, "Wallpaper");
+			paint.floorButton = PaintButton(paint, paint.floorButton, "Floors");
+			paint.pipeButton = PaintButton(paint, paint.pipeButton, "Pipes");
+
+			// The switch-user list's Play and Delete take touches as soon as a copy of the entry is enabled.
+			var entry = ((Popup_Switch_Accounts)popups["Popup_MM_Switch_User"]).buttonTemplate.GetComponent<Button_SwitchUserItem>();
+			foreach (GameObject b in new[] { entry.buttonPlay, entry.buttonDelete })
+				b.GetComponent<Button>().registerAtStart = true;
+
+			// The settings' volume sliders: a track sprite, and an arrow that is a button.
+			var settings = (Popup_Settings)popups["Popup_Settings"];
+			foreach (Slider_Volume slider in new[] { settings.musicSlider, settings.soundFXSlider })
+			{
+				Add<exSprite>(slider.gameObject);
+				Add<Button>(slider.sliderArrow.gameObject).usesTouchLayerName = "HUD";
+			}
+		}
+
+		static Button PaintButton(Popup_ModeBar_Paint paint, Button linked, string bar)
+		{
+			Object.DestroyImmediate(linked.gameObject);
+			return paint.transform.Find("buttonShow_ModeBar_" + bar).GetComponent<Button>();
+		}
+	}
+}
