@@ -168,6 +168,9 @@ namespace Host
 			var popup = (Popup)Add(Obj(objectName, hud), type);
 			popup.usesTouchLayerName = "HUD";
 			Link(popup, 2);
+			// The Finish Now button (plant patch, breeding) asks for the confirmation.
+			if (type.GetField("buttonFinishNow")?.GetValue(popup) is Button finish)
+				Action(finish, "FinishNowConfirmation");
 			// Every popup takes Popup.ButtonRelease's "Hide"; the rest are its own actions.
 			PopupActions.TryGetValue(type, out string actions);
 			foreach (string action in ("Hide " + actions).Trim().Split(' '))

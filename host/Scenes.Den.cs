@@ -1,5 +1,6 @@
 // Stands in for the scene file 5_Main's den: the test dig layout, the tutorial machine, the bunny bodies
 // and clips, the dig tag marker and the dance floor.
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
@@ -34,6 +35,9 @@ namespace Host
 				roomType = collision == TileCollisionType.Ground ? TileRoomType.HasFloor : collision == TileCollisionType.Tunnel ? TileRoomType.Pipe : default,
 				patternEntries = below == null ? new[] { new PatternEntry { digState = self } }
 					: new[] { new PatternEntry { digState = self }, new PatternEntry { pos = new Vector2(0f, 1f), digState = below.Value } },
+				// A floor has a collider at its bottom (layer 11): floor paint and bunny shadows ray for it.
+				createsCollision = collision == TileCollisionType.Ground,
+				collisions = collision == TileCollisionType.Ground ? new List<ZoneTileDirection> { ZoneTileDirection.Down } : new List<ZoneTileDirection>(),
 			};
 			zone.defaultTileType = Type(DigStateEnum.Filled, null, true, TileCollisionType.Obstacle);
 			zone.tileTypeDefs = new[]
@@ -86,7 +90,7 @@ namespace Host
 			// Two bunnies dance on it; the chart's InGamePrefab names it.
 			var floor = Add<DanceFloor>(Obj("DanceFloor", null, default, 12));
 			floor.usesTouchLayerName = "Furniture";
-			floor.GetComponent<BoxCollider>().size = new Vector3(1.8f, 0.9f, 1f);
+			floor.GetComponent<BoxCollider>().size = new Vector3(1.8f, 0.76f, 1f);
 			floor.furnitureMesh = Template("DanceFloor_Mesh");
 			floor.furnitureMesh.AddComponent<MeshRenderer>();
 			floor.interactive = true;

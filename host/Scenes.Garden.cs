@@ -131,7 +131,8 @@ namespace Host
 			f.usesTouchLayerName = "Furniture";
 			f.touchUsingHUDCamera = false;
 			f.draggable = true;
-			f.GetComponent<BoxCollider>().size = mine ? new Vector3(1.8f, 1.8f, 1f) : new Vector3(0.9f, 0.9f, 1f);
+			// Clear of the floor collider at the bottom of the tile (top at y -0.387), which a drop may not overlap.
+			f.GetComponent<BoxCollider>().size = mine ? new Vector3(1.8f, 1.8f, 1f) : new Vector3(0.9f, 0.76f, 1f);
 			f.furnitureMesh = Template(name + "_Mesh");
 			f.furnitureMesh.AddComponent<MeshRenderer>();
 			f.interactive = true;

@@ -9,7 +9,8 @@ namespace Game.Tests
 	/// picked); a decoration picked there is bought as it is painted on a tile, and the tile's decoration is saved.</summary>
 	public class PaintTests : IClassFixture<JobGame>
 	{
-		const string DirtWall = "0x512bd78f001c008b", Stripes = "0x512bd78f001c008c", DirtPipe = "0x512bd78f001c00b4", BrickPipe = "0x512bd78f001c00b5";
+		const string DirtWall = "0x512bd78f001c008b", Stripes = "0x512bd78f001c008c", DirtPipe = "0x512bd78f001c00b4", BrickPipe = "0x512bd78f001c00b5",
+			DirtFloor = "0x512bd78f001c00ac", Planks = "0x512bd78f001c00ad";
 
 		public PaintTests(JobGame game) => game.AssertLoaded();
 
@@ -44,7 +45,7 @@ namespace Game.Tests
 		}
 
 		// A tap on the tile (x, row) at the depth the mode reads it, seen from below so that the bar is not in the way.
-		static void TapTile(int x, int row, float z = 0f)
+		static void TapTile(float x, float row, float z = 0f)
 		{
 			JobGame.Look(new Vector3(x, -row - 2f, 0f));
 			Vector2 p = JobGame.WorldScreen(new Vector3(x, -row, z));
@@ -86,6 +87,24 @@ namespace Game.Tests
 				Close();
 			});
 			Assert.DoesNotContain("Exception", log);
+		}
+
+		[Fact]
+		public void FloorPaintedOnARoomIsBoughtAndSaved()
+		{
+			Dig();
+			Level(2);
+			int gems = PlayerData.instance.gems;
+			Assert.Equal(DirtFloor, Pick("Floors", Planks).defID);
+			Assert.Equal(InteractMode.Floor, Zone.instance.interactMode);
+			ZoneGridElement tile = Zone.instance.GetTile(22, 5);
+			// The floor mode rays for the collider at the bottom of the tile.
+			TapTile(22, 5.45f, 1.5f);
+			Assert.Equal(gems - 5, PlayerData.instance.gems);
+			Assert.True(tile.isPrettyFloor);
+			Assert.Equal(Planks, tile.prettyFloorDef.defID);
+			Assert.Equal(Planks, ZoneGridDataControl.instance.dataManager.voItems.serializableItems[tile.guid].floorId);
+			Close();
 		}
 
 		[Fact]

@@ -13,7 +13,8 @@ namespace Game.Tests
 	}
 
 	/// <summary>The tutorial (FSMTutorial) driven as a player drives it: the guide's dialogs answered with OK,
-	/// the bunny, the card's rename button, the shovel, the den tiles and the garden patch tapped.</summary>
+	/// the bunny, the card's rename button, the shovel, the den tiles, the garden patch and its Finish Now tapped,
+	/// the carrot seeds dragged onto the patch and the picked carrots onto Peck.</summary>
 	public class TutorialTests : IClassFixture<TutorialGame>
 	{
 		const string MeetPeck = "0x512bd78f001c02b9", NameBunny = "0x512bd78f001c02ba", DigDen = "0x512bd78f001c02bb";
@@ -54,10 +55,12 @@ namespace Game.Tests
 				if (frames <= 0)
 					return false;
 				Popup p = HUDManager.instance.activePopup;
+				// The level-up popup comes up from the queue without being the active popup.
+				Popup dialog = Array.Find(new[] { "Daily_Bonus", "Level_Up", "Quest_Complete" }, n => GameStart.Shown(n)) is string n ? GameStart.Popup(n) : null;
 				if (p is Popup_Tutorial_Dialog && p.shown)
 					Tap(ChildOf(p, "buttonOK"));
-				else if ((p is Popup_Daily_Bonus || p is Popup_Level_Up || p is Popup_Quest_Complete) && p.shown)
-					Tap(ChildOf(p, "buttonHide"));
+				else if (dialog != null)
+					Tap(ChildOf(dialog, "buttonHide"));
 				else
 					HostRunner.Frame(false);
 			}
@@ -65,7 +68,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PortalNameBunnyDigTheDenUntilTiredThenTheSeedBar()
+		public void PortalNameBunnyDigTheDenPlantPickAndFeedTheCarrots()
 		{
 			_game.AssertLoaded();
 			string log = GameStart.Capture(() =>
@@ -121,14 +124,45 @@ namespace Game.Tests
 				Assert.Equal("Sleep", DenGame.State(fsmPeck));
 				Assert.True(Fsm.initialDenTiles.FindAll(t => Zone.instance.GetTile((int)t.x, (int)t.y).digState == DigStateEnum.Rough).Count >= 6);
 
-				// The arrow on the first patch: tap it, drag the carrot seeds from the bar onto it.
+				// The camera glides to the portal view; once there, the arrow on the first patch: tap it, then drag
+				// the carrot seeds from the bar onto it (a drop point taken while the camera still moves misses it).
 				PlantPatch patch = Fsm.firstPatch;
-				Assert.True(Play(() => Fsm.arrow.follow3DTransform == patch.transform, 10f));
+				Camera_Underground cam = Camera_Underground.instance;
+				Assert.True(Play(() => Fsm.arrow.follow3DTransform == patch.transform && Vector3.Distance(cam.parentTransform.position, cam.gameControlledPos) < 0.05f, 10f));
 				Assert.True(GameStart.Tap(patch.name));
 				Assert.True(Play(() => Fsm.popupInventory.shown && Fsm.popupInventory.managerOption == "SeedPacket", 3f));
-				Assert.True(Play(() => Fsm.arrow.follow2DTransform == GardenGame.BarButton("CarrotSeeds").transform, 3f));
+				Button_Inventory seeds = GardenGame.BarButton("CarrotSeeds");
+				Assert.True(Play(() => Fsm.arrow.follow2DTransform == seeds.transform, 3f));
+				GardenGame.Drag(GardenGame.HudScreen(seeds.transform), GardenGame.WorldScreen(patch.transform.position));
+				Assert.Equal(PlantPatchCurrentState.GrowingPlant, patch.state);
+				Assert.True(Play(() => State == "PickCarrot", 5f), "state " + State);
+
+				// The arrow on the patch again: tapping it opens the patch popup, whose Finish Now button the arrow
+				// then points at; the stars finish the growing and a tap on the grown patch picks the carrots.
+				Assert.True(Play(() => Fsm.arrow.follow3DTransform == patch.transform, 5f));
+				Assert.True(GameStart.Tap(patch.name));
+				Assert.True(Play(() => Fsm.arrow.follow2DTransform == Fsm.popupPlantPatch.buttonFinishNow.transform, 3f));
+				Tap(Fsm.popupPlantPatch.buttonFinishNow.gameObject);
+				Assert.True(Play(() => Fsm.popupConfirmFinishWithStars.shown, 3f));
+				GameStart.Press(Fsm.popupConfirmFinishWithStars, "Yes");
+				Assert.Equal(PlantPatchCurrentState.FullGrownPlant, patch.state);
+				Assert.True(GameStart.Tap(patch.name));
+				Assert.Equal(PlantPatchCurrentState.Clear, patch.state);
+				Assert.True(Play(() => State == "FeedCarrot", 5f), "state " + State);
+				Assert.Contains(PlayerData.instance.inventoryItemList, item => item.itemDef.defID == "0x512bd78f001c0120");
+
+				// Back in the den, the arrow on the food button, then on the carrots in the food bar: dragged onto Peck.
+				Assert.True(Play(() => Fsm.arrow.follow2DTransform == HUDManager.instance.rightButtons.foodBtn.transform && Vector3.Distance(cam.parentTransform.position, cam.gameControlledPos) < 0.05f, 10f));
+				GameStart.Tap("foodBtn");
+				Assert.True(Play(() => Fsm.popupInventory.shown && Fsm.popupInventory.managerOption == "Plant", 3f));
+				Button_Inventory carrots = GardenGame.BarButton("Carrot");
+				Assert.True(Play(() => Fsm.arrow.follow2DTransform == carrots.transform, 3f));
+				GardenGame.Drag(GardenGame.HudScreen(carrots.transform), GardenGame.WorldScreen(peck.position));
+				Assert.Equal("Eat Food From Drag", DenGame.State(fsmPeck));
+				Assert.True(Done("0x512bd78f001c02bf"));
+				Assert.True(Play(() => State == "DigDenEnd", 5f), "state " + State);
 			});
-			Assert.DoesNotContain("Exception", log);
+			Assert.False(log.Contains("Exception"), log.Substring(Math.Max(0, log.IndexOf("Exception") - 1500)));
 		}
 	}
 
