@@ -121,8 +121,8 @@ namespace Host
 
 		public static void Run(float seconds, bool realTime = true) => RunUntil(() => false, seconds, realTime);
 
-		/// <summary>Touches the active object of that name at its screen point, seen by the camera that
-		/// InputManager tests it with; false if there is no such object.</summary>
+		/// <summary>Touches the active object of that name at its screen point (ScreenPoint); false if there is no
+		/// such object or it lies off the screen.</summary>
 		public static bool Tap(string objectName)
 		{
 			GameObject go = GameObject.Find(objectName);
@@ -131,14 +131,27 @@ namespace Host
 				UnityEngine.Debug.LogWarning("host: no active object named '" + objectName + "'");
 				return false;
 			}
-			var touchable = go.GetComponent<Touchable>();
-			bool hud = touchable != null ? touchable.touchUsingHUDCamera : go.layer == LayerMask.NameToLayer("HUD") || go.layer == LayerMask.NameToLayer("HUDSplash");
-			Camera cam = touchable != null && touchable.touchCam != null ? touchable.touchCam
-				: hud ? MonoSingletonNoCreate<InputManager>.instance.hud_Camera : MonoSingletonNoCreate<Camera_Underground>.instance.cam;
+			return Tap(go);
+		}
+
+		public static bool Tap(GameObject go)
+		{
+			Vector2 p = ScreenPoint(go);
+			EngineHost.Touch(p);
+			return EngineHost.OnScreen(p);
+		}
+
+		// The layers that the HUD camera draws (HUDCamera.SetLayerMode); the den camera draws the rest.
+		static readonly string[] HudLayers = { "HUD", "HUDSplash", "HUDHideInViewport", "DenVisit" };
+
+		/// <summary>Where the camera that draws this object shows it: its collider's centre, or its position.</summary>
+		public static Vector2 ScreenPoint(GameObject go)
+		{
+			Camera cam = Array.IndexOf(HudLayers, LayerMask.LayerToName(go.layer)) >= 0 ? MonoSingletonNoCreate<InputManager>.instance.hud_Camera
+				: MonoSingletonNoCreate<Camera_Underground>.instance.cam;
 			var collider = go.GetComponent<Collider>();
 			Vector3 p = cam.WorldToScreenPoint(collider != null ? collider.bounds.center : go.transform.position);
-			EngineHost.Touch(new Vector2(p.x, p.y));
-			return true;
+			return new Vector2(p.x, p.y);
 		}
 
 		/// <summary>Fills the open on-screen keyboard and closes it; false if none is open.</summary>

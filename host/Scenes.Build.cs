@@ -8,8 +8,18 @@ namespace Host
 {
 	public static partial class Scenes
 	{
-		// HUD units are pixels; the HUD camera looks at x 1000..1000+width (HUDCamera.SetRes).
+		// The HUD camera looks at x 1000..1000+width, y 0..height of PlatformManager.resolution (HUDCamera.SetRes), which
+		// the screen shows scaled; its centre is HudCentre.
 		const float HudX = 1000f;
+
+		static Vector3 HudCentre(float z)
+		{
+			Vector2 size = MonoSingletonNoCreate<PlatformManager>.instance.resolution;
+			return new Vector3(HudX + size.x / 2f, size.y / 2f, z);
+		}
+
+		// A popup's buttons on a grid of eight columns of 90 x 50 HUD units, inside the HUD's least width and height.
+		static Vector3 HudGrid(int slot, bool fromTop) => new Vector3(-315f + (slot % 8) * 90f, (fromTop ? 1f : -1f) * (250f - (slot / 8) * 50f), -1f);
 
 		static GameObject Obj(string name, Transform parent = null, Vector3 localPos = default, int layer = 0)
 		{
@@ -96,6 +106,12 @@ namespace Host
 		static void Link(Component owner, int depth = 1)
 		{
 			int slot = 0;
+			Link(owner, depth, owner.transform, ref slot);
+		}
+
+		// The children of a linked child take the next places on the grid of the owner linked first.
+		static void Link(Component owner, int depth, Transform grid, ref int slot)
+		{
 			foreach (FieldInfo f in SerializedFields(owner.GetType()))
 			{
 				Type t = f.FieldType;
@@ -112,33 +128,54 @@ namespace Host
 					continue;
 				// Laid out on a grid so that no two touchables of one owner overlap on screen.
 				bool hud = owner.gameObject.layer == Layer("HUD") || owner.gameObject.layer == Layer("HUDSplash");
-				Vector3 pos = hud ? new Vector3(-400f + (slot % 8) * 110f, 280f - (slot / 8) * 60f, -1f) : new Vector3(slot * 1.5f, 0f, -0.1f);
+				GameObject child = Obj(f.Name, owner.transform);
+				child.transform.position = grid.TransformPoint(hud ? HudGrid(slot, true) : new Vector3(slot * 1.5f, 0f, -0.1f));
 				slot++;
-				GameObject child = Obj(f.Name, owner.transform, pos);
 				object value = t == typeof(GameObject) ? child : t == typeof(Transform) ? child.transform : (object)Add(child, t);
 				f.SetValue(owner, value);
 				// A "...Prefab" field holds a template that scripts instantiate, not a scene object.
 				if (f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
 					EngineHost.RegisterPrefab(owner.name + "." + f.Name, child);
 				if (value is Button b)
-					Action(b, ActionOf(f.Name));
+					Action(b, ActionOf(f));
 				if (depth > 1 && value is Component c && t.Assembly == typeof(Popup).Assembly && t != typeof(Button))
-					Link(c, depth - 1);
+					Link(c, depth - 1, grid, ref slot);
 			}
 		}
 
 		// What a script points at while it runs (currentInteractFurniture, cWaterPatch), never set in the editor.
 		static bool IsRuntimeRef(string field) => field.StartsWith("current") || field.Length > 1 && field[0] == 'c' && char.IsUpper(field[1]);
 
-		// buttonPlay → Play, closeButton → Close.
-		static string ActionOf(string field)
+		// The button fields (class.field) that send another action than their name says: the one their popup handles.
+		static readonly Dictionary<string, string> FieldActions = new Dictionary<string, string>
 		{
+			["Popup_Conflicting_States.buttonState1"] = "Select:State1", ["Popup_Conflicting_States.buttonState2"] = "Select:State2",
+			["Popup_Furniture_Edit.upgradeSpeedButton"] = "UpgradeSpeedConfirmation", ["Popup_OK_Dialog.buttonOK"] = "Close",
+			["Popup_Breed_Start.buttonBreed"] = "BreedStart", ["Popup_PlantPatch_Edit.buttonPickPull"] = "Pick",
+			["Popup_Screenshot.saveToDisk"] = "SaveToGallery", ["Popup_Screenshot.postToFacebook"] = "ShareOnFacebook",
+			["Popup_Settings.buttonLink"] = "ShowPopup", ["Popup_Store_Categories.closeButton"] = "Hide",
+			["Popup_Store_Buy_Item.buttonColorChange"] = "ColorSwitch", ["Popup_Store_Buy_Item.buttonInfo"] = "ToggleDescription",
+			["Popup_Buddy_Items.buttonFacebook"] = "FB_Login", ["Popup_Bunny_Card.putAwayButton"] = "ReturnToInventory",
+			["Popup_Debug.buttonTime1X"] = "Time:1X", ["Popup_Debug.buttonTime15X"] = "Time:15X", ["Popup_Debug.buttonTime50X"] = "Time:50X",
+			["Popup_Debug.buttonTime5000X"] = "Time:5000X", ["Popup_Debug.buttonFreeEnergy"] = "Cheat:FreeEnergy",
+		};
+
+		// buttonPlay → Play, closeButton → Close, or the field's entry in FieldActions.
+		static string ActionOf(FieldInfo f)
+		{
+			if (FieldActions.TryGetValue(f.DeclaringType.Name + "." + f.Name, out string action))
+				return action;
+			string field = f.Name;
 			string a = field.StartsWith("button") ? field.Substring(6) : field.EndsWith("Button") ? field.Substring(0, field.Length - 6) : field;
 			return a.Length > 0 ? char.ToUpperInvariant(a[0]) + a.Substring(1) : field;
 		}
 
+		// A singleton (a MonoSingleton, or a class with a static instance such as Zone) is the scene's one object, never a copy under a field.
 		static bool IsSingleton(Type t)
 		{
+			if (t.GetProperty("instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy) != null
+				|| t.GetField("instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy) != null)
+				return true;
 			for (; t != null; t = t.BaseType)
 				if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(MonoSingleton<>))
 					return true;
@@ -162,7 +199,7 @@ namespace Host
 			if (b == null)
 			{
 				int n = owner.transform.childCount;
-				b = Child<Button>(owner.transform, "button" + action.Replace(":", "_"), new Vector3(-400f + (n % 8) * 110f, -280f + (n / 8) * 60f, -1f));
+				b = Child<Button>(owner.transform, "button" + action.Replace(":", "_"), HudGrid(n, false));
 			}
 			return Action(b, action, target);
 		}

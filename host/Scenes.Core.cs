@@ -40,26 +40,33 @@ namespace Host
 			("Debug", typeof(Popup_Debug), ""),
 		};
 
-		// The actions each popup's ButtonRelease handles; each gets a button "button<Action>".
+		// The actions of each popup's own buttons (not the answers its Yes/No dialogs send back); each gets a button "button<Action>".
 		static readonly Dictionary<Type, string> PopupActions = new Dictionary<Type, string>
 		{
 			[typeof(Popup_OK_Dialog)] = "Close", [typeof(Popup_YesNo_Dialog)] = "Yes No", [typeof(Popup_Tutorial_Dialog)] = "OK Close",
 			[typeof(Popup_New_User)] = "Name Play Existing", [typeof(Popup_Existing_User)] = "Facebook GameCenter",
 			[typeof(Popup_Switch_Accounts)] = "Edit", [typeof(Popup_Conflicting_States)] = "Select:State1 Select:State2",
-			[typeof(Popup_Breed_Start)] = "BreedStart Track:1 Track:2", [typeof(Popup_Breeding)] = "BreedStop FinishNowConfirmation NoFinishNow YesFinishNow",
+			[typeof(Popup_Breed_Start)] = "BreedStart Track:1 Track:2", [typeof(Popup_Breeding)] = "BreedStop FinishNowConfirmation",
 			[typeof(Popup_Buddy_Items)] = "FB_Invite FB_Like FB_Login Visit_Random", [typeof(Popup_Bunny_Birth)] = "FBShare",
-			[typeof(Popup_Bunny_Card)] = "BunnyTap Description EditName HabitatDescription Hide NextBunny No PrevBunny ReturnToInventory Sell Yes",
+			[typeof(Popup_Bunny_Card)] = "BunnyTap Description EditName HabitatDescription Hide NextBunny PrevBunny ReturnToInventory Sell",
 			[typeof(Popup_Debug)] = "Debug:On Debug:Off Give:Gems Give:Stars Give:Inventory Level:Plus Level:Minus Time:1X Time:15X Time:50X Time:5000X Tutorial:Skip Cheat:FreeEnergy Cheat:GetRichQuick",
-			[typeof(Popup_Furniture_Edit)] = "No NoUpgradeSpeed ReturnToInventory Sell UpgradeSpeedConfirmation Upgrade_Rarity Yes YesUpgradeSpeed",
-			[typeof(Popup_Furniture_Interacting)] = "Collect ReturnToInventory", [typeof(Popup_ModeBar_Filling)] = "Close",
+			[typeof(Popup_Furniture_Edit)] = "ReturnToInventory Sell UpgradeSpeedConfirmation Upgrade_Rarity",
+			[typeof(Popup_HTML)] = "Close", [typeof(Popup_Furniture_Interacting)] = "Collect ReturnToInventory", [typeof(Popup_ModeBar_Filling)] = "Close",
 			[typeof(Popup_ModeBar_Inventory)] = "Close Store",
 			[typeof(Popup_ModeBar_Paint)] = "Close Show:ModeBar_Floors Show:ModeBar_Furniture Show:ModeBar_Pipes Show:ModeBar_Wallpaper",
-			[typeof(Popup_PlantPatch_Edit)] = "FinishNowConfirmation NoFinishNow Pick YesFinishNow", [typeof(Popup_Quest_Items)] = "More",
+			[typeof(Popup_PlantPatch_Edit)] = "FinishNowConfirmation Pick", [typeof(Popup_Quest_Items)] = "More",
 			[typeof(Popup_Screenshot)] = "SaveToGallery ShareOnFacebook", [typeof(Popup_Settings)] = "Account Feedback MainMenu News ShowPopup SupportSite",
 			[typeof(Popup_Settings_Account)] = "FBLink FBUnlink GCLink GCUnlink Rename", [typeof(Popup_Star_Gift_From_Friend)] = "FriendList",
-			[typeof(Popup_Star_Gift_To_Share)] = "FriendList", [typeof(Popup_Store_Buy_Item)] = "Buy Close ColorSwitch HabitatDescription ToggleDescription Yes",
+			[typeof(Popup_Star_Gift_To_Share)] = "FriendList", [typeof(Popup_Store_Buy_Item)] = "Buy Close ColorSwitch HabitatDescription ToggleDescription",
 			[typeof(Popup_Store_Categories)] = "Bunnies Food Furnishing Hide Remodeling Seeds Stars StarsFromTopBar",
 			[typeof(Popup_Store_Category)] = "Back Buy Close RefreshAfterSell Sell",
+		};
+
+		// The buttons that close their popup through Button.closesParent: the popup doesn't hide itself on their action.
+		static readonly (Type popup, string action)[] ClosedByButton =
+		{
+			(typeof(Popup_ModeBar_Inventory), "Close"), (typeof(Popup_Level_Up), "Close"), (typeof(Popup_Store_Buy_Item), "Close"),
+			(typeof(Popup_HTML), "Close"), (typeof(Popup_ModeBar_Digging), "Cancel"),
 		};
 
 		static void Core()
@@ -67,7 +74,7 @@ namespace Host
 			Transform root = Obj("Core").transform;
 			var control = Add<CoreSceneControl>(root.gameObject);
 
-			GameObject camObject = Obj("HUDCamera", root, new Vector3(HudX + 512f, 384f, -500f));
+			GameObject camObject = Obj("HUDCamera", root, HudCentre(-500f));
 			var hudCam = Add<Camera>(camObject);
 			hudCam.orthographic = true;
 			hudCam.orthographicSize = 384f;
@@ -102,14 +109,14 @@ namespace Host
 			control.monoSingletonInitList = new List<MonoSingletonNoCreateMB> { audio, input, hudCamera };
 			Child<TextureManager>(root, "TextureManager");
 
-			var splash = Add<SplashScreen>(Obj("SplashScreen", root, new Vector3(HudX + 512f, 384f, 10f), Layer("HUDSplash")));
+			var splash = Add<SplashScreen>(Obj("SplashScreen", root, HudCentre(10f), Layer("HUDSplash")));
 			Link(splash, 2);
 			Hud(root);
 		}
 
 		static void Hud(Transform root)
 		{
-			var hud = Add<HUDManager>(Obj("HUDManager", root, new Vector3(HudX + 512f, 384f, 0f), Layer("HUD")));
+			var hud = Add<HUDManager>(Obj("HUDManager", root, HudCentre(0f), Layer("HUD")));
 			hud.usesTouchLayerName = "HUD";
 			var popups = new Dictionary<string, Popup>();
 			foreach ((string name, Type type, string option) in Popups)
@@ -124,13 +131,13 @@ namespace Host
 			Wire(popups);
 
 			var modalBG = Child<TouchBlocker>(hud.transform, "modalPopupBG", new Vector3(0f, 0f, 50f));
-			modalBG.GetComponent<BoxCollider>().size = new Vector3(1024f, 768f, 1f);
+			modalBG.GetComponent<BoxCollider>().size = new Vector3(2f * (hud.transform.position.x - HudX), 2f * hud.transform.position.y, 1f);
 			modalBG.sprite = Child<exSprite>(modalBG.transform, "sprite");
 			modalBG.gameObject.SetActive(false);
 			hud.modalPopupBG = modalBG;
-			hud.leftButtons = HudButtons<HUD_LeftButtons>(hud, new Vector3(-460f, 0f, -2f),
+			hud.leftButtons = HudButtons<HUD_LeftButtons>(hud, new Vector3(HudX + 50f - hud.transform.position.x, 0f, -2f),
 				("questLogBtn", "Show:Quest_Log"), ("shopBtn", "Show:Shop"), ("bugLogBtn", "Show:Bug_Log"), ("buddyListBtn", "Show:Buddy_List"));
-			hud.rightButtons = HudButtons<HUD_RightButtons>(hud, new Vector3(460f, 0f, -2f),
+			hud.rightButtons = HudButtons<HUD_RightButtons>(hud, new Vector3(hud.transform.position.x - HudX - 50f, 0f, -2f),
 				("foodBtn", "Show:ModeBar_Food"), ("bunnyBtn", "Show:ModeBar_Bunnies"), ("digBtn", "Show:ModeBar_Dig"), ("decorateBtn", "Show:ModeBar_Paint"));
 			Link(hud);
 			hud.visitDenButtons.SetActive(false);
@@ -139,6 +146,13 @@ namespace Host
 			var topBar = Add<HUD_TopBar>(Obj("HUD_TopBar", hud.transform, new Vector3(0f, 360f, -2f)));
 			Link(topBar, 2);
 			topBar.labelName.gameObject.AddComponent<BoxCollider>();
+			// The top bar's settings button at the top right corner, and the camera button beside it.
+			foreach ((string name, string action, float fromRight) in new[] { ("settingsBtn", "Show:Settings", 50f), ("screenshotBtn", "Show:Screenshot", 150f) })
+			{
+				Button b = Action(Child<Button>(topBar.transform, name), action, hud);
+				b.transform.position = new Vector3(2f * hud.transform.position.x - HudX - fromRight, 2f * hud.transform.position.y - 30f, -2f);
+				b.registerAtStart = true;
+			}
 
 			foreach ((string name, Type type) in new[]
 			{
@@ -155,7 +169,7 @@ namespace Host
 			}
 
 			// The main menu's front: shown by MainMenuSceneControl when a save exists.
-			var menu = Add<HUD_MainMenu_Buttons>(Obj("MainMenuButtons", hud.transform, new Vector3(0f, -200f, -2f)));
+			var menu = Add<HUD_MainMenu_Buttons>(Obj("MainMenuButtons", hud.transform, new Vector3(0f, 0f, -2f)));
 			menu.labelUser = Child<exSpriteFont>(menu.transform, "labelUser", new Vector3(0f, 60f, 0f));
 			foreach (string action in new[] { "Play", "SwitchUser" })
 				ActionButton(menu, action, menu).registerAtStart = true;
@@ -171,10 +185,20 @@ namespace Host
 			// The Finish Now button (plant patch, breeding) asks for the confirmation.
 			if (type.GetField("buttonFinishNow")?.GetValue(popup) is Button finish)
 				Action(finish, "FinishNowConfirmation");
-			// Every popup takes Popup.ButtonRelease's "Hide"; the rest are its own actions.
+			// Every popup takes Popup.ButtonRelease's "Hide" but the conflict popup, which is left by a choice; the rest are its own actions.
 			PopupActions.TryGetValue(type, out string actions);
-			foreach (string action in ("Hide " + actions).Trim().Split(' '))
+			foreach (string action in (type == typeof(Popup_Conflicting_States) ? actions : "Hide " + actions).Trim().Split(' '))
 				ActionButton(popup, action);
+			foreach (Button b in popup.GetComponentsInChildren<Button>(true))
+				b.closesParent = Array.IndexOf(ClosedByButton, (type, b.releaseAction)) >= 0;
+			// A popup that follows a den object (Zone.showZonePopup) is a bubble over it: its buttons in rows of four above the object.
+			if (objectName.StartsWith("Popup_Object_"))
+			{
+				int i = 0;
+				foreach (Transform t in popup.transform)
+					if (t.GetComponent<Touchable>() != null)
+						t.localPosition = new Vector3(-135f + (i % 4) * 90f, 60f + (i++ / 4) * 50f, -1f);
+			}
 			popup.gameObject.SetActive(false);
 			return popup;
 		}
@@ -204,6 +228,17 @@ namespace Host
 			((Popup_Store_Buy_Item)popups["Popup_Store_Buy_Item"]).popupStoreCategory = category;
 
 			popups["Popup_HTML"].gameObject.AddComponent<BoxCollider>().center = new Vector3(0f, 0f, 20f);
+			// The dance floor's three speed levels; the edit popups' rotation slider is dragged.
+			foreach (string name in new[] { "Popup_Object_Furniture", "Popup_Object_Furniture_Wall", "Popup_Object_Furniture_DanceFloor" })
+			{
+				var edit = (Popup_Furniture_Edit)popups[name];
+				edit.upgradeSpeedFills = new GameObject[3];
+				for (int i = 0; i < 3; i++)
+					edit.upgradeSpeedFills[i] = Obj("upgradeSpeedFill" + i, edit.upgradeSpeedButton.transform, new Vector3(-30f + 30f * i, -30f, 0f));
+				edit.sliderRotation.draggable = true;
+			}
+			var settings = (Popup_Settings)popups["Popup_Settings"];
+			settings.musicSlider.draggable = settings.soundFXSlider.draggable = true;
 			foreach (string name in new[] { "Popup_Generic_Dialog", "Popup_Bunny_Description", "Popup_OK_Dialog", "Popup_Warning",
 				"Popup_No_OK_Dialog", "Popup_No_Button_Dialog", "Popup_Gift_From_Friend" })
 				Link(Add<ResizeToLabel>(popups[name].gameObject));

@@ -59,6 +59,8 @@ namespace Host
 			tutorial.tutorialMachine = tutorial.tutorialFSM.gameObject.AddComponent<SimpleStateMachine>();
 			tutorial.tutorialMachine.enabled = false;
 			tutorial.tutorialFSM.enabled = false;
+			// It is no thing in the den to touch.
+			Object.DestroyImmediate(tutorial.tutorialFSM.GetComponent<BoxCollider>());
 
 			// The bunny card's close-up camera, on while the card is shown.
 			var card = (Popup_Bunny_Card)HUDManager.instance.GetPopupPrefabWithName("Bunny_Card");
@@ -90,7 +92,8 @@ namespace Host
 			// Two bunnies dance on it; the chart's InGamePrefab names it.
 			var floor = Add<DanceFloor>(Obj("DanceFloor", null, default, 12));
 			floor.usesTouchLayerName = "Furniture";
-			floor.GetComponent<BoxCollider>().size = new Vector3(1.8f, 0.76f, 1f);
+			floor.touchUsingHUDCamera = false;
+			floor.GetComponent<BoxCollider>().size = new Vector3(1.8f, 0.76f, FurnitureDepth);
 			floor.furnitureMesh = Template("DanceFloor_Mesh");
 			floor.furnitureMesh.AddComponent<MeshRenderer>();
 			floor.interactive = true;
@@ -111,6 +114,10 @@ namespace Host
 			// Touches reach the bunny through its touch collider only.
 			Object.DestroyImmediate(bunny.GetComponent<BoxCollider>());
 			bunny.usesTouchLayerName = bunny.touchCollider.usesTouchLayerName = "Bunny";
+			bunny.touchUsingHUDCamera = bunny.touchCollider.touchUsingHUDCamera = false;
+			// "Hold your finger on your bunnies to lift them up": a drag starts after a short hold.
+			bunny.draggable = true;
+			bunny.timeBeforeDrag = 0.3f;
 			// As wide as a bunny, not a whole tile: two dancers side by side leave the egg between them free.
 			bunny.touchCollider.GetComponent<BoxCollider>().size = new Vector3(0.6f, 1f, 1f);
 			foreach (Transform part in new[] { bunny.offsetBase, bunny.animatedCharacterBase.transform, bunny.touchCollider.transform, bunny.fxEatFoodSprayLocator })

@@ -7,8 +7,9 @@ namespace Host
 {
 	public static partial class Scenes
 	{
-		/// <summary>World x of each plant patch on the ground above row 0; the last one starts overgrown.</summary>
-		public static readonly float[] PlantPatchX = { 13f, 15f, 17f, 19f };
+		/// <summary>World x of each plant patch on the ground above row 0, right of where the tutorial's portal drops Peck
+		/// (x 14) and the first in the portal's view; the last one starts overgrown.</summary>
+		public static readonly float[] PlantPatchX = { 16f, 18f, 20f, 22f };
 
 		static partial void WireGarden(Transform root, Zone zone)
 		{
@@ -48,6 +49,8 @@ namespace Host
 				}
 			}
 			var tutorial = root.Find("TutorialManager").GetComponent<TutorialManager>();
+			// The den's first patch, not a patch of its own.
+			Object.DestroyImmediate(tutorial.tutorialFSM.firstPatch.gameObject);
 			tutorial.tutorialFSM.firstPatch = zone.plantPatchesGroup.GetChild(0).GetComponent<PlantPatch>();
 
 			// Veggies (VeggieChart InGamePrefab, GrowingPlantPrefab): a Plant with its mesh, alive and dead parts.
@@ -92,6 +95,7 @@ namespace Host
 				b.moveToPointDelayTimeMax = 5f;
 				b.fxBugCollect = "Bunny_Dust_Cloud";
 				b.gameObject.AddComponent<SimpleStateMachine>();
+				b.touchUsingHUDCamera = false;
 			}).gameObject;
 			root.Find("BugSpawner").GetComponent<BugSpawner>().spawnEvery = 30f;
 		}
@@ -125,6 +129,9 @@ namespace Host
 			gem.gameObject.layer = 14;
 		}
 
+		// As deep as the art: a bunny dragged over a piece looks for it with a ray at FSMBunny.furnitureDepth (z 2).
+		const float FurnitureDepth = 5f;
+
 		static void FurniturePrefab(string name, System.Type type, bool mine)
 		{
 			var f = (Furniture)Add(Obj(name, null, default, 12), type);
@@ -132,7 +139,7 @@ namespace Host
 			f.touchUsingHUDCamera = false;
 			f.draggable = true;
 			// Clear of the floor collider at the bottom of the tile (top at y -0.387), which a drop may not overlap.
-			f.GetComponent<BoxCollider>().size = mine ? new Vector3(1.8f, 1.8f, 1f) : new Vector3(0.9f, 0.76f, 1f);
+			f.GetComponent<BoxCollider>().size = mine ? new Vector3(1.8f, 1.8f, FurnitureDepth) : new Vector3(0.9f, 0.76f, FurnitureDepth);
 			f.furnitureMesh = Template(name + "_Mesh");
 			f.furnitureMesh.AddComponent<MeshRenderer>();
 			f.interactive = true;

@@ -2,6 +2,7 @@
 // categories and the dig bar's buttons.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Host
@@ -36,7 +37,12 @@ namespace Host
 				Action(Add<Button>(b.buttonGift), "Gift", b);
 				Action(Add<Button>(b.buttonVisit), "Visit", b);
 			});
-			((Popup_ModeBar_Inventory)popups["Popup_ModeBar_Inventory"]).buttonTemplate = ListButton<Button_Inventory>("Button_Inventory", b => Add<MeshFilter>(b.iconQuad));
+			((Popup_ModeBar_Inventory)popups["Popup_ModeBar_Inventory"]).buttonTemplate = ListButton<Button_Inventory>("Button_Inventory", b =>
+			{
+				Add<MeshFilter>(b.iconQuad);
+				// Pulled up off the bar into the den.
+				b.draggable = true;
+			});
 			((Popup_Switch_Accounts)popups["Popup_MM_Switch_User"]).buttonTemplate = ListButton<Button_SwitchUserItem>("Button_SwitchUserItem", b =>
 			{
 				Action(Add<Button>(b.buttonPlay), "Play", b);
@@ -70,21 +76,31 @@ namespace Host
 			})
 				category.categories.Add(new CategoryType { ID = id, labelName = id, inventoryType = type, showBuySell = type != InventoryType.StarStore });
 
-			// Each list shows one row across the middle of its popup, wide enough for a dozen buttons.
+			// Each list shows one row across the middle of its popup, wide enough for eight buttons; the item bar's row
+			// lies above the bar's origin, which slides in from below the screen (Popup_ModeBar_Inventory.Show).
 			foreach (string name in new[] { "Popup_Quest_Items", "Popup_Bugs", "Popup_Buddy_List", "Popup_ModeBar_Inventory", "Popup_MM_Switch_User",
 				"Popup_Level_Up", "Popup_ShopCategory" })
 			{
 				Rubberband_Scroller scroller = popups[name].GetComponentsInChildren<Rubberband_Scroller>(true)[0];
-				scroller.transform.localPosition = new Vector3(0f, 0f, -1f);
-				scroller.GetComponent<BoxCollider>().size = new Vector3(900f, 160f, 1f);
+				scroller.transform.localPosition = new Vector3(0f, name == "Popup_ModeBar_Inventory" ? 130f : 0f, -1f);
+				scroller.GetComponent<BoxCollider>().size = new Vector3(640f, 160f, 1f);
+				// Entries with buttons of their own are wider.
+				if (name == "Popup_Buddy_List" || name == "Popup_MM_Switch_User")
+					scroller.buttonSize = RowWidth;
 				scroller.buttonsGroup.localPosition = Vector3.zero;
 			}
+			var bar = (Popup_ModeBar_Inventory)popups["Popup_ModeBar_Inventory"];
+			bar.movesIn = true;
+			bar.buttonClose.transform.localPosition = new Vector3(0f, 130f, -2f);
 
-			// The buy popup and the dialogs stack over the popup that opened them instead of replacing it.
+			// The buy popup and the dialogs stack over the popup that opened them instead of replacing it, in front of it.
 			HUDManager hud = category.transform.parent.GetComponent<HUDManager>();
 			foreach (HUDPopupItem item in hud.popupList)
 				if (Array.IndexOf(new[] { "Store_Buy_Item", "OK_Dialog", "Warning", "No_OK_Dialog", "Generic_Dialog", "Bunny_Description", "YesNo_Dialog" }, item.name) >= 0)
+				{
 					item.hidesUI = false;
+					item.popupPrefab.transform.localPosition = new Vector3(0f, 0f, item.name == "Store_Buy_Item" ? -20f : -40f);
+				}
 
 			// The dig bar closes at once, so that its exit (interact mode back to normal) comes before the bar it opens.
 			var dig = (Popup_ModeBar_Dig)popups["Popup_ModeBar_Dig"];
@@ -98,8 +114,11 @@ namespace Host
 			WirePaint(popups);
 		}
 
-		// The decorate bar's wallpaper, floor and pipe bars, the switch-user entry and the settings (Scenes.Paint.cs).
+		// The decorate bar's wallpaper, floor and pipe bars and the settings (Scenes.Paint.cs).
 		static partial void WirePaint(Dictionary<string, Popup> popups);
+
+		// The width of a list entry with buttons of its own.
+		const float RowWidth = 190f;
 
 		// A list entry on the HUD layer, kept as a prefab that the popup copies or spawns.
 		static GameObject ListButton<T>(string name, Action<T> setup = null) where T : Button
@@ -109,6 +128,17 @@ namespace Host
 			b.closesParent = false;
 			Link(b, 2);
 			setup?.Invoke(b);
+			// Its own buttons (Collect; Gift and Visit, Play and Delete in a wider entry) lie inside it, in front, along its bottom,
+			// and take touches as soon as a copy of the entry is enabled.
+			List<Button> buttons = b.transform.Cast<Transform>().Select(t => t.GetComponent<Button>()).Where(x => x != null).ToList();
+			for (int i = 0; i < buttons.Count; i++)
+			{
+				buttons[i].transform.localPosition = new Vector3(buttons.Count == 1 ? 0f : i == 0 ? -45f : 45f, -40f, -1f);
+				buttons[i].GetComponent<BoxCollider>().size = new Vector3(80f, 40f, 1f);
+				buttons[i].registerAtStart = true;
+			}
+			if (buttons.Count > 1)
+				b.GetComponent<BoxCollider>().size = new Vector3(RowWidth, 130f, 1f);
 			EngineHost.RegisterPrefab(name, b.gameObject);
 			return b.gameObject;
 		}

@@ -15,9 +15,8 @@ namespace Host
 			// The game camera rig: Camera_Underground moves parentTransform, the camera looks down +z at the den.
 			Transform rig = Obj("GameCameraRig", root, new Vector3(0f, -4f, -4f)).transform;
 			GameObject camObject = Obj("GameCamera", rig);
+			// Perspective: a pinch moves the rig nearer or farther (Camera_Underground.Zoom); Dig and Fill turn it orthographic.
 			var cam = Add<Camera>(camObject);
-			cam.orthographic = true;
-			cam.orthographicSize = 4f;
 			camObject.tag = "MainCamera";
 			var underground = Add<Camera_Underground>(camObject);
 			underground.parentTransform = rig;

@@ -1,6 +1,5 @@
 // Stands in for the scene file 3_Core's decorate bars: the wallpaper, floor and pipe bars that the decorate bar
-// (Popup_ModeBar_Paint) opens, all three options of the shared inventory bar; the switch-user
-// list's entry buttons and the settings' sliders.
+// (Popup_ModeBar_Paint) opens, all three options of the shared inventory bar; and the settings' sliders.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -38,11 +37,6 @@ namespace Host
 			paint.wallButton = PaintButton(paint, paint.wallButton, "Wallpaper");
 			paint.floorButton = PaintButton(paint, paint.floorButton, "Floors");
 			paint.pipeButton = PaintButton(paint, paint.pipeButton, "Pipes");
-
-			// The switch-user list's Play and Delete take touches as soon as a copy of the entry is enabled.
-			var entry = ((Popup_Switch_Accounts)popups["Popup_MM_Switch_User"]).buttonTemplate.GetComponent<Button_SwitchUserItem>();
-			foreach (GameObject b in new[] { entry.buttonPlay, entry.buttonDelete })
-				b.GetComponent<Button>().registerAtStart = true;
 
 			// The settings' volume sliders: a track sprite, and an arrow that is a button.
 			var settings = (Popup_Settings)popups["Popup_Settings"];

@@ -17,7 +17,7 @@ namespace Host
 			{
 				Button home = Action(Child<Button>(hud.visitDenButtons.transform, "buttonGoHome"), "Go", hud);
 				home.registerAtStart = true;
-				home.transform.position = hud.transform.position + new Vector3(0f, -320f, -5f);
+				home.transform.position = hud.transform.position + new Vector3(0f, -250f, -5f);
 			}
 		}
 	}

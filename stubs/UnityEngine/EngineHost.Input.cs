@@ -14,15 +14,26 @@ namespace UnityEngine
 		public static bool quitRequested { get; internal set; }
 
 		// Each injected event is played on its own frame per finger, in order, from the next Step on.
+		// A point outside the screen is no touch: a device can't take one there.
+		public static bool OnScreen(Vector2 screenPoint) => screenPoint.x >= 0f && screenPoint.y >= 0f && screenPoint.x < screenWidth && screenPoint.y < screenHeight;
+
 		public static void Touch(Vector2 screenPoint, int fingerId = 0)
 		{
 			TouchDown(screenPoint, fingerId);
 			TouchUp(screenPoint, fingerId);
 		}
 
-		public static void TouchDown(Vector2 screenPoint, int fingerId = 0) => Input.Inject(fingerId, Input.EventKind.Down, screenPoint);
-		public static void TouchMove(Vector2 screenPoint, int fingerId = 0) => Input.Inject(fingerId, Input.EventKind.Move, screenPoint);
-		public static void TouchUp(Vector2 screenPoint, int fingerId = 0) => Input.Inject(fingerId, Input.EventKind.Up, screenPoint);
+		public static void TouchDown(Vector2 screenPoint, int fingerId = 0) => Inject(fingerId, Input.EventKind.Down, screenPoint);
+		public static void TouchMove(Vector2 screenPoint, int fingerId = 0) => Inject(fingerId, Input.EventKind.Move, screenPoint);
+		public static void TouchUp(Vector2 screenPoint, int fingerId = 0) => Inject(fingerId, Input.EventKind.Up, screenPoint);
+
+		static void Inject(int fingerId, Input.EventKind kind, Vector2 screenPoint)
+		{
+			if (OnScreen(screenPoint))
+				Input.Inject(fingerId, kind, screenPoint);
+			else
+				Debug.LogWarning("host: no touch outside the screen, at " + screenPoint);
+		}
 
 		/// <summary>Input.GetKeyDown(key) is true during the next frame.</summary>
 		public static void PressKey(KeyCode key) => Input.InjectKey(key);

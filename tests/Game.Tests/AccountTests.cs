@@ -16,9 +16,7 @@ namespace Game.Tests
 			string log = JobGame.Capture(() =>
 			{
 				int stars = PlayerData.instance.stars;
-				// The top bar's settings button sends this to the HUD.
-				HUDManager.instance.ButtonRelease("Show:Settings");
-				HostRunner.Run(0.3f, false);
+				Assert.True(JobGame.Tap("settingsBtn"));
 				JobGame.Press("Settings", "MainMenu");
 				var list = (Popup_Switch_Accounts)JobGame.Popup("MM_Switch_User");
 				Assert.True(HostRunner.RunUntil(() => list.shown && !SceneControl.gameFullyLoaded, 20f, false));

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Breeding: two bunnies on a dance floor, breed, finish now, egg, hatch; cancel.</summary>
+	/// <summary>Breeding: two bunnies dragged onto a dance floor, breed, finish now, egg, hatch; cancel.</summary>
 	[Collection("den")]
 	public class BreedTests
 	{
@@ -17,26 +17,32 @@ namespace Game.Tests
 			den.AssertLoaded();
 		}
 
-		// A dance floor on the ground row with two bunnies dropped on it.
+		// A dance floor on the ground row, and two bunnies lifted and dropped on it, seen from the den camera.
 		static DanceFloor FloorWithDancers(int x, out FSMBunny a, out FSMBunny b)
 		{
 			var floor = (DanceFloor)FurnitureSpawner.instance.SpawnFurniture(new FurnitureSpawnProps { furnitureDefID = DanceFloorDef, tilePos = new Vector2(x, 0), rotation = Quaternion.identity });
 			floor.name = "DanceFloor" + x;
 			HostRunner.Run(0.2f, false);
-			a = DenGame.Spawn("Mum" + x, x - 1, 0);
-			b = DenGame.Spawn("Dad" + x, x + 1, 0);
-			a.SetInteractFurniture(floor);
+			// Level 4 (100 experience): younger bunnies don't dance; a meadow bunny dances with a desert one.
+			a = DenGame.Spawn("Mum" + x, x - 1, 0, 100);
+			b = DenGame.Spawn("Dad" + x, x + 1, 0, 100, 5f, DenGame.CactusDef);
+			DenGame.Look(floor.transform.position, true);
+			DenGame.DragOnto(a, floor);
 			Assert.Equal(DanceFloorStateEnum.Empty, floor.state);
-			b.SetInteractFurniture(floor);
+			DenGame.DragOnto(b, floor);
 			Assert.Equal(DanceFloorStateEnum.BreedStart, floor.state);
 			return floor;
 		}
 
-		static void Select(DanceFloor floor)
+		// The floor tapped, and the popup's Breed Start: the gems before it.
+		static int StartBreeding(DanceFloor floor)
 		{
-			Zone.instance.SelectTouchable(null);
-			Zone.instance.SelectTouchable(floor);
-			HostRunner.Run(0.3f, false);
+			GameStart.Tap(floor.name);
+			Assert.True(Zone.instance.popup_Breed_Start.shown);
+			int gems = PlayerData.instance.gems;
+			DenGame.Press("Object_BreedStart", "BreedStart");
+			Assert.Equal(DanceFloorStateEnum.Breeding, floor.state);
+			return gems;
 		}
 
 		[Fact]
@@ -45,18 +51,13 @@ namespace Game.Tests
 			string log = GameStart.Capture(() =>
 			{
 				DanceFloor floor = FloorWithDancers(6, out FSMBunny a, out FSMBunny b);
-				DenGame.Look(floor.transform.position, true);
-				GameStart.Tap(floor.name);
-				Assert.True(Zone.instance.popup_Breed_Start.shown);
-				int gems = PlayerData.instance.gems;
-				DenGame.Press("Object_BreedStart", "BreedStart");
-				Assert.Equal(DanceFloorStateEnum.Breeding, floor.state);
+				int gems = StartBreeding(floor);
 				Assert.Equal(gems - BreedData.instance.breedingCost, PlayerData.instance.gems);
 				Assert.Equal(BreedData.instance.GetSpeciesDefWithID(floor.speciesId).breedingTime, floor.breedTime);
 
 				// Finish now: the breeding popup asks, Yes pays stars for the time left and lays the egg.
 				HostRunner.Run(1f, false);
-				Select(floor);
+				GameStart.Tap(floor.name);
 				Assert.True(Zone.instance.popup_Breeding.shown);
 				int stars = PlayerData.instance.stars;
 				DenGame.Press("Object_Breeding", "FinishNowConfirmation");
@@ -87,10 +88,10 @@ namespace Game.Tests
 		{
 			DanceFloor floor = FloorWithDancers(11, out _, out _);
 			int fetuses = Zone.instance.numFetusesInWorld;
-			floor.StartBreeding(false);
+			StartBreeding(floor);
 			int gems = PlayerData.instance.gems;
 			Assert.Equal(fetuses + 1, Zone.instance.numFetusesInWorld);
-			Select(floor);
+			GameStart.Tap(floor.name);
 			DenGame.Press("Object_Breeding", "BreedStop");
 			Assert.Equal(DanceFloorStateEnum.BreedStart, floor.state);
 			Assert.Equal(gems, PlayerData.instance.gems);

@@ -8,17 +8,22 @@ namespace Game.Tests
 	/// bunnies they place.</summary>
 	public sealed class DenGame : JobGame
 	{
-		public const string PeckDef = "0x512bd78f001c002b", CarrotDef = "0x512bd78f001c0120";
+		public const string PeckDef = "0x512bd78f001c002b", CactusDef = "0x512bd78f001c002d", CarrotDef = "0x512bd78f001c0120";
 
 		/// <summary>A bunny placed in the den as the save loader places one.</summary>
-		public static FSMBunny Spawn(string name, int x, int y, int experience = 0, float energy = 5f)
+		public static FSMBunny Spawn(string name, int x, int y, int experience = 0, float energy = 5f, string defID = PeckDef)
 		{
-			FSMBunny bunny = BunnySpawner.instance.SpawnBunny(new BunnySpawnProps { name = name, tilePos = new Vector2(x, y), bunnyDefID = PeckDef, experience = experience, energy = energy });
+			FSMBunny bunny = BunnySpawner.instance.SpawnBunny(new BunnySpawnProps { name = name, tilePos = new Vector2(x, y), bunnyDefID = defID, experience = experience, energy = energy });
 			HostRunner.Run(0.5f, false);
 			return bunny;
 		}
 
 		public static string State(Component c) => c.GetComponent<SimpleStateMachine>().GetCurrentState();
+
+		/// <summary>The bunny held until it lifts, and dropped over the furniture, where its seat is looked for
+		/// (FSMBunny.furnitureDepth, z 2).</summary>
+		public static void DragOnto(FSMBunny bunny, Furniture furniture) =>
+			GardenGame.Drag(HostRunner.ScreenPoint(bunny.touchCollider.gameObject), WorldScreen(furniture.transform.position + new Vector3(0f, 1f, 2f)));
 	}
 
 	[CollectionDefinition("den")]
@@ -26,7 +31,7 @@ namespace Game.Tests
 	{
 	}
 
-	/// <summary>Keeping bunnies: select, poke, feed; energy, experience and level.</summary>
+	/// <summary>Keeping bunnies: feed from the food bar, select, poke; energy, experience and level.</summary>
 	[Collection("den")]
 	public class BunnyTests
 	{
@@ -43,16 +48,15 @@ namespace Game.Tests
 		{
 			string log = GameStart.Capture(() =>
 			{
-				FSMBunny bunny = DenGame.Spawn("Bun", 4, 0, 25, 2f);
+				FSMBunny bunny = DenGame.Spawn("Bun", 1, 0, 25, 2f);
 				Assert.Equal(1, bunny.level);
 				Assert.Equal(10f, bunny.maxEnergy);
-				InventoryItemDef carrot = ItemData.instance.GetItemDefWithDefID(DenGame.CarrotDef);
-				var plant = PrefabManager.instance.GetPrefabWithID(carrot.inGamePrefabResource, Vector3.zero, Quaternion.identity).GetComponent<Plant>();
-				plant.itemDef = carrot;
-				plant.Init(-1);
-				HostRunner.Frame(false);
-				plant.transform.position = bunny.transform.position;
-				plant.TouchDragRelease(Vector2.zero);
+				// A carrot from the food bar dragged onto the bunny.
+				PlayerData.instance.AddInventoryItemWithDefID(DenGame.CarrotDef, true);
+				DenGame.Look(bunny.transform.position, true);
+				Assert.True(GameStart.Tap("foodBtn"));
+				HostRunner.Run(0.5f, false);
+				GardenGame.Drag(GameStart.HudScreen(GardenGame.BarButton("Carrot").transform), () => GameStart.WorldScreen(bunny.transform.position));
 				Assert.Equal("Eat Food From Drag", DenGame.State(bunny));
 				Assert.Equal(10f, bunny.energy);
 				Assert.Equal(30, bunny.experience);
@@ -63,7 +67,7 @@ namespace Game.Tests
 				Assert.Equal(20f, bunny.energy);
 				DenGame.Look(bunny.transform.position, true);
 				GameStart.Tap("Bun");
-				Assert.Equal(bunny.transform, Zone.instance.selectedBunny);
+				Assert.True(bunny.transform == Zone.instance.selectedBunny, DenGame.State(bunny) + " " + JobGame.ShownPopups());
 				HostRunner.Run(2f, false);
 				Assert.Equal("Attention", DenGame.State(bunny));
 				// The bunny card shows; its poke button plays the poke clip.
@@ -77,7 +81,7 @@ namespace Game.Tests
 		[Fact]
 		public void RestingPastHalfEnergyIsDroppedWhole()
 		{
-			FSMBunny bunny = DenGame.Spawn("Rest", 5, 0, 0, 4f);
+			FSMBunny bunny = DenGame.Spawn("Rest", 2, 0, 0, 4f);
 			bunny.energy = 4f;
 			bunny.AddEnergy(0.5f, true, false);
 			Assert.Equal(4.5f, bunny.energy);

@@ -27,6 +27,19 @@ namespace Game.Tests
 			HostRunner.Run(0.1f, false);
 		}
 
+		// The dig bar's Dig: the shovel on the HUD, unless Cancel left the dig bar open, then Dig on the bar (once the last
+		// bar has gone and a quest or level popup is closed).
+		static void OpenDigging()
+		{
+			HostRunner.Run(0.5f, false);
+			JobGame.CloseDialogs();
+			if (!JobGame.Shown("ModeBar_Dig"))
+				Assert.True(GameStart.Tap("digBtn"));
+			DenGame.Press("ModeBar_Dig", "Show:ModeBar_Digging");
+			HostRunner.Run(0.5f, false);
+			Assert.True(Zone.instance.interactMode == InteractMode.Dig, JobGame.ShownPopups());
+		}
+
 		[Fact]
 		public void TaggedTilesAreDugByABunnyAfterGo()
 		{
@@ -34,19 +47,15 @@ namespace Game.Tests
 			{
 				FSMBunny bunny = DenGame.Spawn("Digger", 3, 1, 0, 10f);
 				DenGame.Look(bunny.transform.position, true);
-				HUDManager.instance.ShowPopup("ModeBar_Digging");
-				HostRunner.Run(0.5f, false);
-				Assert.Equal(InteractMode.Dig, Zone.instance.interactMode);
+				OpenDigging();
 				// Left of x = 6 the camera's limits would pull it back before the tap lands.
 				DenGame.Look(new Vector3(6f, -2f, 0f), true);
 				TapTile(3, 2);
-				// A tap on an open tile tags nothing.
+				// A tap on an open tile tags nothing, nor on rows 0 and 1.
 				TapTile(3, 1);
+				TapTile(4, 1);
 				ZoneGridElement tile = Zone.instance.GetTile(3, 2);
 				Assert.Same(tile, Assert.Single(Zone.instance.digTiles));
-				// Rows 0 and 1 are never tagged.
-				Zone.instance.TagTileForDig(Zone.instance.GetTile(4, 1), true);
-				Assert.Single(Zone.instance.digTiles);
 				int experience = PlayerData.instance.experience;
 				DenGame.Press("ModeBar_Digging", "Go");
 				Assert.True(HostRunner.RunUntil(() => tile.digState == DigStateEnum.Rough, 5f, false));
@@ -61,17 +70,21 @@ namespace Game.Tests
 		[Fact]
 		public void CancelUntagsOnlyTheTilesOfThisSession()
 		{
+			DenGame.Look(new Vector3(20.5f, -5f, 0f), true);
 			ZoneGridElement before = Zone.instance.GetTile(20, 5), now = Zone.instance.GetTile(21, 5);
-			Zone.instance.TagTileForDig(before, true);
-			HUDManager.instance.ShowPopup("ModeBar_Digging");
-			HostRunner.Run(0.5f, false);
-			Zone.instance.TagTileForDig(now, true);
+			OpenDigging();
+			TapTile(20, 5);
+			DenGame.Press("ModeBar_Digging", "Go");
+			OpenDigging();
+			TapTile(21, 5);
 			DenGame.Press("ModeBar_Digging", "Cancel");
 			Assert.True(before.tag_Dig);
 			Assert.False(now.tag_Dig);
 			Assert.Same(before, Assert.Single(Zone.instance.digTiles));
-			Zone.instance.TagTileForDig(before, false);
+			OpenDigging();
+			TapTile(20, 5);
 			DenGame.Press("ModeBar_Digging", "Go");
+			Assert.Empty(Zone.instance.digTiles);
 		}
 	}
 }

@@ -92,8 +92,7 @@ namespace Game.Tests
 			Assert.Equal(buddy, row.labelUserName.text);
 			Assert.True(row.userDef.hasBVille);
 
-			// The row's Visit button (its hit box lies off the list, so its handler is called).
-			row.ButtonRelease("Visit");
+			JobGame.Tap(row.buttonVisit);
 			Assert.True(HostRunner.RunUntil(() => !SceneControl.gameFullyLoaded, 5f) && GameStart.RunUntilFullyLoaded());
 			Assert.True(UserControl.IsVisitingBuddy);
 			Assert.Equal(buddy, MonoSingleton<HUD_TopBar>.instance.labelName.text);

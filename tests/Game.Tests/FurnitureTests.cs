@@ -20,7 +20,7 @@ namespace Game.Tests
 		}
 
 		// The den's tiles around (x, row) dug out, as digging leaves them.
-		static void Dig(int x, int row)
+		internal static void Dig(int x, int row)
 		{
 			for (int i = x - 2; i <= x + 2; i++)
 				for (int j = row - 1; j <= row; j++)

@@ -94,6 +94,9 @@ namespace Game.Tests
 
 		public static Popup Popup(string name) => HUDManager.instance.GetPopupPrefabWithName(name);
 
+		/// <summary>The popups shown, for a failing assertion's message.</summary>
+		public static string ShownPopups() => string.Join(", ", HUDManager.instance.popupList.Where(p => p.popupPrefab.shown).Select(p => p.name));
+
 		public static bool Shown(string name) => Popup(name).shown && Popup(name).gameObject.activeInHierarchy;
 
 		/// <summary>A tap on the active object of that name (HostRunner.Tap); a tap is a touch down and up: it takes
@@ -105,30 +108,31 @@ namespace Game.Tests
 			return found;
 		}
 
-		/// <summary>A touch at the screen point of this HUD object, as HostRunner.Tap gives one for a name.</summary>
+		/// <summary>A touch at the screen point of this object, as HostRunner.Tap gives one for a name; it must lie on the screen.</summary>
 		public static void Tap(GameObject go)
 		{
-			EngineHost.Touch(HudScreen(go.transform));
+			Assert.True(HostRunner.Tap(go), go.name + " lies off the screen at " + HostRunner.ScreenPoint(go));
 			HostRunner.Run(0.2f, false);
 		}
 
 		/// <summary>Taps the active button under the popup that sends this action.</summary>
-		public static void Press(Component popup, string action) =>
-			Tap(Array.Find(popup.GetComponentsInChildren<Button>(), b => b.releaseAction == action && b.gameObject.activeInHierarchy).gameObject);
+		public static void Press(Component popup, string action)
+		{
+			Button button = Array.Find(popup.GetComponentsInChildren<Button>(), b => b.releaseAction == action && b.gameObject.activeInHierarchy);
+			Assert.True(button != null, "no active button " + action + " under " + popup.name + ": " + string.Join(", ", popup.GetComponentsInChildren<Button>(true).Select(b => b.name + "/" + b.releaseAction + "/" + b.gameObject.activeInHierarchy)));
+			Tap(button.gameObject);
+		}
 
 		public static void Press(string popup, string action) => Press(Popup(popup), action);
 
 		/// <summary>The screen point of a HUD object: its collider's centre, or its position.</summary>
-		public static Vector2 HudScreen(Transform t)
-		{
-			var collider = t.GetComponent<Collider>();
-			return MonoSingletonNoCreate<InputManager>.instance.hud_Camera.WorldToScreenPoint(collider != null ? collider.bounds.center : t.position);
-		}
+		public static Vector2 HudScreen(Transform t) => HostRunner.ScreenPoint(t.gameObject);
 
 		public static Vector2 WorldScreen(Vector3 world) => Camera_Underground.instance.cam.WorldToScreenPoint(world);
 
 		/// <summary>Points the den camera at a world point so that a tap reaches it: held there, as the game's scripted
-		/// camera moves do, or with release given back after a frame, as a player's drag leaves it.</summary>
+		/// camera moves do, or with release given back after a frame, as a player's drag leaves it, and settled within
+		/// the camera's limits.</summary>
 		public static void Look(Vector3 at, bool release = false)
 		{
 			Camera_Underground cam = Camera_Underground.instance;
@@ -140,6 +144,7 @@ namespace Game.Tests
 			}
 			HostRunner.Frame(false);
 			cam.ReleaseGameControl();
+			HostRunner.Run(0.5f, false);
 		}
 
 		/// <summary>What the game printed while run() ran.</summary>

@@ -33,11 +33,13 @@ namespace Game.Tests
 		[Fact]
 		public void CollectingAMinePaysOnlyItsWholeGems()
 		{
+			// Dug out, the mine takes touches.
 			Furniture mine = Zone.instance.furnitureGroup.Find("Gem Dig").GetComponent<Furniture>();
+			FurnitureTests.Dig((int)mine.transform.position.x + 1, (int)-mine.transform.position.y + 1);
 			mine.currentGems = 3.7;
 			int gems = PlayerData.instance.gems;
-			Zone.instance.SelectTouchable(mine);
-			HostRunner.Run(0.2f, false);
+			GardenGame.Look(mine.transform.position);
+			Assert.True(GameStart.Tap("Gem Dig"));
 			Assert.True(HUDManager.instance.GetPopupPrefabWithName("Object_Furniture_Interact").shown);
 			Assert.True(GameStart.Tap("buttonCollect"));
 			Assert.Equal(gems + 3, PlayerData.instance.gems);

@@ -19,11 +19,15 @@ namespace Game.Tests
 			Assert.True(_world.Play("Bob", true));
 			Assert.True(SocialWorld.TapInPopup("Popup_Star_Gift_To_Share", "buttonFriendList"));
 			Assert.Equal(2, PlayerData.instance.starGifts);
+			// The gifts are counted once their popup has closed, after the list it opened drew its rows: the list is opened
+			// again from the HUD.
+			Assert.True(SocialWorld.CloseWhenShown("Popup_Buddy_List"));
+			Assert.True(GameStart.Tap("buddyListBtn"));
 			Button_BuddyItem alice = SocialWorld.Row("Alice");
 			Assert.NotNull(alice);
 			// A second press must not send a second gift: the buddy is barred once the first one goes.
-			alice.ButtonRelease("Gift");
-			alice.ButtonRelease("Gift");
+			JobGame.Tap(alice.buttonGift);
+			JobGame.Tap(alice.buttonGift);
 			Assert.Equal(1, PlayerData.instance.starGifts);
 			HostRunner.Run(0.5f);
 

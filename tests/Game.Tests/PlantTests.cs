@@ -12,25 +12,25 @@ namespace Game.Tests
 		{
 			foreach (Transform b in Popup_ModeBar_Inventory.instance.scroller.buttonsGroup)
 				if (b.name.EndsWith(defName))
-				{
-					// The template's inspector value: bar buttons are dragged off upward.
-					b.GetComponent<Button_Inventory>().draggable = true;
 					return b.GetComponent<Button_Inventory>();
-				}
 			return null;
 		}
 
-		/// <summary>A finger put down at from, moved up off the bar then on to to, and lifted there.</summary>
-		public static void Drag(Vector2 from, Vector2 to)
+		/// <summary>A finger put down at from and held there (a bunny lifts after a hold), moved up off the bar then on
+		/// to to, and lifted there.</summary>
+		public static void Drag(Vector2 from, Vector2 to) => Drag(from, () => to);
+
+		/// <summary>As Drag(from, to), the finger following a target that may move, such as a bunny walking.</summary>
+		public static void Drag(Vector2 from, Func<Vector2> to)
 		{
 			EngineHost.TouchDown(from);
-			HostRunner.Run(0.2f, false);
+			HostRunner.Run(0.5f, false);
 			for (int i = 1; i <= 10; i++)
 			{
-				EngineHost.TouchMove(Vector2.Lerp(from + new Vector2(0f, 60f), to, (i - 1) / 9f));
+				EngineHost.TouchMove(Vector2.Lerp(from + new Vector2(0f, 60f), to(), (i - 1) / 9f));
 				HostRunner.Frame(false);
 			}
-			EngineHost.TouchUp(to);
+			EngineHost.TouchUp(to());
 			HostRunner.Run(0.3f, false);
 		}
 	}

@@ -26,15 +26,7 @@ namespace Game.Tests
 		static string State => Fsm.GetComponent<SimpleStateMachine>().GetCurrentState().Replace(" ", "");
 		static bool Done(string quest) => MonoSingleton<QuestData>.instance.IsQuestComplete(quest);
 
-		// A touch at the screen point of this object, as HostRunner.Tap gives one for a name.
-		static void Tap(GameObject go)
-		{
-			Camera cam = MonoSingletonNoCreate<InputManager>.instance.hud_Camera;
-			var collider = go.GetComponent<Collider>();
-			Vector3 p = cam.WorldToScreenPoint(collider != null ? collider.bounds.center : go.transform.position);
-			EngineHost.Touch(new Vector2(p.x, p.y));
-			HostRunner.Run(0.1f, false);
-		}
+		static void Tap(GameObject go) => GameStart.Tap(go);
 
 		// A touch on the den tile (x, row y), seen by the den camera.
 		static void TapTile(Vector2 tile)
@@ -133,6 +125,8 @@ namespace Game.Tests
 				Assert.True(Play(() => Fsm.popupInventory.shown && Fsm.popupInventory.managerOption == "SeedPacket", 3f));
 				Button_Inventory seeds = GardenGame.BarButton("CarrotSeeds");
 				Assert.True(Play(() => Fsm.arrow.follow2DTransform == seeds.transform, 3f));
+				// The bar slides up from below the screen.
+				HostRunner.Run(0.6f, false);
 				GardenGame.Drag(GardenGame.HudScreen(seeds.transform), GardenGame.WorldScreen(patch.transform.position));
 				Assert.Equal(PlantPatchCurrentState.GrowingPlant, patch.state);
 				Assert.True(Play(() => State == "PickCarrot", 5f), "state " + State);
@@ -157,6 +151,7 @@ namespace Game.Tests
 				Assert.True(Play(() => Fsm.popupInventory.shown && Fsm.popupInventory.managerOption == "Plant", 3f));
 				Button_Inventory carrots = GardenGame.BarButton("Carrot");
 				Assert.True(Play(() => Fsm.arrow.follow2DTransform == carrots.transform, 3f));
+				HostRunner.Run(0.6f, false);
 				GardenGame.Drag(GardenGame.HudScreen(carrots.transform), GardenGame.WorldScreen(peck.position));
 				Assert.Equal("Eat Food From Drag", DenGame.State(fsmPeck));
 				Assert.True(Done("0x512bd78f001c02bf"));
