@@ -26,7 +26,7 @@ namespace Game.Tests
 		}
 
 		// Shop → category → the item's button → Buy; returns the dialog text the buy left open, if any.
-		static string Buy(string category, string defName, int level = 3)
+		internal static string Buy(string category, string defName, int level = 3)
 		{
 			string dialog = null;
 			string log = GameStart.Capture(() =>
