@@ -68,17 +68,10 @@ namespace Host
 			foreach (string name in new[] { "GemDig", "Mine", "Egg", "MiniTrampoline", "Bed", "Lamp" })
 				FurniturePrefab(name, name == "Egg" ? typeof(Egg) : typeof(Furniture), name == "GemDig" || name == "Mine");
 
-			// The edit popups' rotation slider measures its own sprite.
-			foreach (string name in new[] { "Object_Furniture", "Object_Furniture_Wall", "Object_Furniture_DanceFloor" })
-			{
-				var edit = (Popup_Furniture_Edit)HUDManager.instance.GetPopupPrefabWithName(name);
-				if (edit.sliderRotation.GetComponent<exSprite>() == null)
-					Add<exSprite>(edit.sliderRotation.gameObject).width = 200f;
-			}
-
 			// A Gem Dig pocket buried in the first dig layer at the first start; the loose gems GemSpawner drops.
 			var gemDigs = root.Find("GemDigSpawner").GetComponent<GemDigSpawner>();
-			gemDigs.gemDigItems.Add(new GemDigItem { furnitureDefID = "0x512bd78f001c0210", layer = 0, startX = 8, startY = 5, xRange = 0, yRange = 0 });
+			// At (4.5, -4.5), inside the den the tutorial digs, where FSMTutorial.getGemDigTransform looks for it.
+			gemDigs.gemDigItems.Add(new GemDigItem { furnitureDefID = "0x512bd78f001c0210", layer = 0, startX = 4, startY = 5, xRange = 0, yRange = 0 });
 			var gems = root.Find("GemSpawner").GetComponent<GemSpawner>();
 			gems.gems = new[] { Template<Collectible>("Gem_1", g => GemSetup(g, 1)).gameObject, Template<Collectible>("Gem_5", g => GemSetup(g, 5)).gameObject };
 
@@ -143,8 +136,12 @@ namespace Host
 			f.furnitureMesh = Template(name + "_Mesh");
 			f.furnitureMesh.AddComponent<MeshRenderer>();
 			f.interactive = true;
+			// A rigid body, still here (no physics runs); the bunny's pose on the piece: a static one (FSMBunny.GetAnimTime) or a
+			// clip of its body.
+			Add<Rigidbody>(f.gameObject);
 			var node = Obj("InteractNode", f.transform).transform;
-			f.interactNodes = new[] { new FurnitureInteractNode { interactNode = node, isActive = true, anims = new[] { new FurnitureInteractNodeAnim { staticAnim = "idle" } } } };
+			string pose = mine ? "gem" : name == "Bed" ? "sleep" : name == "Lamp" ? "read" : name == "Egg" ? "sit" : "";
+			f.interactNodes = new[] { new FurnitureInteractNode { interactNode = node, isActive = true, anims = new[] { new FurnitureInteractNodeAnim { staticAnim = pose, anim = "hop" } } } };
 			if (mine)
 			{
 				f.isAMine = true;

@@ -49,6 +49,11 @@ namespace Host
 				Action(Add<Button>(b.buttonDelete), "Delete", b);
 			});
 
+			// The interacting popup's row for each bunny on the piece, which puts that bunny out when tapped.
+			var interacting = (Popup_Furniture_Interacting)popups["Popup_Object_Furniture_Interact"];
+			UnityEngine.Object.DestroyImmediate(interacting.prefabBunnyUI);
+			interacting.prefabBunnyUI = ListButton<Button_BunnyInteractItem>("Button_BunnyInteractItem", b => Action(b, "Eject", b));
+
 			var levelUp = (Popup_Level_Up)popups["Popup_Level_Up"];
 			levelUp.buttonTemplate = ListButton<Button_LevelUpItem>("Button_LevelUpItem", b => Add<MeshFilter>(b.iconDecoration));
 			levelUp.buttonStarTemplate = ListButton<Button_LevelUpItemStar>("Button_LevelUpItemStar");

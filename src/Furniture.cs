@@ -760,6 +760,7 @@ public class Furniture : DragObject {
 	public override void EnableTouch()
 	{
 		base.EnableTouch();
+		this.gameObject.layer = 12;
 	}
 	
 	/// <summary>

@@ -24,7 +24,7 @@ namespace Game.Tests
 				Assert.True(GameStart.Tap(bug.name));
 				HostRunner.Run(0.1f, false);
 				Assert.Equal(owned + 1, def.ownedNumber);
-				Assert.Equal(0, Zone.instance.bugGroup.childCount);
+				Assert.True(bug == null);
 				Assert.True(PlayerData.instance.HasPutCollectedABug());
 			});
 			Assert.DoesNotContain("Exception", log);

@@ -20,10 +20,11 @@ namespace Game.Tests
 
 		public static string State(Component c) => c.GetComponent<SimpleStateMachine>().GetCurrentState();
 
-		/// <summary>The bunny held until it lifts, and dropped over the furniture, where its seat is looked for
+		/// <summary>The bunny held until it lifts, and dropped just over the furniture, where its seat is looked for
 		/// (FSMBunny.furnitureDepth, z 2).</summary>
 		public static void DragOnto(FSMBunny bunny, Furniture furniture) =>
-			GardenGame.Drag(HostRunner.ScreenPoint(bunny.touchCollider.gameObject), WorldScreen(furniture.transform.position + new Vector3(0f, 1f, 2f)));
+			GardenGame.Drag(HostRunner.ScreenPoint(bunny.touchCollider.gameObject),
+				WorldScreen(new Vector3(furniture.transform.position.x, furniture.collider.bounds.max.y + 0.7f, 2f)));
 	}
 
 	[CollectionDefinition("den")]

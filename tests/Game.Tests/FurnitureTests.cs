@@ -7,11 +7,11 @@ namespace Game.Tests
 	[Collection("garden")]
 	public class FurnitureTests
 	{
-		const string BlueBed = "0x512bd78f001c0270", Lamp = "0x512bd78f001c0272";
+		internal const string BlueBed = "0x512bd78f001c0270", Lamp = "0x512bd78f001c0272";
 
 		public FurnitureTests(GardenGame game) => game.AssertLoaded();
 
-		static Furniture Placed(string inGameName)
+		internal static Furniture Placed(string inGameName)
 		{
 			foreach (Transform t in Zone.instance.furnitureGroup)
 				if (t.name == inGameName)
@@ -19,12 +19,15 @@ namespace Game.Tests
 			return null;
 		}
 
-		// The den's tiles around (x, row) dug out, as digging leaves them.
+		// The den's tiles around (x, row) dug out, as a bunny's digging leaves them (hp -1: a save restores them dug).
 		internal static void Dig(int x, int row)
 		{
 			for (int i = x - 2; i <= x + 2; i++)
 				for (int j = row - 1; j <= row; j++)
+				{
 					Zone.instance.GetTile(i, j).setToRoughDugState();
+					Zone.instance.GetTile(i, j).hp = -1f;
+				}
 			for (int i = x - 3; i <= x + 3; i++)
 				for (int j = row - 2; j <= row + 1; j++)
 					Zone.instance.AutoSetTile(i, j, 2, true);
@@ -32,7 +35,7 @@ namespace Game.Tests
 		}
 
 		// Puts the item in the inventory, opens the furniture bar from the decorate bar and drags the item's button to the tile.
-		static void DragFromBar(string defID, int x, int row)
+		internal static void DragFromBar(string defID, int x, int row)
 		{
 			PlayerData.instance.AddInventoryItemWithDefID(defID, true);
 			GardenGame.Look(new Vector3(x, -row));
@@ -108,6 +111,56 @@ namespace Game.Tests
 			Assert.Equal(gems + 20, PlayerData.instance.gems);
 			Assert.Null(Placed("Green Bed"));
 			Assert.False(FurnitureDataControl.instance.dataManager.voItems.serializableItems.ContainsKey(bed.guid));
+		}
+	}
+
+	/// <summary>A bed turned with its edit popup's slider keeps the turn when it is moved and when the game starts again.</summary>
+	public class FurnitureRotationTests : IClassFixture<JobGame>
+	{
+		readonly JobGame _game;
+
+		public FurnitureRotationTests(JobGame game)
+		{
+			_game = game;
+			game.AssertLoaded();
+		}
+
+		[Fact]
+		public void ABedTurnedWithTheSliderKeepsItsTurnThroughAMoveAndARestart()
+		{
+			string log = JobGame.Capture(() =>
+			{
+				FurnitureTests.Dig(15, 4);
+				FurnitureTests.DragFromBar(FurnitureTests.BlueBed, 14, 4);
+				Furniture bed = FurnitureTests.Placed("Blue Bed");
+				GardenGame.Look(bed.transform.position);
+				Assert.True(JobGame.Tap("Blue Bed"));
+				Assert.True(JobGame.Shown("Object_Furniture"), JobGame.ShownPopups());
+
+				// The slider's track runs from its origin to half its sprite's width; three quarters along is a quarter turn
+				// of the bed's 180 degrees the other way.
+				Slider_Rotation slider = ((Popup_Furniture_Edit)JobGame.Popup("Object_Furniture")).sliderRotation;
+				float track = slider.GetComponent<exSprite>().width / 2f;
+				Camera hud = MonoSingletonNoCreate<InputManager>.instance.hud_Camera;
+				GardenGame.Drag(hud.WorldToScreenPoint(slider.transform.TransformPoint(new Vector3(track * 0.5f, 0f, 0f))),
+					hud.WorldToScreenPoint(slider.transform.TransformPoint(new Vector3(track * 0.75f, 0f, 0f))));
+				Assert.Equal(-45f, bed.gameRotation, 1);
+				Assert.Equal(Quaternion.Euler(0f, -45f, 0f), bed.transform.rotation);
+
+				JobGame.Press("Object_Furniture", "Hide");
+				GardenGame.Look(new Vector3(15f, -4f, 0f));
+				GardenGame.Drag(GardenGame.WorldScreen(bed.transform.position), GardenGame.WorldScreen(new Vector3(16f, -4f, 0f)));
+				Assert.Equal(new Vector3(16f, -4f, 0f), bed.transform.position);
+				Assert.Equal(-45f, bed.gameRotation, 1);
+
+				HostRunner.Stop();
+				HostRunner.Start(_game.dataPath, _game.server);
+				Assert.True(JobGame.RunUntilFullyLoaded());
+				bed = FurnitureTests.Placed("Blue Bed");
+				Assert.Equal(-45f, bed.gameRotation, 1);
+				Assert.Equal(Quaternion.Euler(0f, -45f, 0f), bed.transform.rotation);
+			});
+			JobGame.AssertNoException(log);
 		}
 	}
 }

@@ -164,6 +164,13 @@ namespace Game.Tests
 			return output.ToString();
 		}
 
+		/// <summary>Fails with the log around the first exception the game printed, if any.</summary>
+		public static void AssertNoException(string log)
+		{
+			int at = log.IndexOf("Exception");
+			Assert.True(at < 0, at < 0 ? "" : log.Substring(Math.Max(0, at - 1500), Math.Min(log.Length - Math.Max(0, at - 1500), 3000)));
+		}
+
 		/// <summary>A data folder of its own for a start.</summary>
 		public static string NewDataPath() => Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 

@@ -31,19 +31,34 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void CollectingAMinePaysOnlyItsWholeGems()
+		public void ABunnyWorkingTheGemDigFillsItAndCollectPaysItsWholeGems()
 		{
-			// Dug out, the mine takes touches.
-			Furniture mine = Zone.instance.furnitureGroup.Find("Gem Dig").GetComponent<Furniture>();
-			FurnitureTests.Dig((int)mine.transform.position.x + 1, (int)-mine.transform.position.y + 1);
-			mine.currentGems = 3.7;
-			int gems = PlayerData.instance.gems;
-			GardenGame.Look(mine.transform.position);
-			Assert.True(GameStart.Tap("Gem Dig"));
-			Assert.True(HUDManager.instance.GetPopupPrefabWithName("Object_Furniture_Interact").shown);
-			Assert.True(GameStart.Tap("buttonCollect"));
-			Assert.Equal(gems + 3, PlayerData.instance.gems);
-			Assert.Equal(0.7, mine.currentGems, 3);
+			string log = GameStart.Capture(() =>
+			{
+				// Dug out, the mine takes touches and bunnies.
+				Furniture mine = Zone.instance.furnitureGroup.Find("Gem Dig").GetComponent<Furniture>();
+				FurnitureTests.Dig((int)mine.transform.position.x + 1, (int)-mine.transform.position.y + 1);
+				FSMBunny miner = DenGame.Spawn("Miner", (int)mine.transform.position.x + 3, (int)-mine.transform.position.y, 0, 10f);
+				GardenGame.Look(mine.transform.position);
+				DenGame.DragOnto(miner, mine);
+				Assert.Equal("Interact Anim", DenGame.State(miner));
+
+				// Half a minute's work at the chart's rates: 2 energy a minute spent, 6 gems a minute times the bunny's multiplier.
+				float energy = miner.energy;
+				HostRunner.Run(30f, false);
+				Assert.Equal(energy - 1f, miner.energy, 1);
+				Assert.Equal(3.0 * mine.calculateGemMultiplier(), mine.currentGems, 1);
+
+				double inMine = mine.currentGems;
+				int gems = PlayerData.instance.gems;
+				Assert.True(GameStart.Tap("Gem Dig"));
+				Assert.True(JobGame.Shown("Object_Furniture_Interact"), JobGame.ShownPopups());
+				JobGame.Press("Object_Furniture_Interact", "Collect");
+				// The part of a gem left stays in the mine (and grows while the taps take).
+				Assert.Equal(gems + (int)inMine, PlayerData.instance.gems);
+				Assert.InRange(mine.currentGems, inMine - (int)inMine, inMine - (int)inMine + 0.1);
+			});
+			JobGame.AssertNoException(log);
 		}
 	}
 }

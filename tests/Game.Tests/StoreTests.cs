@@ -118,5 +118,19 @@ namespace Game.Tests
 			Assert.Equal(stars, PlayerData.instance.stars);
 			Assert.Equal(gems, PlayerData.instance.gems);
 		}
+
+		[Fact]
+		public void AGemPackShowsItsGemsInTheListAndTheBuyPopup()
+		{
+			GameStart.Tap("shopBtn");
+			JobGame.Press("Shop", "Stars");
+			var page = (Popup_Store_Category)JobGame.Popup("ShopCategory");
+			Button_Store pack = page.scroller.buttonsGroup.GetComponentsInChildren<Button_Store>().First(b => b.itemDef.defName == "Gems_100");
+			Assert.Equal("100 Gems", pack.labelName.text);
+			JobGame.Tap(pack.gameObject);
+			Assert.Equal("100 Gems", ((Popup_Store_Buy_Item)JobGame.Popup("Store_Buy_Item")).labelName.text);
+			JobGame.Press("Store_Buy_Item", "Hide");
+			JobGame.Press(page, "Close");
+		}
 	}
 }
