@@ -185,9 +185,10 @@ namespace Host
 			// The Finish Now button (plant patch, breeding) asks for the confirmation.
 			if (type.GetField("buttonFinishNow")?.GetValue(popup) is Button finish)
 				Action(finish, "FinishNowConfirmation");
-			// Every popup takes Popup.ButtonRelease's "Hide" but the conflict popup, which is left by a choice; the rest are its own actions.
+			// Every popup takes Popup.ButtonRelease's "Hide" but the conflict popup, which is left by a choice, and the web page,
+			// left by its Close, which runs its close callback; the rest are its own actions.
 			PopupActions.TryGetValue(type, out string actions);
-			foreach (string action in (type == typeof(Popup_Conflicting_States) ? actions : "Hide " + actions).Trim().Split(' '))
+			foreach (string action in (type == typeof(Popup_Conflicting_States) || type == typeof(Popup_HTML) ? actions : "Hide " + actions).Trim().Split(' '))
 				ActionButton(popup, action);
 			foreach (Button b in popup.GetComponentsInChildren<Button>(true))
 				b.closesParent = Array.IndexOf(ClosedByButton, (type, b.releaseAction)) >= 0;
@@ -228,6 +229,8 @@ namespace Host
 			((Popup_Store_Buy_Item)popups["Popup_Store_Buy_Item"]).popupStoreCategory = category;
 
 			popups["Popup_HTML"].gameObject.AddComponent<BoxCollider>().center = new Vector3(0f, 0f, 20f);
+			// The screenshot is shown on a quad.
+			Add<MeshFilter>(((Popup_Screenshot)popups["Popup_Screenshot"]).quadIcon);
 			// The dance floor's three speed levels; the edit popups' rotation slider is dragged.
 			foreach (string name in new[] { "Popup_Object_Furniture", "Popup_Object_Furniture_Wall", "Popup_Object_Furniture_DanceFloor" })
 			{

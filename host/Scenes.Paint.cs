@@ -38,13 +38,22 @@ namespace Host
 			paint.floorButton = PaintButton(paint, paint.floorButton, "Floors");
 			paint.pipeButton = PaintButton(paint, paint.pipeButton, "Pipes");
 
-			// The settings' volume sliders: a track sprite, and an arrow that is a button.
+			// The settings' volume sliders, one above the other in the popup's middle: a track sprite, whose half width
+			// (Slider_Volume's sizeX) its collider covers from the slider's origin, and an arrow, a button that the
+			// track presses; the track takes the touches.
 			var settings = (Popup_Settings)popups["Popup_Settings"];
+			float y = 120f;
 			foreach (Slider_Volume slider in new[] { settings.musicSlider, settings.soundFXSlider })
 			{
-				Add<exSprite>(slider.gameObject);
+				Add<exSprite>(slider.gameObject).width = 400f;
+				slider.transform.localPosition = new Vector3(-100f, y -= 80f, -1f);
+				var track = slider.GetComponent<BoxCollider>();
+				track.size = new Vector3(200f, 40f, 1f);
+				track.center = new Vector3(100f, 0f, 0f);
 				Add<Button>(slider.sliderArrow.gameObject).usesTouchLayerName = "HUD";
+				Object.DestroyImmediate(slider.sliderArrow.GetComponent<BoxCollider>());
 			}
+			settings.soundFXSlider.controlSoundFX = true;
 		}
 
 		static Button PaintButton(Popup_ModeBar_Paint paint, Button linked, string bar)
