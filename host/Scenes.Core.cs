@@ -154,6 +154,10 @@ namespace Host
 				b.registerAtStart = true;
 			}
 
+			// The debug button (DebugManager.objectDebug, kept from 2_Control) in the top left corner, above the popups' top row.
+			Button debugButton = Action(MonoSingletonNoCreate<DebugManager>.instance.objectDebug.GetComponent<Button>(), "Show:Debug", hud);
+			debugButton.transform.position = new Vector3(HudX + 45f, hud.transform.position.y + 290f, -2f);
+
 			foreach ((string name, Type type) in new[]
 			{
 				("TutorialArrow1", typeof(TutorialArrow)), ("TutorialArrow2", typeof(TutorialArrow)), ("TutorialArrowPlot", typeof(TutorialArrow)),

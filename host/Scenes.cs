@@ -39,8 +39,16 @@ namespace Host
 		{
 			Transform root = Obj("Control").transform;
 			var control = Add<ControlSceneControl>(root.gameObject);
+			// A development build's inspector values: release mode off, the debug button shown (the HUD wires it), and the
+			// chart and bundle flags as release mode sets them, so that the start downloads the bundles as a player's does.
 			var debug = Child<DebugManager>(root, "DebugManager");
-			debug.releaseMode = true;
+			debug.showDebugButton = true;
+			debug.dontReloadCSVs = debug.dontUseAssetBundles = debug.useLocalAssetBundles = false;
+			Link(debug);
+			debug.objectDebug.layer = Layer("HUD");
+			Add<Button>(debug.objectDebug).registerAtStart = true;
+			debug.objectDebug.SetActive(false);
+			debug.debugHelper.gameObject.SetActive(false);
 			var conf = Child<ConfControl>(root, "ConfControl");
 			conf.confFile = confText != null ? new TextAsset(confText) { name = ConfFile } : (TextAsset)Resources.Load(ConfFile, typeof(TextAsset));
 			control.monoSingletonInitList = new List<MonoSingletonNoCreateMB>
