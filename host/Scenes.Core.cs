@@ -154,6 +154,10 @@ namespace Host
 				b.registerAtStart = true;
 			}
 
+			// The debug button (DebugManager.objectDebug, kept from 2_Control) in the top left corner, above the popups' top row.
+			Button debugButton = Action(MonoSingletonNoCreate<DebugManager>.instance.objectDebug.GetComponent<Button>(), "Show:Debug", hud);
+			debugButton.transform.position = new Vector3(HudX + 45f, hud.transform.position.y + 290f, -2f);
+
 			foreach ((string name, Type type) in new[]
 			{
 				("TutorialArrow1", typeof(TutorialArrow)), ("TutorialArrow2", typeof(TutorialArrow)), ("TutorialArrowPlot", typeof(TutorialArrow)),
@@ -185,9 +189,10 @@ namespace Host
 			// The Finish Now button (plant patch, breeding) asks for the confirmation.
 			if (type.GetField("buttonFinishNow")?.GetValue(popup) is Button finish)
 				Action(finish, "FinishNowConfirmation");
-			// Every popup takes Popup.ButtonRelease's "Hide" but the conflict popup, which is left by a choice; the rest are its own actions.
+			// Every popup takes Popup.ButtonRelease's "Hide" but the conflict popup, which is left by a choice, and the web page,
+			// left by its Close, which runs its close callback; the rest are its own actions.
 			PopupActions.TryGetValue(type, out string actions);
-			foreach (string action in (type == typeof(Popup_Conflicting_States) ? actions : "Hide " + actions).Trim().Split(' '))
+			foreach (string action in (type == typeof(Popup_Conflicting_States) || type == typeof(Popup_HTML) ? actions : "Hide " + actions).Trim().Split(' '))
 				ActionButton(popup, action);
 			foreach (Button b in popup.GetComponentsInChildren<Button>(true))
 				b.closesParent = Array.IndexOf(ClosedByButton, (type, b.releaseAction)) >= 0;
@@ -228,6 +233,8 @@ namespace Host
 			((Popup_Store_Buy_Item)popups["Popup_Store_Buy_Item"]).popupStoreCategory = category;
 
 			popups["Popup_HTML"].gameObject.AddComponent<BoxCollider>().center = new Vector3(0f, 0f, 20f);
+			// The screenshot is shown on a quad.
+			Add<MeshFilter>(((Popup_Screenshot)popups["Popup_Screenshot"]).quadIcon);
 			// The dance floor's three speed levels; the rotation slider on a row of its own over the bubble's buttons: a track
 			// 200 wide (Slider_Rotation reads half its sprite's width) that takes touches and drags along it, and an arrow,
 			// a button with no collider of its own, that it moves and presses.

@@ -156,8 +156,15 @@ namespace Game.Tests
 				Assert.Equal("Eat Food From Drag", DenGame.State(fsmPeck));
 				Assert.True(Done("0x512bd78f001c02bf"));
 				Assert.True(Play(() => State == "DigDenEnd", 5f), "state " + State);
+
+				// Peck digs the rest of the den, which uncovers the Gem Dig; the arrow points at it: Peck is lifted onto it.
+				Assert.True(Play(() => State == "InteractGemDig", 120f), "state " + State + ", Peck " + DenGame.State(fsmPeck));
+				Furniture gemDig = Zone.instance.furnitureGroup.Find("Gem Dig").GetComponent<Furniture>();
+				Assert.True(Play(() => Fsm.arrow.follow3DTransform == gemDig.transform && Vector3.Distance(cam.parentTransform.position, cam.gameControlledPos) < 0.05f, 10f));
+				DenGame.DragOnto(fsmPeck, gemDig);
+				Assert.True(Play(() => State == "GemCollect", 5f), "state " + State + ", Peck " + DenGame.State(fsmPeck) + " " + JobGame.ShownPopups());
 			});
-			Assert.False(log.Contains("Exception"), log.Substring(Math.Max(0, log.IndexOf("Exception") - 1500)));
+			JobGame.AssertNoException(log);
 		}
 	}
 
