@@ -83,8 +83,8 @@ public class BunnyControl : MonoSingleton<BunnyControl>
 	void TTUpdate(float deltaTime)
 	{
 		// Bunnies are assigned tiles automatically only while the player is not in Dig or Fill
-		// mode.
-		if(zone.interactMode != InteractMode.Dig && zone.interactMode != InteractMode.Fill)
+		// mode, and not while a search runs: the worker reads the lists filled below.
+		if(threadActive == false && zone.interactMode != InteractMode.Dig && zone.interactMode != InteractMode.Fill)
 		{
 
 
@@ -172,15 +172,15 @@ public class BunnyControl : MonoSingleton<BunnyControl>
 			
 			PlayerData playerData = PlayerData.instance;
 
-			// Only one search runs at a time; the flag is cleared on the main thread after any
-			// result has been queued.
+			// Only one search runs at a time; the flag is set before the worker starts and
+			// cleared on the main thread after any result has been queued.
 			if(threadActive == false)
 			{
+				threadActive = true;
 				// Pathfinding runs on a background thread; the bunny state change and tile marking
 				// are queued back to the main thread.
 				Loom.RunAsync(() => {
 				
-					threadActive = true;
 					cancelDigging = false;
 
 					PathToBunny closestPath = null;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using BVModels;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -1936,6 +1937,9 @@ public class Zone : ButtonResponder
 		}
 	}
 	
+	// BunnyControl searches on a worker thread while bunnies search on the main thread; the lists
+	// and nodes are shared, so one search runs at a time.
+	[MethodImpl(MethodImplOptions.Synchronized)]
 	public List<ZoneGridElement> AStarSearch(int startX, int startY, int goalX, int goalY, float heuristicWeight = 0)
     {
         // Only the start is bounds-checked here. Out-of-range starts return an empty path.
