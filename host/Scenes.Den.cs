@@ -90,7 +90,10 @@ namespace Host
 			// Two bunnies dance on it; the chart's InGamePrefab names it.
 			var floor = Add<DanceFloor>(Obj("DanceFloor", null, default, 12));
 			floor.usesTouchLayerName = "Furniture";
-			floor.GetComponent<BoxCollider>().size = new Vector3(1.8f, 0.76f, 1f);
+			// Its front where a tap meets it, deep enough behind for the ray that a bunny dragged over it casts down at
+			// its furniture depth (z 2).
+			floor.GetComponent<BoxCollider>().size = new Vector3(1.8f, 0.76f, 5f);
+			floor.GetComponent<BoxCollider>().center = new Vector3(0f, 0f, 2f);
 			floor.furnitureMesh = Template("DanceFloor_Mesh");
 			floor.furnitureMesh.AddComponent<MeshRenderer>();
 			floor.interactive = true;
@@ -111,6 +114,8 @@ namespace Host
 			// Touches reach the bunny through its touch collider only.
 			Object.DestroyImmediate(bunny.GetComponent<BoxCollider>());
 			bunny.usesTouchLayerName = bunny.touchCollider.usesTouchLayerName = "Bunny";
+			// Picked up and dropped on furniture by a drag.
+			bunny.draggable = true;
 			// As wide as a bunny, not a whole tile: two dancers side by side leave the egg between them free.
 			bunny.touchCollider.GetComponent<BoxCollider>().size = new Vector3(0.6f, 1f, 1f);
 			foreach (Transform part in new[] { bunny.offsetBase, bunny.animatedCharacterBase.transform, bunny.touchCollider.transform, bunny.fxEatFoodSprayLocator })
