@@ -70,7 +70,9 @@ public class Egg : Furniture
 		{
 			BunnySpawnProps props = new BunnySpawnProps();
 			props.guid = MonoSingletonNoCreate<NetworkControl>.instance.guidControl.requestGUID("normal");
-			props.tilePos = new Vector2(transform.position.x, -transform.position.y);
+			// On the floor's tile, not at the egg, which sits raised above it.
+			Vector3 floorPos = danceFloor != null ? danceFloor.transform.position : transform.position;
+			props.tilePos = new Vector2(floorPos.x, -floorPos.y);
 			props.bunnyDefID = bunnyDef.defID;
 			props.experience = 0;
 			props.energy = 10f;

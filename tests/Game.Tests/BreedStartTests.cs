@@ -5,7 +5,7 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>Issue 14: a Peck and a Cactus (a pair whose combo rolls its outcomes) dragged on a dance floor breed
-	/// at every BreedStart.</summary>
+	/// at every BreedStart; the egg's baby stays in the den.</summary>
 	public class BreedStartTests : IClassFixture<JobGame>
 	{
 		const string CactusDef = "0x512bd78f001c002d";
@@ -58,6 +58,40 @@ namespace Game.Tests
 					for (int i = 0; i < 20; i++)
 						Assert.NotNull(BreedData.instance.CombineSpecies(first, second));
 			}
+		}
+
+		[Fact]
+		public void TheHatchedBabyStaysOnTheFloorsTile()
+		{
+			string log = JobGame.Capture(() =>
+			{
+				// A room dug at row 2 from the den's entrance (column 3).
+				FSMBunny digger = BunnySpawner.instance.SpawnBunny(new BunnySpawnProps { name = "Digger", tilePos = new Vector2(3, 1), bunnyDefID = DenGame.PeckDef, experience = 100, energy = 20f });
+				var room = new List<ZoneGridElement>();
+				for (int x = 3; x <= 7; x++)
+				{
+					room.Add(Zone.instance.GetTile(x, 2));
+					Zone.instance.TagTileForDig(room[room.Count - 1], true);
+				}
+				Assert.True(HostRunner.RunUntil(() => room.TrueForAll(t => t.digState != DigStateEnum.Filled), 60f, false));
+				// The floor and its egg as the save loader puts them back, at the end of the room the digger is not at.
+				var tile = new Vector2(digger.transform.position.x > 5f ? 4 : 6, 2);
+				var floor = (DanceFloor)FurnitureSpawner.instance.SpawnFurniture(new FurnitureSpawnProps { furnitureDefID = BreedTests.DanceFloorDef, tilePos = tile, rotation = Quaternion.identity });
+				Egg egg = EggSpawner.instance.SpawnEgg(new EggSpawnProps { tilePos = tile, breedSpeciesID = "0x512bd78f001c0031" });
+				floor.attachEggToDanceFloor(egg);
+				egg.name = "RoomEgg";
+				HostRunner.Run(0.5f, false);
+				int items = PlayerData.instance.inventoryItemList.Count;
+				var before = new HashSet<FSMBunny>(Zone.instance.bunniesGroup.GetComponentsInChildren<FSMBunny>());
+				JobGame.Look(egg.transform.position);
+				for (int i = 0; i < 3; i++)
+					Assert.True(JobGame.Tap(egg.name));
+				HostRunner.Run(5f, false);
+				FSMBunny baby = Assert.Single(Zone.instance.bunniesGroup.GetComponentsInChildren<FSMBunny>(), b => !before.Contains(b));
+				Assert.Equal((Vector2)floor.transform.position, (Vector2)baby.transform.position);
+				Assert.Equal(items, PlayerData.instance.inventoryItemList.Count);
+			});
+			Assert.DoesNotContain("Exception", log);
 		}
 	}
 }
