@@ -535,6 +535,10 @@ public class PlayerData : MonoBehaviour
 			InventoryItem item = new InventoryItem();
 			item.itemDef = def;
 			item.ownedNumber = 1;
+			if (def.itemType == InventoryType.Bunny)
+			{
+				item.bunnyName = BreedData.instance.GetSpeciesDefWithID(def.bunnySpeciesID).GetRandomName();
+			}
 			item.Init(guid);
 			inventoryItemList.Add(item);
 		}
