@@ -94,7 +94,7 @@ namespace Host
 			};
 			var fx = root.Find("FXManager").GetComponent<FXManager>();
 			foreach (string name in new[] { "Bunny_Level_Up", "Bunny_Dust_Cloud", "Furniture_Dust_Cloud", "Dig_Down", "Tile_Explode", "SleepyZ",
-				"Portal", "Portal_Burst", "Coin_Explode", "HUD_Icon", "BuyItem" })
+				"Portal", "Portal_Burst", "Coin_Explode", "HUD_Icon", "BuyItem", "Chew_Carrot(Clone)", "Chew_Lettuce(Clone)" })
 				fx.fxList.Add(new FXEffectItem { name = name, particleSystemPrefab = Prefab<ParticleSystem>("FX_" + name).gameObject });
 
 			var tutorial = root.Find("TutorialManager").GetComponent<TutorialManager>();

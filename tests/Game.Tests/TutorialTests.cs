@@ -163,6 +163,8 @@ namespace Game.Tests
 				Assert.True(Play(() => State == "DigDenEnd", 5f), "state " + State);
 			});
 			Assert.False(log.Contains("Exception"), log.Substring(Math.Max(0, log.IndexOf("Exception") - 1500)));
+			// The chew effect of the carrots Peck ate is in the FX list.
+			Assert.DoesNotContain("Not found", log);
 		}
 	}
 
