@@ -19,6 +19,7 @@ public class Collectible : Touchable
 	{
 		guid = inGuid >= 1 ? inGuid : MonoSingletonNoCreate<NetworkControl>.instance.guidControl.requestGUID("normal");
 		serializer = new DeltaRemoteSerializable<GemState>(this);
+		GemStateDataControl.instance.dataManager.addChild(this);
 		touchUsingHUDCamera = false;
 		TouchRegister(usesTouchLayerName);
 	}

@@ -1,7 +1,9 @@
+using System.Collections.Generic;
+using BVModels;
 using UnityEngine;
 
 /// <summary>
-/// Places gems randomly at the first init, plus rare and frequent drop helpers.
+/// Puts the saved gems back and places gems randomly at the first init, plus rare and frequent drop helpers.
 /// </summary>
 public class GemSpawner : MonoSingleton<GemSpawner> {	
 	private Zone zone;
@@ -26,6 +28,11 @@ public class GemSpawner : MonoSingleton<GemSpawner> {
 			_initted = true;
 			
 			zone = Zone.instance;
+			
+			// The gems saved lying in the den come back first.
+			foreach (GemState gem in new List<GemState>(GemStateDataControl.instance.dataManager.voItems.serializableItems.Values)) {
+				SpawnGem(new Vector2(gem.position.x, gem.position.y * -1), gem.gemId, gem.guid);
+			}
 			
 			if (gemSpawnBonus && MonoSingleton<TutorialManager>.instance.IsMainTutorialCompleted()) {
 				// Picks between 2 and 14 gems; the upper bound is exclusive.

@@ -283,6 +283,11 @@ public class InitControl : MonoSingleton<InitControl>
 			ServerMessagesControl.instance.RequestParseMessages(delegate() {
 				initReturn(null);
 			}, false);
+		} else if (!hasInitted("gems")) {
+			// After the server messages, which may give the gem bonus.
+			GemSpawner.instance.init (delegate() {
+				initReturn(null);
+			});
 		} else if (!hasInitted ("sequentialPopups")) {
 
 			SequentialPopupManager.instance.restorePopUps (delegate() {

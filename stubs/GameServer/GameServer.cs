@@ -82,6 +82,15 @@ public sealed class GameServer : IDisposable
 		_gateway.Seed(alias, network, socialId, starGifts);
 	}
 
+	/// <summary>
+	/// For tests, as if a day had passed since each player's last login: the next login is the
+	/// first of a day again.
+	/// </summary>
+	public void PassADay()
+	{
+		_gateway.PassADay();
+	}
+
 	public void Start()
 	{
 		_analytics.Start();

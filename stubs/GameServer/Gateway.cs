@@ -217,6 +217,20 @@ internal sealed class Gateway
 		}
 	}
 
+	public void PassADay()
+	{
+		lock (_lock)
+		{
+			foreach (Account account in _accounts.Values)
+			{
+				if (account.lastBonusDay != DateTime.MinValue)
+				{
+					account.lastBonusDay = account.lastBonusDay.AddDays(-1);
+				}
+			}
+		}
+	}
+
 	// True when a social account was linked now: the reply then carries the player's identities.
 	private bool ApplySeeds(Account player)
 	{
@@ -272,6 +286,7 @@ internal sealed class Gateway
 			player.bonusDay = player.lastBonusDay == DateTime.UtcNow.Date.AddDays(-1) ? player.bonusDay % DailyBonusDays + 1 : 1;
 			player.lastBonusDay = DateTime.UtcNow.Date;
 			Queue(player, ClientMessageTypeEnum.MESSAGE_TYPE_DAILY_BONUS, new Dictionary<string, object> { { "cMBl", player.bonusDay } });
+			Queue(player, ClientMessageTypeEnum.MESSAGE_TYPE_GEM_BONUS, new Dictionary<string, object>());
 		}
 	}
 

@@ -1,0 +1,81 @@
+using BVModels;
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>Issue 14: the gem bonus that a day's first login brings scatters gems in the den; a tap collects one,
+	/// the gems lying there are saved and back after a restart.</summary>
+	public class GemBonusTests : IClassFixture<JobGame>
+	{
+		readonly JobGame _game;
+
+		public GemBonusTests(JobGame game)
+		{
+			_game = game;
+			game.AssertLoaded();
+		}
+
+		static Transform Gems => GemSpawner.instance.gemGroup;
+
+		// Quits (which saves) and starts again from the same data folder; on a new day the daily bonus comes and is closed.
+		void Restart(bool newDay)
+		{
+			HostRunner.Stop();
+			if (newDay)
+				_game.server.PassADay();
+			HostRunner.Start(_game.dataPath, _game.server);
+			Assert.True(JobGame.RunUntilFullyLoaded());
+			if (newDay)
+			{
+				Assert.True(HostRunner.RunUntil(() => JobGame.Shown("Daily_Bonus"), 10f));
+				JobGame.Press("Daily_Bonus", "Hide");
+			}
+		}
+
+		static List<Vector3> Lying()
+		{
+			var list = new List<Vector3>();
+			foreach (Transform gem in Gems)
+				list.Add(gem.position);
+			list.Sort((a, b) => a.x != b.x ? a.x.CompareTo(b.x) : a.y.CompareTo(b.y));
+			return list;
+		}
+
+		[Fact]
+		public void NextDaysBonusGemsAreCollectedByATapAndTheOthersSurviveARestart()
+		{
+			string log = JobGame.Capture(() =>
+			{
+				// The first day's bonus came before the tutorial was done, which it waits for.
+				int before = Gems.childCount;
+				Restart(true);
+				Assert.InRange(Gems.childCount - before, 2, 14);
+
+				Collectible gem = Gems.GetChild(0).GetComponent<Collectible>();
+				int gems = PlayerData.instance.gems;
+				JobGame.Look(gem.transform.position);
+				EngineHost.Touch(JobGame.WorldScreen(gem.GetComponent<Collider>().bounds.center));
+				HostRunner.Run(0.2f, false);
+				Assert.Equal(gems + gem.gemValue, PlayerData.instance.gems);
+				Assert.True(gem == null);
+
+				List<Vector3> left = Lying();
+				Restart(false);
+				Assert.Equal(left, Lying());
+			});
+			Assert.DoesNotContain("Exception", log);
+		}
+
+		[Fact]
+		public void AGemDroppedAfterTheLoadIsInTheSave()
+		{
+			GemSpawner.instance.SpawnGem(new Vector2(15f, 0f), 1);
+			Collectible gem = Gems.GetChild(Gems.childCount - 1).GetComponent<Collectible>();
+			GemState saved = ((GlobalDataManager)GlobalDataControl.instance.dataManager).collectState().gameData.gemList.serializableItems[gem.guid];
+			Assert.Equal(1, saved.gemId);
+			Assert.Equal(new Vector2(15f, 0f), new Vector2(saved.position.x, saved.position.y));
+		}
+	}
+}
