@@ -144,13 +144,14 @@ namespace Host
 		// The layers that the HUD camera draws (HUDCamera.SetLayerMode); the den camera draws the rest.
 		static readonly string[] HudLayers = { "HUD", "HUDSplash", "HUDHideInViewport", "DenVisit" };
 
-		/// <summary>Where the camera that draws this object shows it: its collider's centre, or its position.</summary>
+		/// <summary>Where the camera that draws this object shows it: the middle of its collider's front, or its position.</summary>
 		public static Vector2 ScreenPoint(GameObject go)
 		{
 			Camera cam = Array.IndexOf(HudLayers, LayerMask.LayerToName(go.layer)) >= 0 ? MonoSingletonNoCreate<InputManager>.instance.hud_Camera
 				: MonoSingletonNoCreate<Camera_Underground>.instance.cam;
 			var collider = go.GetComponent<Collider>();
-			Vector3 p = cam.WorldToScreenPoint(collider != null ? collider.bounds.center : go.transform.position);
+			Bounds b = collider != null ? collider.bounds : new Bounds(go.transform.position, Vector3.zero);
+			Vector3 p = cam.WorldToScreenPoint(new Vector3(b.center.x, b.center.y, b.min.z));
 			return new Vector2(p.x, p.y);
 		}
 

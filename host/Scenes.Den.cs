@@ -93,7 +93,7 @@ namespace Host
 			var floor = Add<DanceFloor>(Obj("DanceFloor", null, default, 12));
 			floor.usesTouchLayerName = "Furniture";
 			floor.touchUsingHUDCamera = false;
-			floor.GetComponent<BoxCollider>().size = new Vector3(1.8f, 0.76f, FurnitureDepth);
+			FurnitureCollider(floor, 1.8f, 0.76f);
 			floor.furnitureMesh = Template("DanceFloor_Mesh");
 			floor.furnitureMesh.AddComponent<MeshRenderer>();
 			floor.interactive = true;

@@ -122,8 +122,14 @@ namespace Host
 			gem.gameObject.layer = 14;
 		}
 
-		// As deep as the art: a bunny dragged over a piece looks for it with a ray at FSMBunny.furnitureDepth (z 2).
-		const float FurnitureDepth = 5f;
+		// A piece's collider: its front where a tap meets it (z -0.5), deep enough behind for the ray that a bunny dragged
+		// over it casts down at FSMBunny.furnitureDepth (z 2).
+		static void FurnitureCollider(Component piece, float width, float height)
+		{
+			var box = piece.GetComponent<BoxCollider>();
+			box.size = new Vector3(width, height, 5f);
+			box.center = new Vector3(0f, 0f, 2f);
+		}
 
 		static void FurniturePrefab(string name, System.Type type, bool mine)
 		{
@@ -132,7 +138,7 @@ namespace Host
 			f.touchUsingHUDCamera = false;
 			f.draggable = true;
 			// Clear of the floor collider at the bottom of the tile (top at y -0.387), which a drop may not overlap.
-			f.GetComponent<BoxCollider>().size = mine ? new Vector3(1.8f, 1.8f, FurnitureDepth) : new Vector3(0.9f, 0.76f, FurnitureDepth);
+			FurnitureCollider(f, mine ? 1.8f : 0.9f, mine ? 1.8f : 0.76f);
 			f.furnitureMesh = Template(name + "_Mesh");
 			f.furnitureMesh.AddComponent<MeshRenderer>();
 			f.interactive = true;

@@ -41,7 +41,7 @@ namespace Game.Tests
 			Assert.True(Zone.instance.popup_Breed_Start.shown);
 			int gems = PlayerData.instance.gems;
 			DenGame.Press("Object_BreedStart", "BreedStart");
-			Assert.Equal(DanceFloorStateEnum.Breeding, floor.state);
+			Assert.True(DanceFloorStateEnum.Breeding == floor.state, JobGame.ShownPopups());
 			return gems;
 		}
 
@@ -83,20 +83,38 @@ namespace Game.Tests
 			Assert.DoesNotContain("Exception", log);
 		}
 
+		// Every BreedStart of a meadow and a desert bunny (a pair whose combo rolls its outcomes) starts a breeding;
+		// cancelled, it keeps the gems and leaves the dancers ready.
 		[Fact]
-		public void CancelKeepsTheGemsAndTheDancersReady()
+		public void EveryBreedStartBreedsAndCancelKeepsTheGemsAndTheDancersReady()
 		{
 			DanceFloor floor = FloorWithDancers(11, out _, out _);
 			int fetuses = Zone.instance.numFetusesInWorld;
-			StartBreeding(floor);
-			int gems = PlayerData.instance.gems;
-			Assert.Equal(fetuses + 1, Zone.instance.numFetusesInWorld);
-			GameStart.Tap(floor.name);
-			DenGame.Press("Object_Breeding", "BreedStop");
-			Assert.Equal(DanceFloorStateEnum.BreedStart, floor.state);
-			Assert.Equal(gems, PlayerData.instance.gems);
-			Assert.Equal(fetuses, Zone.instance.numFetusesInWorld);
-			Assert.Equal("-1", floor.speciesId);
+			for (int i = 0; i < 5; i++)
+			{
+				StartBreeding(floor);
+				int gems = PlayerData.instance.gems;
+				Assert.Equal(fetuses + 1, Zone.instance.numFetusesInWorld);
+				GameStart.Tap(floor.name);
+				DenGame.Press("Object_Breeding", "BreedStop");
+				Assert.Equal(DanceFloorStateEnum.BreedStart, floor.state);
+				Assert.Equal(gems, PlayerData.instance.gems);
+				Assert.Equal(fetuses, Zone.instance.numFetusesInWorld);
+				Assert.Equal("-1", floor.speciesId);
+			}
+		}
+
+		[Fact]
+		public void EachCombosOutcomesAddUpAndEveryPairBreedsASpecies()
+		{
+			foreach (BreedSpeciesDef first in BreedData.instance.speciesDefs)
+			{
+				foreach (BreedSpeciesCombo combo in first.combos)
+					Assert.Equal(100f, combo.primarySpeciesPercentage + combo.secondarySpeciesPercentage + combo.tertiarySpeciesPercentage + combo.quaternarySpeciesPercentage);
+				foreach (BreedSpeciesDef second in BreedData.instance.speciesDefs)
+					for (int i = 0; i < 20; i++)
+						Assert.NotNull(BreedData.instance.CombineSpecies(first, second));
+			}
 		}
 	}
 }

@@ -10,6 +10,17 @@ namespace Game.Tests
 	{
 		public const string PeckDef = "0x512bd78f001c002b", CactusDef = "0x512bd78f001c002d", CarrotDef = "0x512bd78f001c0120";
 
+		/// <summary>Two levels up by the debug menu's cheat: room in the den (LevelChart's BunnyCount) for the tests' bunnies.</summary>
+		public DenGame()
+		{
+			if (!fullyLoaded)
+				return;
+			Tap("objectDebug");
+			Press("Debug", "Level:Plus");
+			Press("Debug", "Level:Plus");
+			Press("Debug", "Hide");
+		}
+
 		/// <summary>A bunny placed in the den as the save loader places one.</summary>
 		public static FSMBunny Spawn(string name, int x, int y, int experience = 0, float energy = 5f, string defID = PeckDef)
 		{

@@ -165,6 +165,8 @@ namespace Game.Tests
 				Assert.True(Play(() => State == "GemCollect", 5f), "state " + State + ", Peck " + DenGame.State(fsmPeck) + " " + JobGame.ShownPopups());
 			});
 			JobGame.AssertNoException(log);
+			// The chew effect of the carrots Peck ate is in the FX list.
+			Assert.DoesNotContain("Not found", log);
 		}
 	}
 
