@@ -365,7 +365,9 @@ public class Popup : ButtonResponder
 						if (cAlpha > toAlpha) {
 								cAlpha = toAlpha;
 						}
-				} else if (cAlpha > toAlpha) {
+				} else if (cAlpha > toAlpha || (shown && toAlpha <= 0)) {
+						// A hide that came before any fade-in (shown in the same frame) has no alpha
+						// to fade down from, and still ends in InstantHide.
 						cAlpha -= alphaSpeed * Time.deltaTime;
 						if (cAlpha < toAlpha) {
 								cAlpha = toAlpha;

@@ -10,22 +10,49 @@ namespace Game.Tests
 	{
 		public AccountTests(JobGame game) => game.AssertLoaded();
 
+		/// <summary>Settings → Main Menu: the switch-user list, once the den is left.</summary>
+		internal static Popup_Switch_Accounts OpenList()
+		{
+			Assert.True(JobGame.Tap("settingsBtn"));
+			JobGame.Press("Settings", "MainMenu");
+			var list = (Popup_Switch_Accounts)JobGame.Popup("MM_Switch_User");
+			Assert.True(HostRunner.RunUntil(() => list.shown && !SceneControl.gameFullyLoaded, 20f, false));
+			return list;
+		}
+
+		internal static Button_SwitchUserItem[] Rows(Popup_Switch_Accounts list) => list.scroller.buttonsGroup.GetComponentsInChildren<Button_SwitchUserItem>();
+
 		[Fact]
 		public void SettingsMainMenuListsTheSaveAndPlaysIt()
 		{
 			string log = JobGame.Capture(() =>
 			{
 				int stars = PlayerData.instance.stars;
-				Assert.True(JobGame.Tap("settingsBtn"));
-				JobGame.Press("Settings", "MainMenu");
-				var list = (Popup_Switch_Accounts)JobGame.Popup("MM_Switch_User");
-				Assert.True(HostRunner.RunUntil(() => list.shown && !SceneControl.gameFullyLoaded, 20f, false));
-				Button_SwitchUserItem save = Assert.Single(list.scroller.buttonsGroup.GetComponentsInChildren<Button_SwitchUserItem>());
+				Button_SwitchUserItem save = Assert.Single(Rows(OpenList()));
 				Assert.StartsWith(JobGame.PlayerName + "_", save.name);
 				JobGame.Press(save, "Play");
 				Assert.True(HostRunner.RunUntil(() => SceneControl.gameFullyLoaded, 20f, false));
 				Assert.Equal(JobGame.PlayerName, UserControl.saveAliasOfCurrentPlayer);
 				Assert.Equal(stars, PlayerData.instance.stars);
+			});
+			Assert.DoesNotContain("Exception", log);
+		}
+
+		/// <summary>Settings → Account, link with nobody signed in: Game Center's login fails at once and tells
+		/// nothing; Facebook's shows the log-out notice. The loading spinner shown for the login is gone either way.</summary>
+		[Fact]
+		public void LinkingWithNobodySignedInLeavesNoSpinnerUp()
+		{
+			string log = JobGame.Capture(() =>
+			{
+				Assert.True(JobGame.Tap("settingsBtn"));
+				JobGame.Press("Settings", "Account");
+				JobGame.Press("Settings_Account_Android", "GCLink");
+				Assert.Equal("Settings_Account_Android", JobGame.ShownPopups());
+				JobGame.Press("Settings_Account_Android", "FBLink");
+				Assert.Equal("MM_Notice_LogOut, Settings_Account_Android", JobGame.ShownPopups());
+				JobGame.Press("MM_Notice_LogOut", "Hide");
+				JobGame.Press("Settings_Account_Android", "Hide");
 			});
 			Assert.DoesNotContain("Exception", log);
 		}
