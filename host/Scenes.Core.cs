@@ -45,7 +45,7 @@ namespace Host
 		{
 			[typeof(Popup_OK_Dialog)] = "Close", [typeof(Popup_YesNo_Dialog)] = "Yes No", [typeof(Popup_Tutorial_Dialog)] = "OK Close",
 			[typeof(Popup_New_User)] = "Name Play Existing", [typeof(Popup_Existing_User)] = "Facebook GameCenter",
-			[typeof(Popup_Switch_Accounts)] = "Edit", [typeof(Popup_Conflicting_States)] = "Select:State1 Select:State2",
+			[typeof(Popup_Switch_Accounts)] = "Edit NewUser", [typeof(Popup_Conflicting_States)] = "Select:State1 Select:State2",
 			[typeof(Popup_Breed_Start)] = "BreedStart Track:1 Track:2", [typeof(Popup_Breeding)] = "BreedStop FinishNowConfirmation",
 			[typeof(Popup_Buddy_Items)] = "FB_Invite FB_Like FB_Login Visit_Random", [typeof(Popup_Bunny_Birth)] = "FBShare",
 			[typeof(Popup_Bunny_Card)] = "BunnyTap Description EditName HabitatDescription Hide NextBunny PrevBunny ReturnToInventory Sell",

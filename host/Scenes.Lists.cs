@@ -43,11 +43,17 @@ namespace Host
 				// Pulled up off the bar into the den.
 				b.draggable = true;
 			});
-			((Popup_Switch_Accounts)popups["Popup_MM_Switch_User"]).buttonTemplate = ListButton<Button_SwitchUserItem>("Button_SwitchUserItem", b =>
+			var switchUser = (Popup_Switch_Accounts)popups["Popup_MM_Switch_User"];
+			switchUser.buttonTemplate = ListButton<Button_SwitchUserItem>("Button_SwitchUserItem", b =>
 			{
 				Action(Add<Button>(b.buttonPlay), "Play", b);
 				Action(Add<Button>(b.buttonDelete), "Delete", b);
 			});
+			// Its own buttons along its top, clear of those of the Delete question, which opens over it on the splash's
+			// touch layer (checked after the HUD's).
+			int slot = 4;
+			foreach (string action in new[] { "Hide", "Edit", "NewUser" })
+				ActionButton(switchUser, action).transform.localPosition = HudGrid(slot++, true);
 
 			var levelUp = (Popup_Level_Up)popups["Popup_Level_Up"];
 			levelUp.buttonTemplate = ListButton<Button_LevelUpItem>("Button_LevelUpItem", b => Add<MeshFilter>(b.iconDecoration));
@@ -93,13 +99,14 @@ namespace Host
 			bar.movesIn = true;
 			bar.buttonClose.transform.localPosition = new Vector3(0f, 130f, -2f);
 
-			// The buy popup and the dialogs stack over the popup that opened them instead of replacing it, in front of it.
+			// The buy popup, the new-player popup (over the switch-user list, which its Play hides) and the dialogs stack over the
+			// popup that opened them instead of replacing it, in front of it.
 			HUDManager hud = category.transform.parent.GetComponent<HUDManager>();
 			foreach (HUDPopupItem item in hud.popupList)
-				if (Array.IndexOf(new[] { "Store_Buy_Item", "OK_Dialog", "Warning", "No_OK_Dialog", "Generic_Dialog", "Bunny_Description", "YesNo_Dialog" }, item.name) >= 0)
+				if (Array.IndexOf(new[] { "Store_Buy_Item", "MM_New_User_First_Start", "OK_Dialog", "Warning", "No_OK_Dialog", "Generic_Dialog", "Bunny_Description", "YesNo_Dialog" }, item.name) >= 0)
 				{
 					item.hidesUI = false;
-					item.popupPrefab.transform.localPosition = new Vector3(0f, 0f, item.name == "Store_Buy_Item" ? -20f : -40f);
+					item.popupPrefab.transform.localPosition = new Vector3(0f, 0f, item.name == "Store_Buy_Item" || item.name == "MM_New_User_First_Start" ? -20f : -40f);
 				}
 
 			// The dig bar closes at once, so that its exit (interact mode back to normal) comes before the bar it opens.

@@ -113,7 +113,7 @@ public class MainMenuSceneControl : BaseSceneControl
 		}
 	}
 
-	private void SetupMainMenu(GlobalStateSaveData saveFile)
+	public void SetupMainMenu(GlobalStateSaveData saveFile)
 	{
 		groupMainMenuButtons = HUDManager.instance.GetSceneItemPrefabWithName ("MainMenuButtons");
 		mainMenuButtons = groupMainMenuButtons.GetComponent<HUD_MainMenu_Buttons> ();

@@ -23,11 +23,10 @@ public class Popup_Switch_Accounts : Popup
 	public override void Hide()
 	{
 		base.Hide();
-		GameObject mainMenuButtons = HUDManager.instance.GetSceneItemPrefabWithName("MainMenuButtons");
-		if (mainMenuButtons != null)
-		{
-			mainMenuButtons.SetActive(true);
-		}
+		// The front shows the last played save, another one once the shown save is deleted here, or
+		// the new-player popup when none is left.
+		MainMenuSceneControl scene = (MainMenuSceneControl)SceneControl.GetSceneControl(TTScene.MainMenu);
+		scene.SetupMainMenu(SaveLoadManager.instance.getSaveDataOfLastPlayedUser());
 	}
 
 	public override void UpdateUI()
@@ -44,6 +43,11 @@ public class Popup_Switch_Accounts : Popup
 		{
 			editMode = !editMode && GetAccountCount() > 0;
 			UpdateUI();
+		}
+		else if (inAction == "NewUser")
+		{
+			((Popup_New_User)HUDManager.instance.GetPopupPrefabWithName("MM_New_User_First_Start")).isFirstPlay = false;
+			HUDManager.instance.ShowPopup("MM_New_User_First_Start");
 		}
 		base.ButtonRelease(inAction);
 	}

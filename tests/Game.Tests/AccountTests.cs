@@ -57,4 +57,46 @@ namespace Game.Tests
 			Assert.DoesNotContain("Exception", log);
 		}
 	}
+
+	/// <summary>A second player on the device, made from the switch-user list.</summary>
+	public class NewPlayerTests : IClassFixture<JobGame>
+	{
+		public NewPlayerTests(JobGame game) => game.AssertLoaded();
+
+		/// <summary>The list's New Player makes Carol; both players are played from the list; deleting both
+		/// leaves the first-play popup, not the menu's front.</summary>
+		[Fact]
+		public void SecondPlayerFromTheListThenBothDeleted()
+		{
+			string log = JobGame.Capture(() =>
+			{
+				Popup_Switch_Accounts list = AccountTests.OpenList();
+				JobGame.Press(list, "NewUser");
+				Popup newPlayer = JobGame.Popup("MM_New_User_First_Start");
+				Assert.Equal("Make New Player", newPlayer.titleLabel.text);
+				Assert.True(JobGame.Tap("buttonName") && HostRunner.Type("Carol") && JobGame.Tap("buttonPlay"));
+				Assert.True(JobGame.RunUntilFullyLoaded());
+				foreach (string name in new[] { JobGame.PlayerName, "Carol" })
+				{
+					JobGame.Press(Assert.Single(AccountTests.Rows(AccountTests.OpenList()), r => r.name.StartsWith(name + "_")), "Play");
+					Assert.True(JobGame.RunUntilFullyLoaded());
+					Assert.Equal(name, UserControl.saveAliasOfCurrentPlayer);
+				}
+
+				list = AccountTests.OpenList();
+				JobGame.Press(list, "Edit");
+				for (int left = 2; left > 0; left--)
+				{
+					JobGame.Press(AccountTests.Rows(list)[0], "Delete");
+					JobGame.Press("YesNo_Dialog", "Yes");
+					Assert.Equal(left - 1, AccountTests.Rows(list).Length);
+				}
+				JobGame.Press(list, "Hide");
+				Assert.Equal("MM_New_User_First_Start", JobGame.ShownPopups());
+				Assert.Equal("Welcome to Tunnel Town!", newPlayer.titleLabel.text);
+				Assert.Null(GameObject.Find("MainMenuButtons"));
+			});
+			Assert.DoesNotContain("Exception", log);
+		}
+	}
 }
