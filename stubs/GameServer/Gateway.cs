@@ -26,6 +26,8 @@ internal sealed class Gateway
 	// Seeded by a test: social accounts (network, id) and star gifts to hand to the player with that alias.
 	private readonly Dictionary<string, string[]> _pendingLinks = new Dictionary<string, string[]>();
 	private readonly Dictionary<string, int> _pendingStarGifts = new Dictionary<string, int>();
+	// The player who last logged in on each device (stSD): a visit's token holds a new local id, not the visitor's.
+	private readonly Dictionary<string, Account> _lastLogins = new Dictionary<string, Account>();
 	private int _nextId = 1;
 
 	private sealed class Reply
@@ -92,10 +94,13 @@ internal sealed class Gateway
 			case "li":
 			case "ca":
 			case "ali":
+				_lastLogins[Field(form, "stSD")] = player;
 				Login(form, player, reply);
 				break;
 			case "vb":
-				Visit(request, reply);
+				Account viewer;
+				_lastLogins.TryGetValue(Field(form, "stSD"), out viewer);
+				Visit(request, viewer, reply);
 				break;
 			case "sd":
 				player.save = Field(form, "b");
@@ -276,20 +281,19 @@ internal sealed class Gateway
 	}
 
 	/// <summary>
-	/// A buddy's den, or for "randomburrow" any other den with a save. The save is keyed by the den
-	/// owner's bvId, which goes in the stST token.
+	/// A buddy's den, or for "randomburrow" any den with a save but the visitor's. The save is keyed
+	/// by the den owner's bvId, which goes in the stST token.
 	/// </summary>
-	private void Visit(Dictionary<string, object> request, Reply reply)
+	private void Visit(Dictionary<string, object> request, Account viewer, Reply reply)
 	{
 		string network = Value(request, "dSiNet");
 		string socialId = Value(request, "dSiD");
 		Account den = null;
 		if (socialId == RandomBurrow)
 		{
-			string viewer = Value(request, "pN");
 			foreach (Account account in _accounts.Values)
 			{
-				if (account.save != null && account.alias != viewer)
+				if (account.save != null && account != viewer)
 				{
 					den = account;
 				}

@@ -106,6 +106,20 @@ namespace Game.Tests
 			Assert.Equal(myStars, PlayerData.instance.stars);
 		}
 
+		/// <summary>The buddy list's random visit goes to a den with a save other than the player's own.</summary>
+		[Fact]
+		public void RandomVisitShowsAnotherPlayersDen()
+		{
+			string me = _world.current;
+			Assert.True(GameStart.Tap("buddyListBtn"));
+			JobGame.Press("Buddy_List", "Visit_Random");
+			Assert.True(HostRunner.RunUntil(() => !SceneControl.gameFullyLoaded, 5f) && GameStart.RunUntilFullyLoaded());
+			Assert.True(UserControl.IsVisitingBuddy);
+			Assert.Equal(me == "Bob" ? "Alice" : "Bob", MonoSingleton<HUD_TopBar>.instance.labelName.text);
+			Assert.True(GameStart.Tap("buttonGoHome"));
+			Assert.True(HostRunner.RunUntil(() => !SceneControl.gameFullyLoaded, 5f) && GameStart.RunUntilFullyLoaded());
+		}
+
 		/// <summary>The analytics job: the server turned recording on at login; opening the buddy list is a
 		/// record, sent by the timed AnalyticsControl.saveData as seven lines to the server's socket.</summary>
 		[Fact]
