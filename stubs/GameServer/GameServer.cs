@@ -74,6 +74,14 @@ public sealed class GameServer : IDisposable
 	}
 
 	/// <summary>
+	/// Every log entry received in the "me" batches so far (one line each).
+	/// </summary>
+	public IReadOnlyList<string> MetricsLines
+	{
+		get { return _gateway.MetricsLines; }
+	}
+
+	/// <summary>
 	/// For tests, as if done elsewhere: the player with this alias gets a linked social account
 	/// (network null: none) and star gifts to share, handed over at that player's next login.
 	/// </summary>

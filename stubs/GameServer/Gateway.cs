@@ -28,6 +28,8 @@ internal sealed class Gateway
 	private readonly Dictionary<string, int> _pendingStarGifts = new Dictionary<string, int>();
 	// The player who last logged in on each device (stSD): a visit's token holds a new local id, not the visitor's.
 	private readonly Dictionary<string, Account> _lastLogins = new Dictionary<string, Account>();
+	// The log entries of the "me" batches, one line each.
+	private readonly List<string> _metricsLines = new List<string>();
 	private int _nextId = 1;
 
 	private sealed class Reply
@@ -149,6 +151,12 @@ internal sealed class Gateway
 			case "vg":
 				reply.j = new List<object> { new Dictionary<string, object> { { "gVr", VerifyGifts(request, player) } } };
 				break;
+			case "me":
+				foreach (object line in (List<object>)request["batch"])
+				{
+					_metricsLines.Add((string)line);
+				}
+				break;
 			case "sSsS":
 				bool available = player.lastScreenshotAwardDay < DateTime.UtcNow.Date;
 				reply.J["sABi"] = available ? 1 : 0;
@@ -205,6 +213,17 @@ internal sealed class Gateway
 		}
 		_accounts[account.bvId] = account;
 		return account;
+	}
+
+	public List<string> MetricsLines
+	{
+		get
+		{
+			lock (_lock)
+			{
+				return new List<string>(_metricsLines);
+			}
+		}
 	}
 
 	public void Seed(string alias, string network, string socialId, int starGifts)
@@ -271,7 +290,7 @@ internal sealed class Gateway
 			reply.J["stSD"] = WWW.EscapeURL(player.saveDeviceId);
 		}
 		reply.idSAccs = Identities(player);
-		Queue(player, ClientMessageTypeEnum.MESSAGE_TYPE_SYSTEM_PROPERTIES, new Dictionary<string, object> { { "afA", true } });
+		Queue(player, ClientMessageTypeEnum.MESSAGE_TYPE_SYSTEM_PROPERTIES, new Dictionary<string, object> { { "afA", true }, { "mfA", true } });
 		if (player.lastBonusDay < DateTime.UtcNow.Date)
 		{
 			player.bonusDay = player.lastBonusDay == DateTime.UtcNow.Date.AddDays(-1) ? player.bonusDay % DailyBonusDays + 1 : 1;

@@ -84,6 +84,17 @@ namespace Game.Tests
 			Assert.Equal(1, Owned("Lamp"));
 		}
 
+		/// <summary>The log job: the server turned metrics on at login; a purchase is a currency entry, sent in the
+		/// timed "me" batch.</summary>
+		[Fact]
+		public void PurchaseReachesTheServersLog()
+		{
+			Assert.Null(Buy("Furnishing", "DanceFloor"));
+			string player = "currency|" + UserControl.bvIdOfCurrentPlayer + "|", spend = "|Gems|-10|" + PlayerData.instance.gems + "|Store|Furniture|" + BreedTests.DanceFloorDef;
+			Assert.True(HostRunner.RunUntil(() => _game.server.MetricsLines.Any(l => l.StartsWith(player) && l.EndsWith(spend)), 250f, false),
+				string.Join("\n", _game.server.MetricsLines));
+		}
+
 		[Fact]
 		public void ItemAboveThePlayersLevelIsRefused()
 		{
