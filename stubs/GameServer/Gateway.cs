@@ -26,6 +26,10 @@ internal sealed class Gateway
 	// Seeded by a test: social accounts (network, id) and star gifts to hand to the player with that alias.
 	private readonly Dictionary<string, string[]> _pendingLinks = new Dictionary<string, string[]>();
 	private readonly Dictionary<string, int> _pendingStarGifts = new Dictionary<string, int>();
+	// The player who last logged in on each device (stSD): a visit's token holds a new local id, not the visitor's.
+	private readonly Dictionary<string, Account> _lastLogins = new Dictionary<string, Account>();
+	// The log entries of the "me" batches, one line each.
+	private readonly List<string> _metricsLines = new List<string>();
 	private int _nextId = 1;
 
 	private sealed class Reply
@@ -92,10 +96,13 @@ internal sealed class Gateway
 			case "li":
 			case "ca":
 			case "ali":
+				_lastLogins[Field(form, "stSD")] = player;
 				Login(form, player, reply);
 				break;
 			case "vb":
-				Visit(request, reply);
+				Account viewer;
+				_lastLogins.TryGetValue(Field(form, "stSD"), out viewer);
+				Visit(request, viewer, reply);
 				break;
 			case "sd":
 				player.save = Field(form, "b");
@@ -143,6 +150,12 @@ internal sealed class Gateway
 				break;
 			case "vg":
 				reply.j = new List<object> { new Dictionary<string, object> { { "gVr", VerifyGifts(request, player) } } };
+				break;
+			case "me":
+				foreach (object line in (List<object>)request["batch"])
+				{
+					_metricsLines.Add((string)line);
+				}
 				break;
 			case "sSsS":
 				bool available = player.lastScreenshotAwardDay < DateTime.UtcNow.Date;
@@ -200,6 +213,17 @@ internal sealed class Gateway
 		}
 		_accounts[account.bvId] = account;
 		return account;
+	}
+
+	public List<string> MetricsLines
+	{
+		get
+		{
+			lock (_lock)
+			{
+				return new List<string>(_metricsLines);
+			}
+		}
 	}
 
 	public void Seed(string alias, string network, string socialId, int starGifts)
@@ -280,7 +304,7 @@ internal sealed class Gateway
 			reply.J["stSD"] = WWW.EscapeURL(player.saveDeviceId);
 		}
 		reply.idSAccs = Identities(player);
-		Queue(player, ClientMessageTypeEnum.MESSAGE_TYPE_SYSTEM_PROPERTIES, new Dictionary<string, object> { { "afA", true } });
+		Queue(player, ClientMessageTypeEnum.MESSAGE_TYPE_SYSTEM_PROPERTIES, new Dictionary<string, object> { { "afA", true }, { "mfA", true } });
 		if (player.lastBonusDay < DateTime.UtcNow.Date)
 		{
 			player.bonusDay = player.lastBonusDay == DateTime.UtcNow.Date.AddDays(-1) ? player.bonusDay % DailyBonusDays + 1 : 1;
@@ -291,20 +315,19 @@ internal sealed class Gateway
 	}
 
 	/// <summary>
-	/// A buddy's den, or for "randomburrow" any other den with a save. The save is keyed by the den
-	/// owner's bvId, which goes in the stST token.
+	/// A buddy's den, or for "randomburrow" any den with a save but the visitor's. The save is keyed
+	/// by the den owner's bvId, which goes in the stST token.
 	/// </summary>
-	private void Visit(Dictionary<string, object> request, Reply reply)
+	private void Visit(Dictionary<string, object> request, Account viewer, Reply reply)
 	{
 		string network = Value(request, "dSiNet");
 		string socialId = Value(request, "dSiD");
 		Account den = null;
 		if (socialId == RandomBurrow)
 		{
-			string viewer = Value(request, "pN");
 			foreach (Account account in _accounts.Values)
 			{
-				if (account.save != null && account.alias != viewer)
+				if (account.save != null && account != viewer)
 				{
 					den = account;
 				}
