@@ -1515,6 +1515,9 @@ public class FSMTutorial : SimpleState
 		currentStateName = "GemCollect";
 		enterState();
 
+		// The Gem Dig has to be touchable for its gems to be collected.
+		MonoSingleton<TutorialManager>.instance.allowTouchFurniture = true;
+
 		SetWandering(false);
         SetAllowOnTopLevel(false);
 

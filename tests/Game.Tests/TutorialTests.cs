@@ -46,11 +46,10 @@ namespace Game.Tests
 			{
 				if (frames <= 0)
 					return false;
-				Popup p = HUDManager.instance.activePopup;
-				// The level-up popup comes up from the queue without being the active popup.
+				// The guide's dialog, and the level-up popup, come up from the queue, over the active popup or as it.
 				Popup dialog = Array.Find(new[] { "Daily_Bonus", "Level_Up", "Quest_Complete" }, n => GameStart.Shown(n)) is string n ? GameStart.Popup(n) : null;
-				if (p is Popup_Tutorial_Dialog && p.shown)
-					Tap(ChildOf(p, "buttonOK"));
+				if (GameStart.Shown("Tutorial_Dialog"))
+					Tap(ChildOf(GameStart.Popup("Tutorial_Dialog"), "buttonOK"));
 				else if (dialog != null)
 					Tap(ChildOf(dialog, "buttonHide"));
 				else
@@ -163,6 +162,29 @@ namespace Game.Tests
 				Assert.True(Play(() => Fsm.arrow.follow3DTransform == gemDig.transform && Vector3.Distance(cam.parentTransform.position, cam.gameControlledPos) < 0.05f, 10f));
 				DenGame.DragOnto(fsmPeck, gemDig);
 				Assert.True(Play(() => State == "GemCollect", 5f), "state " + State + ", Peck " + DenGame.State(fsmPeck) + " " + JobGame.ShownPopups());
+
+				// Peck mines; once a gem is in, the arrow says to tap the gems: the Gem Dig's popup's Collect pays them.
+				Assert.True(Play(() => Fsm.arrow.follow3DTransform == gemDig.transform && Fsm.arrow.gameObject.activeSelf, 60f), "state " + State + ", gems " + gemDig.currentGems);
+				int gems = PlayerData.instance.gems;
+				// On the mine beside Peck: a tap on a working bunny does nothing until the tutorial is done.
+				Vector2 sp = GameStart.WorldScreen(new Vector3(gemDig.collider.bounds.min.x + 0.3f, gemDig.collider.bounds.max.y - 0.3f, gemDig.collider.bounds.min.z));
+				EngineHost.TouchDown(sp); HostRunner.Frame(false);
+				string dbg = "sp " + sp + " cam " + cam.parentTransform.position + " mine " + gemDig.collider.bounds.center + " layer " + gemDig.gameObject.layer + " reg " + MonoSingletonNoCreate<InputManager>.instance.GetTouchableLayerDef("Furniture").touchables.Contains(gemDig) + " mode " + Zone.instance.interactMode + " dugout " + gemDig.IsMineDugOut() + " enabled " + gemDig.collider.enabled;
+				foreach (TouchableLayerDef d in MonoSingletonNoCreate<InputManager>.instance.touchableLayerDefs) foreach (Touchable t in d.touchables) if (t != null && t.isDown) dbg += " DOWN " + t.name;
+				var lset = (TouchLayerSet)typeof(InputManager).GetField("activeTouchLayerSet", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(MonoSingletonNoCreate<InputManager>.instance);
+				dbg += " set " + lset.name;
+				EngineHost.TouchUp(sp);
+				Assert.True(Play(() => JobGame.Shown("Object_Furniture_Interact"), 2f), JobGame.ShownPopups() + dbg);
+				JobGame.Press("Object_Furniture_Interact", "Collect");
+				Assert.True(PlayerData.instance.gems > gems);
+
+				// The portal brings a Cactus bunny, who walks into the den; the guide talks, then points at the goal log.
+				Assert.True(Play(() => State == "QuestLog", 40f), "state " + State + " " + JobGame.ShownPopups());
+				Assert.True(Play(() => Fsm.arrow.follow2DTransform == HUDManager.instance.leftButtons.questLogBtn.transform && SequentialPopupManager.instance.IsInactive(), 5f));
+				Assert.True(GameStart.Tap("questLogBtn"));
+				Assert.True(JobGame.Shown("Quest_Log"));
+				// The guide's word about the first goal takes the log's place.
+				Assert.True(Play(() => State == "PlantCarrot2", 10f), "state " + State + " " + JobGame.ShownPopups());
 			});
 			JobGame.AssertNoException(log);
 			// The chew effect of the carrots Peck ate is in the FX list.
