@@ -53,6 +53,15 @@ namespace Host
 			Object.DestroyImmediate(tutorial.tutorialFSM.firstPatch.gameObject);
 			tutorial.tutorialFSM.firstPatch = zone.plantPatchesGroup.GetChild(0).GetComponent<PlantPatch>();
 
+			// The market on the ground left of the den, in the tutorial's market view (FSMTutorial.marketCamLoc): tapped, it
+			// opens the shop.
+			var market = Add<StoreButton>(Obj("Market", root, new Vector3(1f, 1.5f, 0f), 14));
+			market.touchUsingHUDCamera = false;
+			market.GetComponent<BoxCollider>().size = new Vector3(1.6f, 1.6f, 1f);
+			foreach (GameObject linked in new[] { tutorial.tutorialFSM.storeModel, tutorial.tutorialFSM.storeModelButton, tutorial.storeModelButton })
+				Object.DestroyImmediate(linked);
+			tutorial.tutorialFSM.storeModel = tutorial.tutorialFSM.storeModelButton = tutorial.storeModelButton = market.gameObject;
+
 			// Veggies (VeggieChart InGamePrefab, GrowingPlantPrefab): a Plant with its mesh, alive and dead parts.
 			foreach (string name in new[] { "Carrot", "Lettuce", "Carrot_Growing", "Lettuce_Growing" })
 				Template<Plant>(name, p =>

@@ -97,9 +97,11 @@ namespace Host
 				fx.fxList.Add(new FXEffectItem { name = name, particleSystemPrefab = Prefab<ParticleSystem>("FX_" + name).gameObject });
 
 			var tutorial = root.Find("TutorialManager").GetComponent<TutorialManager>();
+			// The den the tutorial digs: seven tiles wide (x 1 to 7) and four deep under the surface, around the Gem Dig, with
+			// floor beside it for a dance floor (three tiles wide).
 			tutorial.tutorialFSM.initialDenTiles = new List<Vector2>();
-			for (int i = 0; i < 16; i++)
-				tutorial.tutorialFSM.initialDenTiles.Add(new Vector2(3 + i % 4, 2 + i / 4));
+			for (int i = 0; i < 28; i++)
+				tutorial.tutorialFSM.initialDenTiles.Add(new Vector2(1 + i % 7, 2 + i / 7));
 			var grid = root.Find("GridSelectManager").GetComponent<GridSelectManager>();
 			foreach (string name in new[] { "gridRowPrefab", "gridGroundRowPrefab" })
 			{

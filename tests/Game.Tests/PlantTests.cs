@@ -16,8 +16,8 @@ namespace Game.Tests
 			return null;
 		}
 
-		/// <summary>A finger put down at from and held there (a bunny lifts after a hold), moved up off the bar then on
-		/// to to, and lifted there.</summary>
+		/// <summary>A finger put down at from and held there (a bunny lifts after a hold), pulled straight up off the bar
+		/// (the drag starts past 50 px, the next move picks a pull over a scroll) then on to to, and lifted there.</summary>
 		public static void Drag(Vector2 from, Vector2 to) => Drag(from, () => to);
 
 		/// <summary>As Drag(from, to), the finger following a target that may move, such as a bunny walking.</summary>
@@ -25,9 +25,11 @@ namespace Game.Tests
 		{
 			EngineHost.TouchDown(from);
 			HostRunner.Run(0.5f, false);
+			EngineHost.TouchMove(from + new Vector2(0f, 60f));
+			HostRunner.Frame(false);
 			for (int i = 1; i <= 10; i++)
 			{
-				EngineHost.TouchMove(Vector2.Lerp(from + new Vector2(0f, 60f), to(), (i - 1) / 9f));
+				EngineHost.TouchMove(Vector2.Lerp(from + new Vector2(0f, 90f), to(), (i - 1) / 9f));
 				HostRunner.Frame(false);
 			}
 			EngineHost.TouchUp(to());

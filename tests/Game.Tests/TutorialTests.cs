@@ -97,7 +97,7 @@ namespace Game.Tests
 					TapTile(den[i]);
 				Assert.True(bar.buttonGo.disabled);
 				TapTile(den[den.Count - 1]);
-				Assert.Equal(16, Zone.instance.digTiles.Count);
+				Assert.Equal(den.Count, Zone.instance.digTiles.Count);
 				Assert.False(bar.buttonGo.disabled);
 				TapTile(den[0]);
 				Assert.True(bar.buttonGo.disabled);
@@ -185,6 +185,69 @@ namespace Game.Tests
 				Assert.True(JobGame.Shown("Quest_Log"));
 				// The guide's word about the first goal takes the log's place.
 				Assert.True(Play(() => State == "PlantCarrot2", 10f), "state " + State + " " + JobGame.ShownPopups());
+
+				// More carrots: the patch again, the seeds dragged onto it, grown, picked.
+				Assert.True(Play(() => Fsm.arrow.follow3DTransform == patch.transform && Vector3.Distance(cam.parentTransform.position, cam.gameControlledPos) < 0.05f, 10f));
+				Assert.True(GameStart.Tap(patch.name));
+				Assert.True(Play(() => Fsm.popupInventory.shown && Fsm.popupInventory.managerOption == "SeedPacket", 3f));
+				HostRunner.Run(0.6f, false);
+				GardenGame.Drag(GardenGame.HudScreen(GardenGame.BarButton("CarrotSeeds").transform), GardenGame.WorldScreen(patch.transform.position));
+				Assert.Equal(PlantPatchCurrentState.GrowingPlant, patch.state);
+				Assert.True(Play(() => patch.state == PlantPatchCurrentState.FullGrownPlant, 60f));
+				Assert.True(GameStart.Tap(patch.name));
+				Assert.True(Play(() => State == "HowToShop", 10f), "state " + State + " " + JobGame.ShownPopups());
+
+				// Shopping: the market in the den's view, the furnishing shelf, the dance floor, Buy.
+				Assert.True(Play(() => Fsm.arrow.follow3DTransform == Fsm.storeModel.transform && Fsm.arrow.gameObject.activeSelf, 10f));
+				Assert.True(GameStart.Tap("Market"));
+				Assert.True(Play(() => JobGame.Shown("Shop"), 2f), JobGame.ShownPopups());
+				JobGame.Press("Shop", "Furnishing");
+				var shelf = (Popup_Store_Category)JobGame.Popup("ShopCategory");
+				Assert.True(Play(() => Fsm.arrow.gameObject.activeSelf && Fsm.arrow.follow2DTransform != null && Fsm.arrow.follow2DTransform.parent == shelf.scroller.buttonsGroup, 10f));
+				GameStart.Tap(Fsm.arrow.follow2DTransform.gameObject);
+				Assert.True(Play(() => JobGame.Shown("Store_Buy_Item"), 2f), JobGame.ShownPopups());
+				JobGame.Press("Store_Buy_Item", "Buy");
+				Assert.True(Play(() => State == "FindFurnitureInventory", 10f), "state " + State + " " + JobGame.ShownPopups());
+
+				// Back in the den: decorate, the furniture bar, the dance floor dragged onto the den's floor beside the Gem Dig.
+				Assert.True(Play(() => Fsm.arrow.follow2DTransform == HUDManager.instance.rightButtons.decorateBtn.transform && Fsm.arrow.gameObject.activeSelf, 10f));
+				Assert.True(GameStart.Tap("decorateBtn"));
+				Assert.True(Play(() => Fsm.arrow.follow2DTransform == Fsm.popupModeBarPaint.furnitureButton.transform, 3f));
+				GameStart.Tap(Fsm.popupModeBarPaint.furnitureButton.gameObject);
+				HostRunner.Run(0.6f, false);
+				GardenGame.Drag(GardenGame.HudScreen(GardenGame.BarButton("DanceFloor").transform), GardenGame.WorldScreen(new Vector3(2f, -5f, 0f)));
+				DanceFloor danceFloor = Assert.Single(Zone.instance.furnitureGroup.GetComponentsInChildren<DanceFloor>());
+				Assert.True(Play(() => State == "StartBreeding", 10f), "state " + State + " " + JobGame.ShownPopups());
+
+				// A new goal in the log; then Peck and the Cactus bunny lifted onto the dance floor, and its Breed Start.
+				Assert.True(Play(() => Fsm.arrow.follow2DTransform == HUDManager.instance.leftButtons.questLogBtn.transform && SequentialPopupManager.instance.IsInactive(), 10f));
+				Assert.True(GameStart.Tap("questLogBtn"));
+				Assert.True(Play(() => Fsm.arrow.follow3DTransform == danceFloor.transform && Fsm.arrow.gameObject.activeSelf && SequentialPopupManager.instance.IsInactive(), 20f), "state " + State + " " + JobGame.ShownPopups());
+				FSMBunny cactus = Zone.instance.bunniesGroup.GetComponentsInChildren<FSMBunny>().First(b => b != fsmPeck);
+				foreach (FSMBunny dancer in new[] { fsmPeck, cactus })
+					DenGame.DragOnto(dancer, danceFloor);
+				Assert.Equal(2, danceFloor.InteractCount());
+				Assert.True(Play(() => Fsm.arrow.follow3DTransform == danceFloor.transform && Fsm.arrow.gameObject.activeSelf && SequentialPopupManager.instance.IsInactive(), 10f), JobGame.ShownPopups());
+				Assert.True(GameStart.Tap(danceFloor.name));
+				Assert.True(Play(() => JobGame.Shown("Object_BreedStart"), 2f), JobGame.ShownPopups());
+				JobGame.Press("Object_BreedStart", "BreedStart");
+				Assert.True(Play(() => State == "FinishBreeding", 10f), "state " + State + " " + JobGame.ShownPopups());
+
+				// The floor's breeding popup, its Finish Now paid with stars: an egg, tapped until it hatches.
+				Assert.True(Play(() => Fsm.arrow.follow3DTransform == danceFloor.transform && Fsm.arrow.gameObject.activeSelf, 10f));
+				Assert.True(GameStart.Tap(danceFloor.name));
+				Assert.True(Play(() => Fsm.arrow.follow2DTransform == ((Popup_Breeding)JobGame.Popup("Object_Breeding")).buttonFinishNow.transform, 5f), JobGame.ShownPopups());
+				Tap(((Popup_Breeding)JobGame.Popup("Object_Breeding")).buttonFinishNow.gameObject);
+				Assert.True(Play(() => Fsm.popupConfirmFinishWithStars.shown, 3f));
+				GameStart.Press(Fsm.popupConfirmFinishWithStars, "Yes");
+				Assert.True(Play(() => State == "BabyBunny", 10f), "state " + State + " " + JobGame.ShownPopups());
+				Assert.True(Play(() => Fsm.arrow.follow3DTransform == danceFloor.transform && Fsm.arrow.gameObject.activeSelf && SequentialPopupManager.instance.IsInactive(), 10f));
+				Egg egg = danceFloor.GetComponentInChildren<Egg>() ?? (Egg)UnityEngine.Object.FindObjectOfType(typeof(Egg));
+				for (int i = 0; i < 3 && !JobGame.Shown("Bunny_Birth"); i++)
+					Assert.True(GameStart.Tap(egg.gameObject.name));
+				Assert.True(Play(() => JobGame.Shown("Bunny_Birth"), 3f), JobGame.ShownPopups());
+				JobGame.Press("Bunny_Birth", "Hide");
+				Assert.True(Play(() => State == "GetGiftFromPeck", 10f), "state " + State + " " + JobGame.ShownPopups());
 			});
 			JobGame.AssertNoException(log);
 			// The chew effect of the carrots Peck ate is in the FX list.
