@@ -102,6 +102,10 @@ namespace Host
 			tutorial.tutorialFSM.initialDenTiles = new List<Vector2>();
 			for (int i = 0; i < 28; i++)
 				tutorial.tutorialFSM.initialDenTiles.Add(new Vector2(1 + i % 7, 2 + i / 7));
+			// The trampoline's room dug later, right of the den (x 8 to 11, rows 3 to 5), where the tutorial points (tile 10, 4).
+			tutorial.tutorialFSM.digRoomTiles = new List<Vector2>();
+			for (int i = 0; i < 12; i++)
+				tutorial.tutorialFSM.digRoomTiles.Add(new Vector2(8 + i % 4, 3 + i / 4));
 			var grid = root.Find("GridSelectManager").GetComponent<GridSelectManager>();
 			foreach (string name in new[] { "gridRowPrefab", "gridGroundRowPrefab" })
 			{

@@ -12,9 +12,11 @@ namespace Game.Tests
 		}
 	}
 
-	/// <summary>The tutorial (FSMTutorial) driven as a player drives it: the guide's dialogs answered with OK,
-	/// the bunny, the card's rename button, the shovel, the den tiles, the garden patch and its Finish Now tapped,
-	/// the carrot seeds dragged onto the patch and the picked carrots onto Peck.</summary>
+	/// <summary>The tutorial (FSMTutorial) driven to its end as a player drives it, by the guide's prompts: its dialogs
+	/// answered with OK, the bunny, the card's rename button, the shovel and the den tiles, the garden patch and its
+	/// Finish Now, the Gem Dig, the goal log, the market, the dance floor and the egg tapped; the seeds, the carrots,
+	/// the dance floor and the trampoline dragged off the bars, the bunnies lifted onto the Gem Dig, the floor and the
+	/// trampoline.</summary>
 	public class TutorialTests : IClassFixture<TutorialGame>
 	{
 		const string MeetPeck = "0x512bd78f001c02b9", NameBunny = "0x512bd78f001c02ba", DigDen = "0x512bd78f001c02bb";
@@ -59,7 +61,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PortalNameBunnyDigTheDenPlantPickAndFeedTheCarrots()
+		public void TheTutorialRunsFromThePortalToItsEndByTouches()
 		{
 			_game.AssertLoaded();
 			string log = GameStart.Capture(() =>
@@ -248,6 +250,43 @@ namespace Game.Tests
 				Assert.True(Play(() => JobGame.Shown("Bunny_Birth"), 3f), JobGame.ShownPopups());
 				JobGame.Press("Bunny_Birth", "Hide");
 				Assert.True(Play(() => State == "GetGiftFromPeck", 10f), "state " + State + " " + JobGame.ShownPopups());
+
+				// Peck's gift, a trampoline, comes after his word; closed, it is in the inventory.
+				Assert.True(Play(() => JobGame.Shown("Gift"), 10f), "state " + State + " " + JobGame.ShownPopups());
+				JobGame.Press("Gift", "Hide");
+				Assert.True(Play(() => State == "DigAnotherRoom", 10f), "state " + State + " " + JobGame.ShownPopups());
+				Assert.Contains(PlayerData.instance.inventoryItemList, item => item.itemDef.defID == "0x512bd78f001c024f");
+
+				// A room for it: the goal log, the shovel, the room's tiles tapped, Go; the bunnies dig it out.
+				Assert.True(Play(() => Fsm.arrow.follow2DTransform == HUDManager.instance.leftButtons.questLogBtn.transform && SequentialPopupManager.instance.IsInactive(), 10f));
+				Assert.True(GameStart.Tap("questLogBtn"));
+				Assert.True(Play(() => Fsm.arrow.follow2DTransform == HUDManager.instance.rightButtons.digBtn.transform && Fsm.arrow.gameObject.activeSelf && SequentialPopupManager.instance.IsInactive(), 10f), "state " + State + " " + JobGame.ShownPopups());
+				GameStart.Tap("digBtn");
+				Assert.True(Play(() => bar.shown && SequentialPopupManager.instance.IsInactive() && Vector3.Distance(cam.parentTransform.position, cam.gameControlledPos) < 0.05f, 10f), JobGame.ShownPopups());
+				foreach (Vector2 tile in Fsm.digRoomTiles)
+					TapTile(tile);
+				Assert.True(Play(() => !bar.buttonGo.disabled, 2f));
+				Tap(bar.buttonGo.gameObject);
+				Assert.True(Play(() => State == "PlaceTramp", 120f), "state " + State + " " + JobGame.ShownPopups());
+
+				// The trampoline from the furniture bar into the new room.
+				Assert.True(Play(() => Fsm.arrow.follow2DTransform == HUDManager.instance.rightButtons.decorateBtn.transform && Fsm.arrow.gameObject.activeSelf, 10f));
+				Assert.True(GameStart.Tap("decorateBtn"));
+				Assert.True(Play(() => Fsm.arrow.follow2DTransform == Fsm.popupModeBarPaint.furnitureButton.transform, 3f));
+				GameStart.Tap(Fsm.popupModeBarPaint.furnitureButton.gameObject);
+				HostRunner.Run(0.6f, false);
+				GardenGame.Drag(GardenGame.HudScreen(GardenGame.BarButton("MiniTrampoline").transform), GardenGame.WorldScreen(new Vector3(10f, -5f, 0f)));
+				Furniture tramp = Zone.instance.furnitureGroup.GetComponentsInChildren<Furniture>().Single(f => f.itemDef.defID == "0x512bd78f001c024f");
+				Assert.True(Play(() => State == "InteractTramp", 10f), "state " + State + " " + JobGame.ShownPopups());
+
+				// A bunny lifted onto it; the guide says goodbye and the tutorial is done.
+				Assert.True(Play(() => Fsm.arrow.follow3DTransform == tramp.transform && SequentialPopupManager.instance.IsInactive(), 10f));
+				DenGame.DragOnto(fsmPeck, tramp);
+				Assert.True(Play(() => State == "Finish", 20f), "state " + State + " " + JobGame.ShownPopups());
+				Assert.True(TutorialManager.instance.IsMainTutorialCompleted());
+				// The den is the player's: the HUD's buttons work, the shop opens.
+				Assert.True(GameStart.Tap("shopBtn"));
+				Assert.True(JobGame.Shown("Shop"), JobGame.ShownPopups());
 			});
 			JobGame.AssertNoException(log);
 			// The chew effect of the carrots Peck ate is in the FX list.
