@@ -60,6 +60,18 @@ namespace Game.Tests
 			return true;
 		}
 
+		// The arrow on the decorate button, then on the decorate bar's furniture button: the piece dragged off the furniture
+		// bar to the den point.
+		static void PlaceFromFurnitureBar(string defName, Vector3 at)
+		{
+			Assert.True(Play(() => Fsm.arrow.follow2DTransform == HUDManager.instance.rightButtons.decorateBtn.transform && Fsm.arrow.gameObject.activeSelf, 10f));
+			Assert.True(GameStart.Tap("decorateBtn"));
+			Assert.True(Play(() => Fsm.arrow.follow2DTransform == Fsm.popupModeBarPaint.furnitureButton.transform, 3f));
+			GameStart.Tap(Fsm.popupModeBarPaint.furnitureButton.gameObject);
+			HostRunner.Run(0.6f, false);
+			GardenGame.Drag(GardenGame.HudScreen(GardenGame.BarButton(defName).transform), GardenGame.WorldScreen(at));
+		}
+
 		[Fact]
 		public void TheTutorialRunsFromThePortalToItsEndByTouches()
 		{
@@ -211,13 +223,8 @@ namespace Game.Tests
 				JobGame.Press("Store_Buy_Item", "Buy");
 				Assert.True(Play(() => State == "FindFurnitureInventory", 10f), "state " + State + " " + JobGame.ShownPopups());
 
-				// Back in the den: decorate, the furniture bar, the dance floor dragged onto the den's floor beside the Gem Dig.
-				Assert.True(Play(() => Fsm.arrow.follow2DTransform == HUDManager.instance.rightButtons.decorateBtn.transform && Fsm.arrow.gameObject.activeSelf, 10f));
-				Assert.True(GameStart.Tap("decorateBtn"));
-				Assert.True(Play(() => Fsm.arrow.follow2DTransform == Fsm.popupModeBarPaint.furnitureButton.transform, 3f));
-				GameStart.Tap(Fsm.popupModeBarPaint.furnitureButton.gameObject);
-				HostRunner.Run(0.6f, false);
-				GardenGame.Drag(GardenGame.HudScreen(GardenGame.BarButton("DanceFloor").transform), GardenGame.WorldScreen(new Vector3(2f, -5f, 0f)));
+				// Back in the den: the dance floor onto the den's floor beside the Gem Dig.
+				PlaceFromFurnitureBar("DanceFloor", new Vector3(2f, -5f, 0f));
 				DanceFloor danceFloor = Assert.Single(Zone.instance.furnitureGroup.GetComponentsInChildren<DanceFloor>());
 				Assert.True(Play(() => State == "StartBreeding", 10f), "state " + State + " " + JobGame.ShownPopups());
 
@@ -269,13 +276,8 @@ namespace Game.Tests
 				Tap(bar.buttonGo.gameObject);
 				Assert.True(Play(() => State == "PlaceTramp", 120f), "state " + State + " " + JobGame.ShownPopups());
 
-				// The trampoline from the furniture bar into the new room.
-				Assert.True(Play(() => Fsm.arrow.follow2DTransform == HUDManager.instance.rightButtons.decorateBtn.transform && Fsm.arrow.gameObject.activeSelf, 10f));
-				Assert.True(GameStart.Tap("decorateBtn"));
-				Assert.True(Play(() => Fsm.arrow.follow2DTransform == Fsm.popupModeBarPaint.furnitureButton.transform, 3f));
-				GameStart.Tap(Fsm.popupModeBarPaint.furnitureButton.gameObject);
-				HostRunner.Run(0.6f, false);
-				GardenGame.Drag(GardenGame.HudScreen(GardenGame.BarButton("MiniTrampoline").transform), GardenGame.WorldScreen(new Vector3(10f, -5f, 0f)));
+				// The trampoline into the new room.
+				PlaceFromFurnitureBar("MiniTrampoline", new Vector3(10f, -5f, 0f));
 				Furniture tramp = Zone.instance.furnitureGroup.GetComponentsInChildren<Furniture>().Single(f => f.itemDef.defID == "0x512bd78f001c024f");
 				Assert.True(Play(() => State == "InteractTramp", 10f), "state " + State + " " + JobGame.ShownPopups());
 
