@@ -104,6 +104,24 @@ namespace Game.Tests
 			}
 		}
 
+		// The empty floor's popup: its speed button asks, Yes pays a star and lights the first of three fills.
+		[Fact]
+		public void TheDanceFloorsSpeedIsUpgradedWithStars()
+		{
+			var floor = (DanceFloor)FurnitureSpawner.instance.SpawnFurniture(new FurnitureSpawnProps { furnitureDefID = DanceFloorDef, tilePos = new Vector2(8, 0), rotation = Quaternion.identity });
+			floor.name = "DanceFloor8";
+			DenGame.Look(floor.transform.position, true);
+			int stars = PlayerData.instance.stars;
+			GameStart.Tap(floor.name);
+			var edit = (Popup_Furniture_Edit)JobGame.Popup("Object_Furniture_DanceFloor");
+			Assert.True(edit.shown, JobGame.ShownPopups());
+			JobGame.Tap(edit.upgradeSpeedButton.gameObject);
+			DenGame.Press("YesNo_Dialog", "Yes");
+			Assert.Equal(1, floor.upgradeSpeedLevel);
+			Assert.Equal(stars - 1, PlayerData.instance.stars);
+			Assert.Equal(new[] { true, false, false }, edit.upgradeSpeedFills.Select(f => f.activeSelf));
+		}
+
 		[Fact]
 		public void EachCombosOutcomesAddUpAndEveryPairBreedsASpecies()
 		{
