@@ -235,27 +235,17 @@ namespace Host
 			popups["Popup_HTML"].gameObject.AddComponent<BoxCollider>().center = new Vector3(0f, 0f, 20f);
 			// The screenshot is shown on a quad.
 			Add<MeshFilter>(((Popup_Screenshot)popups["Popup_Screenshot"]).quadIcon);
-			// The dance floor's three speed levels; the rotation slider on a row of its own over the bubble's buttons: a track
-			// 200 wide (Slider_Rotation reads half its sprite's width) that takes touches and drags along it, and an arrow,
-			// a button with no collider of its own, that it moves and presses.
+			// The dance floor's three speed levels; the rotation slider (100 long) on a row of its own over the bubble's buttons.
 			foreach (string name in new[] { "Popup_Object_Furniture", "Popup_Object_Furniture_Wall", "Popup_Object_Furniture_DanceFloor" })
 			{
 				var edit = (Popup_Furniture_Edit)popups[name];
 				edit.upgradeSpeedFills = new GameObject[3];
 				for (int i = 0; i < 3; i++)
 					edit.upgradeSpeedFills[i] = Obj("upgradeSpeedFill" + i, edit.upgradeSpeedButton.transform, new Vector3(-30f + 30f * i, -30f, 0f));
-				Slider_Rotation slider = edit.sliderRotation;
-				Add<exSprite>(slider.gameObject).width = 200f;
-				slider.transform.localPosition = new Vector3(-50f, 160f, -1f);
-				var track = slider.GetComponent<BoxCollider>();
-				track.size = new Vector3(100f, 40f, 1f);
-				track.center = new Vector3(50f, 0f, 0f);
-				slider.draggable = true;
-				slider.sliderArrow.localPosition = new Vector3(0f, 0f, -1f);
-				UnityEngine.Object.DestroyImmediate(Add<Button>(slider.sliderArrow.gameObject).GetComponent<BoxCollider>());
+				Slider(edit.sliderRotation, edit.sliderRotation.sliderArrow, 100f);
+				edit.sliderRotation.transform.localPosition = new Vector3(-50f, 160f, -1f);
+				edit.sliderRotation.sliderArrow.localPosition = new Vector3(0f, 0f, -1f);
 			}
-			var settings = (Popup_Settings)popups["Popup_Settings"];
-			settings.musicSlider.draggable = settings.soundFXSlider.draggable = true;
 			foreach (string name in new[] { "Popup_Generic_Dialog", "Popup_Bunny_Description", "Popup_OK_Dialog", "Popup_Warning",
 				"Popup_No_OK_Dialog", "Popup_No_Button_Dialog", "Popup_Gift_From_Friend" })
 				Link(Add<ResizeToLabel>(popups[name].gameObject));

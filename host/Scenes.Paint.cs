@@ -38,22 +38,28 @@ namespace Host
 			paint.floorButton = PaintButton(paint, paint.floorButton, "Floors");
 			paint.pipeButton = PaintButton(paint, paint.pipeButton, "Pipes");
 
-			// The settings' volume sliders, one above the other in the popup's middle: a track sprite, whose half width
-			// (Slider_Volume's sizeX) its collider covers from the slider's origin, and an arrow, a button that the
-			// track presses; the track takes the touches.
+			// The settings' volume sliders (200 long), one above the other in the popup's middle.
 			var settings = (Popup_Settings)popups["Popup_Settings"];
 			float y = 120f;
 			foreach (Slider_Volume slider in new[] { settings.musicSlider, settings.soundFXSlider })
 			{
-				Add<exSprite>(slider.gameObject).width = 400f;
+				Slider(slider, slider.sliderArrow, 200f);
 				slider.transform.localPosition = new Vector3(-100f, y -= 80f, -1f);
-				var track = slider.GetComponent<BoxCollider>();
-				track.size = new Vector3(200f, 40f, 1f);
-				track.center = new Vector3(100f, 0f, 0f);
-				Add<Button>(slider.sliderArrow.gameObject).usesTouchLayerName = "HUD";
-				Object.DestroyImmediate(slider.sliderArrow.GetComponent<BoxCollider>());
 			}
 			settings.soundFXSlider.controlSoundFX = true;
+		}
+
+		// A slider: a track sprite twice its length (the sliders measure half their sprite's width), a collider over that
+		// length from the slider's origin that takes touches and drags along it, and an arrow, a button with no collider of
+		// its own, that the track moves and presses.
+		static void Slider(Touchable slider, Transform arrow, float length)
+		{
+			Add<exSprite>(slider.gameObject).width = 2f * length;
+			var track = slider.GetComponent<BoxCollider>();
+			track.size = new Vector3(length, 40f, 1f);
+			track.center = new Vector3(length / 2f, 0f, 0f);
+			slider.draggable = true;
+			Object.DestroyImmediate(Add<Button>(arrow.gameObject).GetComponent<BoxCollider>());
 		}
 
 		static Button PaintButton(Popup_ModeBar_Paint paint, Button linked, string bar)
