@@ -326,7 +326,7 @@ public class AssetBundleControl : MonoSingleton<AssetBundleControl>
             foreach(KeyValuePair<string, object> entry in (allData["aV"] as Dictionary<string,object>))
             {
                 string key = MonoSingleton<AssetBundleControl>.instance.translateAssetName(entry.Key.ToString());
-                newvers[key] = key + string.Empty + entry.Value.ToString();
+                newvers[key] = entry.Value.ToString() == "0" ? "0" : key + string.Empty + entry.Value.ToString();
             }
             MonoSingleton<AssetBundleControl>.instance.reloadVersions(newvers, true);
             startLoadingAssetBundlesFromCDN();
@@ -453,7 +453,7 @@ public class AssetBundleControl : MonoSingleton<AssetBundleControl>
                     AABAssetItem.targetTexture2DMaterial.SetTexture(AABAssetItem.targetTexture2DMaterialParam, AABAssetItem.loadedTexture2DAsset);
                 }
                 
-                if(AABAssetItem.targetAudioClipControllerID != string.Empty)
+                if(AABAssetItem.targetAudioClipControllerID != string.Empty && AABAssetItem.loadedAudioClipAsset != null)
                 {
 					AudioController audioControl = null;
 					
