@@ -57,8 +57,14 @@ public class AsyncSocket
 
 	private void WriteCallback(IAsyncResult result)
 	{
-		var stream = this._tcpClient.GetStream();
-		stream.EndWrite(result);
+		try
+		{
+			var stream = this._tcpClient.GetStream();
+			stream.EndWrite(result);
+		}catch(Exception ex)
+		{
+			Debug.Log("**^^^^^ analytics sending failed. Error: " + ex.Message);
+		}
 		return;
 	}
 
@@ -67,18 +73,25 @@ public class AsyncSocket
 		try
 		{
 			this._tcpClient.EndConnect(result);
+			this.Write(this._dataToSend);
 		}catch(Exception ex)
 		{
 			Debug.Log("**^^^^^ analytics connecting failed. Error: " + ex.Message);
 			return;
 		}
-		this.Write(this._dataToSend);
 		return;
 	}
 
 	private void GetHostAddressesCallback(IAsyncResult result)
 	{
-		this.addresses = Dns.EndGetHostAddresses(result);
+		try
+		{
+			this.addresses = Dns.EndGetHostAddresses(result);
+		}catch(Exception ex)
+		{
+			Debug.Log("**^^^^^ analytics host lookup failed. Error: " + ex.Message);
+			return;
+		}
 		((EventWaitHandle)this._addressesSet).Set();
 		this.Connect();
 		return;
