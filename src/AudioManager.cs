@@ -128,6 +128,8 @@ public class AudioManager : MonoSingletonNoCreate<AudioManager>
 				category.Volume = musicVolumeSetting;
 			}
 		}
+		// Forces Update to push the world music category volume again on its next frame.
+		lastWorldMusicVolume = -1f;
 	}
 
 	public void SetSoundFXVolumeSetting(float inVolume)
