@@ -450,7 +450,7 @@ public class DataStateControl : MonoSingleton<DataStateControl>
         SceneControl.onConflictScreen = false;
 		Debug.Log("*** client chose local! Let them play! AND THEN if internet send it to the server");
         MonoSingletonNoCreate<SplashScreen>.instance.Hide(true);
-		flushLatestSaveStates(true, false, false, false);
+		flushLatestSaveStates(true, false, true, false);
 	}
 
 	/// <summary>
