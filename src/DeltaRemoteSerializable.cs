@@ -51,9 +51,8 @@ public class DeltaRemoteSerializable<T> : VOSerializable<T>
 				var field = fields[index];
 				if (forceCustoms == null || !forceCustoms.ContainsKey(field.Name))
 				{
-					// GetField(name) finds public fields only, so a non-public field of the value
-					// object maps to null here.
-					this.deltaSerializableSchema[field.Name] = this.voObj.GetType().GetField(field.Name);
+					// Each field of the value object, public or not, maps to its own FieldInfo here.
+					this.deltaSerializableSchema[field.Name] = field;
 				}
 				++index;
 			}
