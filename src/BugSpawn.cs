@@ -98,9 +98,9 @@ public class BugSpawner : MonoBehaviour
 			if (zone.GetTile(xpos, ypos).bugCount == 0) {
 				GameObject newBug = (GameObject)Instantiate(BugData.instance.bugPrefab);
 				FSMBug fsmBug = newBug.transform.GetComponent<FSMBug>();
-				fsmBug.Init();
 				// Tile rows grow downward, so the world y is the negated row.
 				newBug.transform.position = new Vector3(xpos, -ypos, 0);
+				fsmBug.Init();
 				newBug.transform.parent = zone.bugGroup;
 				
 				totalSpawnedBugs++;
@@ -118,9 +118,9 @@ public class BugSpawner : MonoBehaviour
 		GameObject newBug = (GameObject)Instantiate(BugData.instance.bugPrefab);
 		FSMBug fsmBug = newBug.transform.GetComponent<FSMBug>();
 		fsmBug.patternID = inProps.patternID;
+		newBug.transform.position = new Vector3(inProps.position.x, inProps.position.y, 0);
 		fsmBug.Init(inProps.guid);
 		
-		newBug.transform.position = new Vector3(inProps.position.x, inProps.position.y, 0);
 		newBug.transform.parent = zone.bugGroup;
 		
 		totalSpawnedBugs++;

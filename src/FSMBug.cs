@@ -115,6 +115,20 @@ public class FSMBug : SimpleState
 	/// </summary>
 	public override bool TouchRelease()
 	{
+		// Release any tile this bug still holds
+		if(destElement != null)
+		{
+			HOTween.Kill(transform);
+			destElement.bugCount--;
+			startElement.bugCount--;
+			destElement = null;
+		}
+		else if(currentElement != null)
+		{
+			currentElement.bugCount--;
+		}
+		currentElement = null;
+
 		// Save bug data
 		BugDataControl.instance.dataManager.removeChild(this);
 		
@@ -295,6 +309,7 @@ public class FSMBug : SimpleState
 			startElement = currentElement;
 			
 			HOTween.To(transform, moveToPointTime,new TweenParms().Prop("position", new Vector3(destElement.position.x, destElement.position.y*-1, transform.position.z)).Ease(EaseType.EaseInOutSine).OnComplete( () => {
+				currentElement = destElement;
 				destElement = null;
 				startElement.bugCount--;
 			}));

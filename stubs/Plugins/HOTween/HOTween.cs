@@ -1,4 +1,4 @@
-// Stand-in of the HOTween plug-in: HOTween.To and the frame driver that advances the tweens.
+// Stand-in of the HOTween plug-in: HOTween.To, HOTween.Kill and the frame driver that advances the tweens.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -25,6 +25,12 @@ namespace Holoville.HOTween
 				_driver = go.AddComponent<HOTweenDriver>();
 			}
 			return tweener;
+		}
+
+		// Stops the tweens of a target where they stand, without their callbacks; returns how many.
+		public static int Kill(object target)
+		{
+			return _tweens.RemoveAll(tweener => tweener.target == target);
 		}
 
 		internal static void Step(float delta)

@@ -9,6 +9,7 @@ namespace Holoville.HOTween
 	public class Tweener
 	{
 		readonly object _target;
+		internal object target { get { return _target; } }
 		readonly float _duration;
 		readonly TweenParms _parms;
 		readonly List<PropertyInfo> _properties = new List<PropertyInfo>();
