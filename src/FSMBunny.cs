@@ -1751,7 +1751,7 @@ public class FSMBunny : SimpleState
 		Destroy(this.gameObject);
 		
 		// Interacting bunnies are stored in a separate collection from world bunnies.
-		if (currentInteractiveNodeID >= 1) {
+		if (currentInteractiveNodeID >= 0) {
 			BunnyInteractingDataControl.instance.dataManager.removeChild(this);	
 		} else {
 			BunnyDataControl.instance.dataManager.removeChild(this);			
