@@ -104,13 +104,13 @@ public class FacebookControl : MonoSingletonNoCreate<FacebookControl>, ISocialCo
 
                 callMethod();
             } else {
-                // With two or more subscribers, every one runs before the clear. Any subscription
-                // made from inside a callback is wiped by the clear that follows, and changing the
-                // stack while it is enumerated throws.
-                foreach (delegateSocialWaitingForLogin delCallWaitingForLogin in _callWaitingForLogin) {
+                // With two or more subscribers, every one runs from a copy taken before the clear,
+                // so a subscription made from inside a callback is kept.
+                delegateSocialWaitingForLogin[] callsWaitingForLogin = _callWaitingForLogin.ToArray();
+                ClearWaitForLoginSubscribers();
+                foreach (delegateSocialWaitingForLogin delCallWaitingForLogin in callsWaitingForLogin) {
                     delCallWaitingForLogin();
                 }
-                ClearWaitForLoginSubscribers();
             }
 
         }
@@ -160,7 +160,7 @@ public class FacebookControl : MonoSingletonNoCreate<FacebookControl>, ISocialCo
     /// </summary>
     public void LinkAccount() {
         
-        if (FB.IsLoggedIn) {
+        if (FB.IsLoggedIn && _profile != null) {
             AskForLinkConfirmation();
         } else {
             SocialControl.ShowLoadingPopup();
@@ -456,7 +456,7 @@ public class FacebookControl : MonoSingletonNoCreate<FacebookControl>, ISocialCo
         SocialControl.ShowLoadingPopup();
         // This retries itself through the login subscribers when not logged in, so the server
         // lookup always runs with the logged-in FB.UserId.
-        if (FB.IsLoggedIn) {
+        if (FB.IsLoggedIn && _profile != null) {
             socialId = FB.UserId;
             Debug.Log("*|-* FB.CONTROL -  alredy logged in : " + socialId);
             MonoSingletonNoCreate<NetworkControl>.instance.doesSocialAccountExist("fb", socialId, DoesAlreadyExistReturn, DoesAlreadyExistFail);
@@ -1018,9 +1018,12 @@ public class FacebookControl : MonoSingletonNoCreate<FacebookControl>, ISocialCo
     private void InviteUsersCallback(FBResult result) {
         Debug.Log("InviteUsersCallback result: " + result.Text);
         SocialControl.HideLoadingPopup();
-        // result.Text is assumed to be a JSON object. Text that is empty or not an object throws
-        // before the cancel check.
-        Dictionary<string, object> resultDict = (Dictionary<string, object>)MiniJSON.Json.Deserialize(result.Text);
+        // Text that is empty or not a JSON object is read as an empty dictionary, so the result
+        // is decided by result.Error alone.
+        Dictionary<string, object> resultDict = MiniJSON.Json.Deserialize(result.Text) as Dictionary<string, object>;
+        if (resultDict == null) {
+            resultDict = new Dictionary<string, object>();
+        }
 
         foreach (KeyValuePair<string, object> entries in resultDict) {
             Debug.Log("* key=" + entries.Key + " value=" + entries.Value);
