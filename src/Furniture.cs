@@ -149,7 +149,9 @@ public class Furniture : DragObject {
 		UnityEngine.Object.Destroy(shadowObject);
 		
 		if(zone != null) {
-			Zone.instance.furnitureCount--;
+			if(parentsToFurnitureGroup) {
+				Zone.instance.furnitureCount--;
+			}
 			PlayerData.instance.UpdatePlayerUI();
 		}
 		
@@ -421,14 +423,13 @@ public class Furniture : DragObject {
 				animSoundComponent = mesh.AddComponent<AnimationEventSound>();
 			}
 			
-			// The looped idle sound is driven by an event at time 0 of the idle clip. Repeated
-			// calls add another event to the same clip.
+			// The looped idle sound is driven by an event at time 0 of the idle clip, added once.
 			AnimationEvent aniEvent = new AnimationEvent();
 			aniEvent.functionName = "PlayStartSound";
 			aniEvent.time = 0f;
 			animSoundComponent.soundName = audioIdle;
 			
-			if(mesh.animation != null && mesh.animation[animOnIdle] != null) {
+			if(mesh.animation != null && mesh.animation[animOnIdle] != null && !ClipHasStartSoundEvent(mesh.animation[animOnIdle].clip)) {
 				mesh.animation[animOnIdle].clip.AddEvent(aniEvent);
 			}
 		}
@@ -448,6 +449,15 @@ public class Furniture : DragObject {
 		foreach(Transform child in inTrans) {
 			SetAllChildColors(child, inColor);
 		}
+	}
+	
+	private static bool ClipHasStartSoundEvent(AnimationClip inClip) {
+		foreach(AnimationEvent ev in inClip.events) {
+			if(ev.functionName == "PlayStartSound") {
+				return true;
+			}
+		}
+		return false;
 	}
 	
 	public override void Start() {
@@ -733,7 +743,9 @@ public class Furniture : DragObject {
 		UnityEngine.Object.Destroy(shadowObject);
 		
 		if(zone != null) {
-			Zone.instance.furnitureCount--;
+			if(parentsToFurnitureGroup) {
+				Zone.instance.furnitureCount--;
+			}
 			PlayerData.instance.UpdatePlayerUI();
 		}
 		
@@ -1465,7 +1477,7 @@ public class Furniture : DragObject {
 				aniEvent.time = 0f;
 				animSoundComponent.soundName = audioInteract;
 				
-				if(mesh.animation[animOnInteract] != null) {
+				if(mesh.animation[animOnInteract] != null && !ClipHasStartSoundEvent(mesh.animation[animOnInteract].clip)) {
 					mesh.animation[animOnInteract].clip.AddEvent(aniEvent);
 				}
 			}
@@ -1507,7 +1519,7 @@ public class Furniture : DragObject {
 			aniEvent.time = 0f;
 			animSoundComponent.soundName = audioIdle;
 			
-			if(mesh.animation[animOnIdle] != null) {
+			if(mesh.animation[animOnIdle] != null && !ClipHasStartSoundEvent(mesh.animation[animOnIdle].clip)) {
 				mesh.animation[animOnIdle].clip.AddEvent(aniEvent);
 			}
 		}
