@@ -45,6 +45,7 @@ public class FurnitureControl : MonoSingletonNoCreate<FurnitureControl>
     public void UnregisterFurnitureObj(Furniture inFurniture)
     {
         furnitureList.Remove(inFurniture);
+        mineList.Remove(inFurniture);
     }
 
     public void init()
@@ -108,6 +109,7 @@ public class FurnitureControl : MonoSingletonNoCreate<FurnitureControl>
             {
                 if (i >= furnitureList.Count)
                 {
+                    lastUpdatedIndex = 0;
                     break;
                 }
 
