@@ -74,14 +74,17 @@ public class GUIDControl
 
 	/// <summary>
 	/// Unknown type strings fall through to the normal counter. The first call resets all counters,
-	/// overwriting any state loaded through initState beforehand.
+	/// unless state was loaded through initState beforehand.
 	/// </summary>
 	public int requestGUID(string type = "normal")
 	{
 		if (!initted)
 		{
 			initted = true;
-			resetGUIDs();
+			if (_guidControl == null)
+			{
+				resetGUIDs();
+			}
 		}
 		if (type == "zoneGrid")
 		{
