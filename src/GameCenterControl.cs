@@ -108,14 +108,15 @@ public class GameCenterControl : MonoSingletonNoCreate<GameCenterControl>, ISoci
 			}
 			else
 			{
-				// With two or more subscribers, each runs in stack order, newest first, and the
-				// stacks are cleared only afterwards. Anything a callback subscribes during this
-				// loop is wiped by that clear.
-				foreach (delegateSocialWaitingForLogin delegateFunction in _callWaitingForLogin)
+				// With two or more subscribers, each runs in stack order, newest first, from a copy
+				// taken before the stacks are cleared. Anything a callback subscribes during this
+				// loop is kept.
+				delegateSocialWaitingForLogin[] delegateFunctions = _callWaitingForLogin.ToArray();
+				ClearWaitForLoginSubscribers();
+				foreach (delegateSocialWaitingForLogin delegateFunction in delegateFunctions)
 				{
 					delegateFunction();
 				}
-				ClearWaitForLoginSubscribers();
 			}
 		}
 	}
@@ -896,9 +897,8 @@ public class GameCenterControl : MonoSingletonNoCreate<GameCenterControl>, ISoci
 	
 	private void OnLoadProfilePhotoSuccess(string path)
 	{
-		// The id is taken from the file name, and the value stored is the path with a "file="
-		// prefix.
-		SetBuddyImagePath(parseGCId(path), "file=" + path);
+		// The id is taken from the file name, and the value stored is the path itself.
+		SetBuddyImagePath(parseGCId(path), path);
 	}
 	
 	private void OnLoadProfilePhotoFailure(string error)
