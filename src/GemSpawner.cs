@@ -38,8 +38,8 @@ public class GemSpawner : MonoSingleton<GemSpawner> {
 				// Picks between 2 and 14 gems; the upper bound is exclusive.
 				_randomGemsLimit = Random.Range(2, 15);
 				// Repeats full passes over the grid until the limit is met. Each dug tile has a 1
-				// in 10 chance, so if there are no dug tiles this loop never ends.
-				while (_randomGemsSpawned < _randomGemsLimit) {
+				// in 10 chance, so the loop runs only while at least one dug tile exists.
+				while (_randomGemsSpawned < _randomGemsLimit && hasDugTile()) {
 					loopGridForRandomGemPlacement();
 				}
 			}
@@ -68,6 +68,17 @@ public class GemSpawner : MonoSingleton<GemSpawner> {
 				break;
 			}
 		}
+	}
+	
+	private bool hasDugTile() {
+		for (int xx = 0; xx < zone.gridSizeX; ++xx) {
+			for (int yy = 0; yy < zone.gridSizeY; ++yy) {
+				if (zone.GetDigStateForTile(xx, yy) != DigStateEnum.Filled) {
+					return true;
+				}
+			}
+		}
+		return false;
 	}
 	
 	public void SpawnRandomGemRarely(Vector2 inPos) {
