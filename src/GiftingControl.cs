@@ -22,7 +22,7 @@ public class GiftingControl : MonoSingletonNoCreate<GiftingControl>
     /// </summary>
     private bool _blockedProcessRequest;
     private Dictionary<string, bool> _giftToPlayerBlackList;
-    private Dictionary<string, int> giftsFromCount;
+    private Dictionary<string, int> giftsFromCount = new Dictionary<string, int>();
 
     public override void InitFromSingleton()
     {
