@@ -100,7 +100,8 @@ public class GridSelectManager : MonoSingleton<GridSelectManager> {
 	}
 	
 	/// <summary>
-	/// Maps a layer id to a top row: layer -5 gives startRow 5, and any id above -2 clamps to 2.
+	/// Maps a layer id to a top row: layer -5 gives startRow 5, and any id above -ignoreTopRowCount
+	/// clamps to ignoreTopRowCount.
 	/// Scrolling near either end of the grid returns early so the pool stays where it is.
 	/// </summary>
 	private void moveMeshRow(int newTopVisibleLayerId, bool scrollingUp) {
@@ -108,11 +109,11 @@ public class GridSelectManager : MonoSingleton<GridSelectManager> {
         int prevStartRow = startRow;
         // The early returns below leave startRow updated, so the next call compares against the
         // new value even when no row moved.
-        startRow = Mathf.Min(newTopVisibleLayerId, -2) * -1;
+        startRow = Mathf.Min(newTopVisibleLayerId, -ignoreTopRowCount) * -1;
 		
         // Bypass check for out-of grid scrolling
         if (scrollingUp) {
-            if (prevStartRow <= 2) {
+            if (prevStartRow <= ignoreTopRowCount) {
                 return;
             }
 		
@@ -125,7 +126,7 @@ public class GridSelectManager : MonoSingleton<GridSelectManager> {
                 return;
             }
 		
-            if (prevStartRow <= 2 && startRow <= 2) {
+            if (prevStartRow <= ignoreTopRowCount && startRow <= ignoreTopRowCount) {
                 return;
             }
         }
