@@ -402,7 +402,7 @@ public class InitControl : MonoSingleton<InitControl>
 					if (!DataStateControl.instance.isFirstLogin) {
 
 						//Let's check first if pk exists
-						if (dict.ContainsKey("pk") && dict["pk"].ToString() == lookupBVIDKey) {
+						if (dict.ContainsKey("pk") && dict["pk"].ToString() != lookupBVIDKey) {
 							lookupBVIDKey = dict["pk"].ToString();
 						} else
 							//if not, we need to decode stST and see what's the object inside
