@@ -18,10 +18,10 @@ public class LevelDef : CSVReaderItemBase {
 		requiredExperience = LoadInt("RequiredExperience");
 		bunnyCount = LoadInt("BunnyCount");
 		// PatchesUnlocked holds '&'-separated integers, for example "2&3" gives {2, 3}. An empty
-		// cell or a non-numeric part makes int.Parse throw.
+		// cell gives an empty array; a non-numeric part makes int.Parse throw.
 		string patches = LoadString("PatchesUnlocked");
 
-		string[] PatchesToUnlock = patches.Split('&');
+		string[] PatchesToUnlock = patches.Split(new char[] { '&' }, StringSplitOptions.RemoveEmptyEntries);
 		
 		patchesUnlocked = new int[PatchesToUnlock.Length];
 
