@@ -488,7 +488,7 @@ public class PlantPatch : Touchable {
 			
 			// Currency is logged only for plantings after the game has loaded, not when saved
 			// patches are rebuilt.
-			if(SceneControl.gameFullyLoaded==true){
+			if(SceneControl.gameFullyLoaded==true && plantDef!=null){
 				if(plantDef.storeCost>0){
 					LoggingControl.logCurrencyAction(LogCurrencyType.Gems,-plantDef.storeCost,PlayerData.instance.gems,LogCurrencySourceType.Store,LogCurrencySourceId.Seed,plantDef.defID);
 				}else if(plantDef.storeStarCost>0){
@@ -497,19 +497,19 @@ public class PlantPatch : Touchable {
 			}
 			
 			if(growthTimeIn<0){
-				growthTime=plantDef.plantGrowthTime;
+				if(plantDef!=null) growthTime=plantDef.plantGrowthTime;
 			}else{
 				growthTime=growthTimeIn;	
 			}
 			
 			if(pickTimeIn<0){
-				pickTime=plantDef.plantPickTime;
+				if(plantDef!=null) pickTime=plantDef.plantPickTime;
 			}else{
 				pickTime=pickTimeIn;	
 			}
 			
 			if(bonusTimeIn<0){
-				bonusTime=plantDef.plantBonusTime;
+				if(plantDef!=null) bonusTime=plantDef.plantBonusTime;
 			}else{
 				bonusTime=bonusTimeIn;	
 			}
