@@ -288,8 +288,6 @@ public class PlatformManager : MonoSingletonNoCreate<PlatformManager>
 			isRetina = density >= 1.5f;
 			
 			DLog("Screen Size: "+screenInches+" Density: "+density, null);
-
-			isTablet = true;
 		}
 		
 		// Scales height to 768, then by 0.8 to 614.4. Example: 1920x1080 becomes about 1365x768,
