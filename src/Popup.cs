@@ -295,7 +295,7 @@ public class Popup : ButtonResponder
 								showPosition.x = transform.position.x;
 								hidePosition.x = transform.position.x;
 						} else {
-								showPosition.x = transform.position.x;
+								showPosition.y = transform.position.y;
 								hidePosition.y = transform.position.y;
 						}
 					
@@ -475,7 +475,6 @@ public class Popup : ButtonResponder
 				case "Popup_Bugs":
 				case "Popup_Buddy_List":
 				case "Popup_Level_Up":
-				case "Popup_Quest_Complete_Coins_XP":
 				case "Popup_Star_Gift_To_Share":
 				case "Popup_Star_Gift_From_Friend":
 				case "Popup_Conflicting_States":

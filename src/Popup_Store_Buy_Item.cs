@@ -280,6 +280,7 @@ public class Popup_Store_Buy_Item : Popup {
 				HabitatDef habitat = BreedData.instance.GetHabitatDefWithID(BreedData.instance.GetSpeciesDefWithID(itemDef.bunnySpeciesID).habitatID);
 				popupDesc.titleText = habitat.name;
 				popupDesc.SetText(habitat.description);
+				AnalyticsControl.pushModal();
 				break;
 			case "Buy":
 				if(!sellMode) {
