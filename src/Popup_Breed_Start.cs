@@ -37,6 +37,7 @@ public class Popup_Breed_Start : Popup {
 				// possible babies; any surplus of the six is hidden below.
 				foreach (BreedSpeciesDef def in possibleBabies) {
 						InventoryItemDef itemDef = ItemData.instance.GetBunnyItemDefWithSpeciesID (def.defID, selectedDanceFloor.musicTrackID);
+						possibleGroups [counter].SetActive (true);
 						TextureLoader texLoader = possibleGroups [counter].GetComponent<TextureLoader> ();
 						texLoader.SetTextureAndReload (itemDef.iconName, string.Empty);
 						labelName [counter].text = WordWrap.WrapText (def.storeName, labelName [counter], 200);
