@@ -30,8 +30,8 @@ public class Popup_Bunny_Actions : Popup
         if (Zone.instance.selectedBunny == null)
             return;
 
-        // Selling is blocked while the player owns two bunnies or fewer.
-        if (Zone.instance.GetTotalOwnedBunnyCount() <= 2)
+        // Selling is blocked while the player owns two bunnies or fewer, or the main tutorial runs.
+        if (Zone.instance.GetTotalOwnedBunnyCount() <= 2 || !MonoSingleton<TutorialManager>.instance.IsMainTutorialCompleted())
         {
             sellButton.Disable(false);
         }
@@ -76,7 +76,7 @@ public class Popup_Bunny_Actions : Popup
 		
         // Progress within the current level; with thresholds 100 and 250 and 175 experience this
         // gives 0.5.
-        levelProgress.percentage = (myBunny.experience - curLevelExp) / (levelExpCapped - curLevelExp);
+        levelProgress.percentage = (levelExpCapped > curLevelExp) ? (myBunny.experience - curLevelExp) / (levelExpCapped - curLevelExp) : 1.0f;
         levelProgress.InitProgressBarOnSelect();
 
         iconLoader.SetTextureAndReload(myBunny.itemDef.iconName, string.Empty);

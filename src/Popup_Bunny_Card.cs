@@ -81,7 +81,7 @@ public class Popup_Bunny_Card : Popup
             FocusViewportCameraOnBunny();
         }
 
-        if (Zone.instance.GetTotalOwnedBunnyCount() <= 2)
+        if (Zone.instance.GetTotalOwnedBunnyCount() <= 2 || !MonoSingleton<TutorialManager>.instance.IsMainTutorialCompleted())
         {
             sellButton.Disable(false);
         }
@@ -117,7 +117,7 @@ public class Popup_Bunny_Card : Popup
         float levelExpCapped = BreedData.instance.experiencePerLevel[Mathf.Min(myBunny.level + 1, BreedData.instance.experiencePerLevel.Length - 1)];
         float curLevelExp = BreedData.instance.experiencePerLevel[Mathf.Max(0, myBunny.level)];
 		
-        levelProgress.percentage = (myBunny.experience - curLevelExp) / (levelExpCapped - curLevelExp);
+        levelProgress.percentage = (levelExpCapped > curLevelExp) ? (myBunny.experience - curLevelExp) / (levelExpCapped - curLevelExp) : 1.0f;
         levelProgress.InitProgressBarOnSelect();
 
         int myValue = FSMBunny.GetSellValueWithLevel(myBunny.itemDef.storeSellValue, myBunny.level);
