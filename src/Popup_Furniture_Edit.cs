@@ -132,6 +132,8 @@ public class Popup_Furniture_Edit : Popup
 				}
 				if(aDanceFloor.upgradeSpeedLevel >= 3) {
 					upgradeSpeedButton.Disable(true);
+				} else {
+					upgradeSpeedButton.Enable();
 				}
 			}
 
