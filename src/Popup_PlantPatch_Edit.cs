@@ -93,9 +93,8 @@ public class Popup_PlantPatch_Edit : Popup
 	
 	public override void UpdateUI()
 	{
-		// cPlantPatch is read here before the null check below, so this method needs a selected
-		// patch.
-		if (cPlantPatch.state != lastUpdatePlantPatchState)
+		// cPlantPatch is null when no patch was selected, so it is checked before each read.
+		if (cPlantPatch != null && cPlantPatch.state != lastUpdatePlantPatchState)
 		{
 			string analyticsURI = getAnalyticsURI();
 			if (!(analyticsURI == string.Empty))
@@ -103,9 +102,9 @@ public class Popup_PlantPatch_Edit : Popup
 				AnalyticsControl.trackCard(analyticsURI);
 			}
 		}
-		lastUpdatePlantPatchState = cPlantPatch.state;
 		if (cPlantPatch != null)
 		{
+			lastUpdatePlantPatchState = cPlantPatch.state;
 			switch (cPlantPatch.state)
 			{
 			case PlantPatchCurrentState.GrowingPlant:
@@ -202,6 +201,10 @@ public class Popup_PlantPatch_Edit : Popup
 	private string getAnalyticsURI()
 	{
 		string result = string.Empty;
+		if (cPlantPatch == null)
+		{
+			return result;
+		}
 		switch (cPlantPatch.state)
 		{
 		case PlantPatchCurrentState.GrowingPlant:
