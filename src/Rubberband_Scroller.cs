@@ -70,8 +70,7 @@ public class Rubberband_Scroller : Touchable
 			colliderSize = boxCollider.size.y;
 
 		int cRow = 0;
-		// Integer division: with 3 rows this starts at -1, giving row IDs -1, 0, then back to -1,
-		// so only two columns are used.
+		// Integer division: with 3 rows this starts at -1, giving row IDs -1, 0, 1 before wrapping.
 		int cRowID = -buttonRows / 2;
 		float xPos = 0;
 		float yPos = 0;
@@ -128,9 +127,9 @@ public class Rubberband_Scroller : Touchable
 			cRowID++;
 			cRow++;
 			
-			// Wraps the column index once it reaches buttonRows / 2, so it cycles through
-			// buttonRows / 2 values starting at -buttonRows / 2.
-			if(cRowID >= buttonRows / 2)
+			// Wraps the column index after buttonRows values, so it cycles through buttonRows
+			// values starting at -buttonRows / 2.
+			if(cRowID >= -buttonRows / 2 + buttonRows)
 				cRowID = -buttonRows / 2;
 			
 			lastButtonSize = cButtonSize;
