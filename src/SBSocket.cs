@@ -35,9 +35,9 @@ public class SBSocket
 			// Connects synchronously. On failure the error is logged and socketReady keeps its
 			// previous value.
 			this._socket = new TcpClient(this._hostURL, this._port);
-			// Both timeouts are in milliseconds.
-			this._socket.SendTimeout = 1;
-			this._socket.ReceiveTimeout = 1;
+			// Both timeouts are in milliseconds; 0 waits without a limit.
+			this._socket.SendTimeout = 0;
+			this._socket.ReceiveTimeout = 0;
 			this._stream = this._socket.GetStream();
 			this._writer = new StreamWriter(this._stream);
 			this._reader = new StreamReader(this._stream);
