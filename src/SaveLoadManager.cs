@@ -55,7 +55,7 @@ public class SaveLoadManager :MonoSingletonNoCreate<SaveLoadManager>
 		}
 		
 		_mainMaterialRenderer = new skCH_MaterialRenderer(paramK, paramS);
-		_materialRenderers.Add(storeStr, _mainMaterialRenderer);
+		_materialRenderers[storeStr] = _mainMaterialRenderer;
 	}
 	
 	// intentionally not overloaded by parameters so that these methods are more expletive than they would otherwise be
@@ -344,10 +344,12 @@ public class SaveLoadManager :MonoSingletonNoCreate<SaveLoadManager>
 
 					return foundSaveData;
 				}
+
+				return null;
 			}
 		}
 		
-		// Reached when GS.txt is missing or fails validation; globalState is then still null and
+		// Reached when GS.txt is missing; globalState is then still null and
 		// null is returned.
 		if(foundSaveData.globalState == null)
 		{
@@ -485,6 +487,7 @@ public class SaveLoadManager :MonoSingletonNoCreate<SaveLoadManager>
 	/// replaces it, and the earlier caller is never called.
 	/// </summary>
 	private delegateTextureLoaded waitingForTexture;
+	private int textureRequestId;
 	
 	public void GetCachedTexture(delegateTextureLoaded callBack, string fileStr, int customExpireTime = -1)
 	{
@@ -497,6 +500,7 @@ public class SaveLoadManager :MonoSingletonNoCreate<SaveLoadManager>
 			}
 			
 			waitingForTexture = callBack;
+			textureRequestId++;
 			
 			if (File.Exists(fileStr))
 			{
@@ -528,8 +532,13 @@ public class SaveLoadManager :MonoSingletonNoCreate<SaveLoadManager>
 	
 	private IEnumerator loadCachedTextureFromDisk(string fileStr)
 	{
+		int requestId = textureRequestId;
 		WWW wwwL = new WWW("file://" + fileStr);
 		yield return wwwL;
+		if (requestId != textureRequestId)
+		{
+			yield break;
+		}
 		if (wwwL != null && wwwL.texture != null)
 		{
 			triggerTextureCallBack(wwwL.texture);
