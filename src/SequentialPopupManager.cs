@@ -93,7 +93,8 @@ public class SequentialPopupManager : MonoSingleton<SequentialPopupManager>
             {
                 // Advances the GUID counter past each restored guid so new popups do not reuse
                 // one.
-                MonoSingletonNoCreate<NetworkControl>.instance.guidControl.lastAssignedPopUpGUID = kvp.Value.guid; 
+                if (kvp.Value.guid > MonoSingletonNoCreate<NetworkControl>.instance.guidControl.lastAssignedPopUpGUID)
+                    MonoSingletonNoCreate<NetworkControl>.instance.guidControl.lastAssignedPopUpGUID = kvp.Value.guid;
                 SequentialPopupItem inItem = new SequentialPopupItem
                 {
                     guid = kvp.Value.guid,
