@@ -315,6 +315,11 @@ public class ServerMessagesControl : MonoSingletonNoCreate<ServerMessagesControl
 				MonoSingletonNoCreate<GiftingControl>.instance.processGifts();
 			}
 		}
+		else if ((_pendingMessagesFromLock != null) && _pendingMessagesFromLock.Count > 0) {
+			_clientMessages = new List<object>(_pendingMessagesFromLock);
+			_pendingMessagesFromLock = new List<object>();
+			parseServerMessages();
+		}
 		else if (_processCallBacks != null) {
 			foreach (Action item in _processCallBacks) {
 				item();
