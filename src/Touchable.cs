@@ -105,6 +105,7 @@ public class Touchable : MonoBehaviour
     {
         // Despawns into the named pool and reparents under the pool's group; the pool name must
         // exist in PoolManager.Pools.
+        TouchUnregister();
         PoolManager.Pools[inPoolName].Despawn(this.transform);
         transform.parent = PoolManager.Pools[inPoolName].group;
     }
