@@ -132,6 +132,9 @@ public class TutorialManager : MonoSingleton<TutorialManager>
 		allowUseDancefloor = true;
 		allowTouchFurniture = true;
 
+		// Leave tutorial mode
+		tutorialMode = false;
+
         // Cleared so the upgrade skip happens only once per run.
         needToSkipTutorialDueToUpgradedSaveFile = false;
     }
