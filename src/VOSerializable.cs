@@ -90,7 +90,7 @@ public abstract class VOSerializable<T> : BaseSerializable
 				var current = enumerator.Entry;
 				if (current.Value != null)
 				{
-					var voField = this.voObj.GetType().GetField(current.Key.ToString());
+					var voField = this.voObj.GetType().GetField(current.Key.ToString(), BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 					object value;
 					Type valueType;
 					if (current.Value.ToString() == "custom")
@@ -115,9 +115,9 @@ public abstract class VOSerializable<T> : BaseSerializable
 							throw new InvalidOperationException("BaseSerializable.parseSerializedDataObj(" + this.ToString() + "|" + this.target.ToString() + ")" + guidValue + "|" + current.Key.ToString() + ": if your serializable schem has a custom type, you must also have a guid in your serializable schema to link the custom action to its target object");
 						}
 					} else {
-						var targetField = target.GetType().GetField(current.Key.ToString());
+						var targetField = target.GetType().GetField(current.Key.ToString(), BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
 						value = targetField.GetValue(target);
-						valueType = value.GetType();
+						valueType = value != null ? value.GetType() : targetField.FieldType;
 					}
 
 					// Enums are stored as int. Unity vectors and quaternions are matched by type
