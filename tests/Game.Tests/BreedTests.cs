@@ -120,6 +120,26 @@ namespace Game.Tests
 			Assert.Equal(1, floor.upgradeSpeedLevel);
 			Assert.Equal(stars - 1, PlayerData.instance.stars);
 			Assert.Equal(new[] { true, false, false }, edit.upgradeSpeedFills.Select(f => f.activeSelf));
+
+			// Raised to the top speed with the debug menu's riches, the floor's button is off; another floor's is on.
+			Assert.True(GameStart.Tap("objectDebug"));
+			DenGame.Press("Debug", "Cheat:GetRichQuick");
+			DenGame.Press("Debug", "Hide");
+			DenGame.Look(floor.transform.position, true);
+			GameStart.Tap(floor.name);
+			for (int level = 2; level <= 3; level++)
+			{
+				JobGame.Tap(edit.upgradeSpeedButton.gameObject);
+				DenGame.Press("YesNo_Dialog", "Yes");
+				Assert.Equal(level, floor.upgradeSpeedLevel);
+			}
+			Assert.True(edit.upgradeSpeedButton.disabled);
+			var other = (DanceFloor)FurnitureSpawner.instance.SpawnFurniture(new FurnitureSpawnProps { furnitureDefID = DanceFloorDef, tilePos = new Vector2(14, 0), rotation = Quaternion.identity });
+			other.name = "DanceFloor14";
+			DenGame.Look(other.transform.position, true);
+			GameStart.Tap(other.name);
+			Assert.True(edit.shown && Zone.instance.selectedFurniture == other.transform, JobGame.ShownPopups());
+			Assert.False(edit.upgradeSpeedButton.disabled);
 		}
 
 		[Fact]
