@@ -68,7 +68,7 @@ namespace Host
 			BlankIcons(items, quests, breed, bugs);
 		}
 
-		// A blank texture for each name the scripts ask TextureManager for (data.md §4.1), as untyped
+		// A blank texture for each name the scripts ask TextureManager for, as untyped
 		// Resources.Load finds it.
 		static void BlankIcons(ItemData items, QuestData quests, BreedData breed, BugData bugs)
 		{

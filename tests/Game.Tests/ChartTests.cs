@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Issue 7: every chart, served by the server stand-in in the CSVCharts bundle, read by the game's own
+	/// <summary>Every chart, served by the server stand-in in the CSVCharts bundle, read by the game's own
 	/// loaders in the order the start joins them (ItemData, PlayerData, WorldData, BugData, BreedData, QuestData, CountData).</summary>
 	[Collection("game")]
 	public class ChartTests

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Issue 14: the gem bonus that a day's first login brings scatters gems in the den; a tap collects one,
+	/// <summary>The gem bonus that a day's first login brings scatters gems in the den; a tap collects one,
 	/// the gems lying there are saved and back after a restart.</summary>
 	public class GemBonusTests : IClassFixture<JobGame>
 	{

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Issue 14: the dig assignment searches paths on a worker thread (BunnyControl) while bunnies search on
+	/// <summary>The dig assignment searches paths on a worker thread (BunnyControl) while bunnies search on
 	/// the main thread, over the zone's shared search lists and nodes.</summary>
 	[Collection("den")]
 	public class PathSearchTests

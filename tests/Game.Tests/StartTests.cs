@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Issue 8: the host runs the game from its first scene, and a second start resumes from the save.</summary>
+	/// <summary>The host runs the game from its first scene, and a second start resumes from the save.</summary>
 	[Collection("game")]
 	public class StartTests
 	{
