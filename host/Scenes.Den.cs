@@ -135,12 +135,12 @@ namespace Host
 			if (animated)
 			{
 				Clips(go.AddComponent<Animation>(), BunnyClips);
-				geoParent = Obj("Root", go.transform).transform;
+				geoParent = Obj(Constants.Bunny_RootTobject, go.transform).transform;
 			}
-			Add<MeshFilter>(Obj("BunnyGeo", geoParent));
-			foreach (string part in new[] { "Eyes", "EyesClosed" })
+			Add<MeshFilter>(Obj(Constants.Bunny_objectName, geoParent));
+			foreach (string part in new[] { Constants.Bunny_Animated_eyes, Constants.Bunny_Animated_eyes_Closed })
 				Add<MeshFilter>(Obj(part, go.transform));
-			foreach (string part in new[] { "Head", "Back", "EarLeft", "EarRight" })
+			foreach (string part in new[] { Constants.Bunny_Animated_Head, Constants.Bunny_Animated_Back, Constants.Bunny_Animated_EarLeft, Constants.Bunny_Animated_EarRight })
 				Obj(part, go.transform);
 			EngineHost.RegisterPrefab(name, go);
 		}

@@ -8,7 +8,7 @@ namespace Game.Tests
 	[Collection("den")]
 	public class BreedTests
 	{
-		public const string DanceFloorDef = "0x512bd78f001c0263";
+		public const string DanceFloorDef = FurnitureDefIds.DANCE_FLOOR_HEARTS;
 		readonly DenGame _den;
 
 		public BreedTests(DenGame den)

@@ -8,7 +8,7 @@ namespace Game.Tests
 	/// bunnies they place.</summary>
 	public sealed class DenGame : JobGame
 	{
-		public const string PeckDef = "0x512bd78f001c002b", CactusDef = "0x512bd78f001c002d", CarrotDef = "0x512bd78f001c0120";
+		public const string PeckDef = BunnyDefIds.DUST_0, CactusDef = BunnyDefIds.SUN_0, CarrotDef = "0x512bd78f001c0120";
 
 		/// <summary>Two levels up by the debug menu's cheat: room in the den (LevelChart's BunnyCount) for the tests' bunnies.</summary>
 		public DenGame()

@@ -84,7 +84,7 @@ namespace Game.Tests
 				Assert.True(Done(MeetPeck));
 				Assert.Equal(1, Zone.instance.bunniesGroup.childCount);
 				Transform peck = Zone.instance.bunniesGroup.GetChild(0);
-				Assert.Equal("0x512bd78f001c002b", peck.GetComponent<FSMBunny>().itemDef.defID);
+				Assert.Equal(DenGame.PeckDef, peck.GetComponent<FSMBunny>().itemDef.defID);
 
 				// Two dialogs, then the arrow on the bunny: tap it, then the card's rename button, then type.
 				Assert.True(Play(() => Fsm.arrow.follow3DTransform == peck, 10f));
@@ -262,7 +262,7 @@ namespace Game.Tests
 				Assert.True(Play(() => JobGame.Shown("Gift"), 10f), "state " + State + " " + JobGame.ShownPopups());
 				JobGame.Press("Gift", "Hide");
 				Assert.True(Play(() => State == "DigAnotherRoom", 10f), "state " + State + " " + JobGame.ShownPopups());
-				Assert.Contains(PlayerData.instance.inventoryItemList, item => item.itemDef.defID == "0x512bd78f001c024f");
+				Assert.Contains(PlayerData.instance.inventoryItemList, item => item.itemDef.defID == FurnitureDefIds.MINI_TRAMP);
 
 				// A room for it: the goal log, the shovel, the room's tiles tapped, Go; the bunnies dig it out.
 				Assert.True(Play(() => Fsm.arrow.follow2DTransform == HUDManager.instance.leftButtons.questLogBtn.transform && SequentialPopupManager.instance.IsInactive(), 10f));
@@ -278,7 +278,7 @@ namespace Game.Tests
 
 				// The trampoline into the new room.
 				PlaceFromFurnitureBar("MiniTrampoline", new Vector3(10f, -5f, 0f));
-				Furniture tramp = Zone.instance.furnitureGroup.GetComponentsInChildren<Furniture>().Single(f => f.itemDef.defID == "0x512bd78f001c024f");
+				Furniture tramp = Zone.instance.furnitureGroup.GetComponentsInChildren<Furniture>().Single(f => f.itemDef.defID == FurnitureDefIds.MINI_TRAMP);
 				Assert.True(Play(() => State == "InteractTramp", 10f), "state " + State + " " + JobGame.ShownPopups());
 
 				// A bunny lifted onto it; the guide says goodbye and the tutorial is done.
