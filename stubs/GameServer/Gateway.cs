@@ -57,8 +57,8 @@ internal sealed class Gateway
 		Reply reply = new Reply();
 		lock (_lock)
 		{
-			Account player = command == "pi" ? null : FindPlayer(form, request, command);
-			bool linked = (command == "li" || command == "ca" || command == "ali") && ApplySeeds(player);
+			Account player = command == CTrans.PING ? null : FindPlayer(form, request, command);
+			bool linked = (command == CTrans.LOGIN || command == CTrans.CREATE_ACCOUNT || command == CTrans.ANONYMOUS_LOGIN) && ApplySeeds(player);
 			Handle(command ?? "", form, request, player, reply);
 			if (linked)
 			{
@@ -93,18 +93,18 @@ internal sealed class Gateway
 		reply.J["s"] = true;
 		switch (command)
 		{
-			case "li":
-			case "ca":
-			case "ali":
+			case CTrans.LOGIN:
+			case CTrans.CREATE_ACCOUNT:
+			case CTrans.ANONYMOUS_LOGIN:
 				_lastLogins[Field(form, "stSD")] = player;
 				Login(form, player, reply);
 				break;
-			case "vb":
+			case CTrans.VISIT_BUDDY:
 				Account viewer;
 				_lastLogins.TryGetValue(Field(form, "stSD"), out viewer);
 				Visit(request, viewer, reply);
 				break;
-			case "sd":
+			case CTrans.SAVE_BINARY_DATA:
 				player.save = Field(form, "b");
 				player.saveTs = ToDouble(Value(request, "ts"));
 				player.saveDeviceId = Field(form, "stSD");
@@ -114,10 +114,10 @@ internal sealed class Gateway
 				object quitting;
 				reply.J["sdQ"] = request.TryGetValue("sdQ", out quitting) && quitting is bool && (bool)quitting;
 				break;
-			case "lSocAcc":
+			case CTrans.LINK_SOCIAL_ACCOUNT:
 				LinkSocial(form, request, player, reply);
 				break;
-			case "dsAe":
+			case CTrans.DOES_SOCIAL_ACCOUNT_EXIST:
 				Account owner = FindBySocial(Value(request, "dSiNet"), SocialIdOf(request));
 				reply.J["r"] = owner == null ? "sAnE" : "sAaE";
 				if (owner != null)
@@ -125,54 +125,54 @@ internal sealed class Gateway
 					reply.J["stST"] = WWW.EscapeURL(SocialTTIdentity.Process(new Dictionary<string, string> { { ConstantDef.BV_ID, owner.bvId } }));
 				}
 				break;
-			case "unLkS":
+			case CTrans.UNLINK_SOCIAL_ACCOUNT:
 				string network = Value(request, "dSiNet");
 				player.socialIds.Remove(network);
 				player.socialAliases.Remove(network);
 				reply.J["sAtUn"] = network;
 				reply.idSAccs = Identities(player);
 				break;
-			case "cr":
-			case "aCr":
+			case CTrans.CONFIRM_APPSTORE_RECEIPT:
+			case CTrans.ANONYMOUS_CONFIRM_APPSTORE_RECEIPT:
 				// No purchase is ever confirmed.
 				reply.J["s"] = false;
 				reply.J["r"] = "iapNe";
 				reply.J["iapPd"] = Value(request, "iapPd");
 				break;
-			case "bi":
+			case CTrans.BUDDY_INFO_REQUEST:
 				reply.J["bud"] = BuddyInfo(player);
 				break;
-			case "sg":
+			case CTrans.SEND_GIFT:
 				SendGift(request, player);
 				break;
-			case "reAs":
+			case CTrans.RELOAD_ASSET_BUNDLES:
 				reply.J["aV"] = AssetVersions();
 				break;
-			case "vg":
+			case CTrans.VERIFY_GIFT:
 				reply.j = new List<object> { new Dictionary<string, object> { { "gVr", VerifyGifts(request, player) } } };
 				break;
-			case "me":
+			case CTrans.METRICS:
 				foreach (object line in (List<object>)request["batch"])
 				{
 					_metricsLines.Add((string)line);
 				}
 				break;
-			case "sSsS":
+			case CTrans.GET_SCREEN_SHOT_AWARD_STATUS:
 				bool available = player.lastScreenshotAwardDay < DateTime.UtcNow.Date;
 				reply.J["sABi"] = available ? 1 : 0;
 				reply.J["sAsUnA"] = available ? 0 : (int)(DateTime.UtcNow.Date.AddDays(1) - DateTime.UtcNow).TotalSeconds;
 				break;
-			case "sSsA":
+			case CTrans.GET_SCREEN_SHOT_AWARD:
 				if (player.lastScreenshotAwardDay < DateTime.UtcNow.Date)
 				{
 					player.lastScreenshotAwardDay = DateTime.UtcNow.Date;
 					Queue(player, ClientMessageTypeEnum.MESSAGE_TYPE_SHARE_SCREEN_SHOT_BONUS, new Dictionary<string, object> { { "cMBl", 1 } });
 				}
 				break;
-			case "ap":
-			case "rp":
-			case "sde":
-			case "pi":
+			case CTrans.ANONYMOUS_PING:
+			case CTrans.RESET_PLAYER:
+			case CTrans.DEBUG_EMAIL:
+			case CTrans.PING:
 				break;
 			default:
 				reply.J["s"] = false;
@@ -198,7 +198,7 @@ internal sealed class Gateway
 		}
 		string network = Value(request, "sNet");
 		string socialId = Value(request, "sId");
-		account = command == "vb" ? null : FindBySocial(network, socialId);
+		account = command == CTrans.VISIT_BUDDY ? null : FindBySocial(network, socialId);
 		if (account != null)
 		{
 			return account;
