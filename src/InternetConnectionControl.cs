@@ -58,8 +58,8 @@ public static class InternetConnectionControl
 		Hashtable request = new Hashtable();
 		request["appV"] = ConfControl.appVersion;
 		WWWForm form = new WWWForm();
-		form.AddField("j", MiniJSON.Json.Serialize(request));
-		form.AddField("c", CTrans.PING);
+		form.AddField(NTrans.JSON, MiniJSON.Json.Serialize(request));
+		form.AddField(NTrans.COMMAND, CTrans.PING);
 		WWW www = new WWW(ConfControl.gatewayURL, form);
 		float waited = 0f;
 		while (!www.isDone && waited < PING_TIMEOUT)
