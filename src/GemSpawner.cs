@@ -38,8 +38,10 @@ public class GemSpawner : MonoSingleton<GemSpawner> {
 				// Picks between 2 and 14 gems; the upper bound is exclusive.
 				_randomGemsLimit = Random.Range(2, 15);
 				// Repeats full passes over the grid until the limit is met. Each dug tile has a 1
-				// in 10 chance, so the loop runs only while at least one dug tile exists.
-				while (_randomGemsSpawned < _randomGemsLimit && hasDugTile()) {
+				// in 10 chance, so the loop runs only if at least one dug tile exists (placing gems digs
+				// none, so that is checked once).
+				bool anyDugTile = hasDugTile();
+				while (_randomGemsSpawned < _randomGemsLimit && anyDugTile) {
 					loopGridForRandomGemPlacement();
 				}
 			}
