@@ -53,7 +53,8 @@ namespace Game.Tests
 				Restart(true);
 				Assert.InRange(Gems.childCount - before, 2, 14);
 
-				Collectible gem = Gems.GetChild(0).GetComponent<Collectible>();
+				// One that no plant patch stands over (a patch's collider in front of a gem takes the touch).
+				Collectible gem = Gems.Cast<Transform>().First(g => g.position.y < 0f || !Scenes.PlantPatchX.Contains(g.position.x)).GetComponent<Collectible>();
 				int gems = PlayerData.instance.gems;
 				JobGame.Look(gem.transform.position);
 				JobGame.Tap(gem.gameObject);
