@@ -69,6 +69,7 @@ public class DayCycleManager : MonoSingleton<DayCycleManager> {
             if (GameStateDataControl.instance.dataManager.voItems!=null) {
                 currentTime = GameStateDataControl.instance.dataManager.voItems.timeOfDay;
             }
+            currentHour = currentTime / hourLength;
             
             timeMultiplier = MonoSingletonNoCreate<DebugManager>.instance.timeMultiplier;
 
