@@ -67,8 +67,8 @@ public class LogEntryBatchControl : BatchControlBase
 	}
 
 	/// <summary>
-	/// Returns the in-memory cache itself, with both files' contents appended to it. Calling this
-	/// twice duplicates file entries in the cache, and a later disk write would write them again.
+	/// Returns a new list of the in-memory cache followed by both files' contents; the cache is
+	/// left as it is.
 	/// </summary>
 	public List<string> getAllEntries ()
 	{
@@ -77,15 +77,16 @@ public class LogEntryBatchControl : BatchControlBase
 		if ((fileAEntries == null) && (fileBEntries == null) && (_entriesToWrite.Count <= 0))
 			return new List<string> ();
 
+		List<string> allEntries = new List<string> (_entriesToWrite);
 		if ((fileAEntries != null) && (fileAEntries.Count > 0))
 		{
 			if (_useCH == true)
 			{
 				foreach (string s in fileAEntries)
-					_entriesToWrite.Add(deProcessIfEnabled(s));
+					allEntries.Add(deProcessIfEnabled(s));
 			}
 			else
-				_entriesToWrite.AddRange (fileAEntries);
+				allEntries.AddRange (fileAEntries);
 		}
 
 		if ((fileBEntries != null) && (fileBEntries.Count > 0))
@@ -93,13 +94,13 @@ public class LogEntryBatchControl : BatchControlBase
 			if (_useCH == true)
 			{
 				foreach (string s in fileBEntries)
-					_entriesToWrite.Add(deProcessIfEnabled(s));
+					allEntries.Add(deProcessIfEnabled(s));
 			}
 			else
-				_entriesToWrite.AddRange (fileBEntries);
+				allEntries.AddRange (fileBEntries);
 		}
 
-		return _entriesToWrite;
+		return allEntries;
 	}
 
 	/// <summary>
