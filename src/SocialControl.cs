@@ -28,6 +28,8 @@ public class SocialControl {
 					MonoSingletonNoCreate<GameCenterControl>.instance.LoadAlreadyExisting();
 					break;
 			}
+		} else if (failCallBack != null) {
+			failCallBack(null);
 		}
 	}
 
@@ -46,6 +48,8 @@ public class SocialControl {
 					MonoSingletonNoCreate<GameCenterControl>.instance.LinkAccount();
 					break;
 			}
+		} else if (failCallBack != null) {
+			failCallBack(null);
 		}
 	}
 
@@ -64,6 +68,8 @@ public class SocialControl {
 					MonoSingletonNoCreate<GameCenterControl>.instance.UnLinkAccount();
 					break;
 			}
+		} else if (failCallBack != null) {
+			failCallBack(null);
 		}
 	}
 	#endregion
