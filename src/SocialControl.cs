@@ -18,7 +18,7 @@ public class SocialControl {
 	public static void LoadAlreadyExisting(string socialAccountType, delegateNetworkData callBack = null, delegateNetworkData failCallBack = null) {
 		Debug.Log("LoadAlreadyExisting() : " + socialAccountType);
 
-		if (VerifyInternetForSocialAction(true)) {
+		if (VerifyInternetForSocialAction(true, failCallBack)) {
 			switch (socialAccountType) {
 				case SocialAccountType.Facebook:
 					MonoSingletonNoCreate<FacebookControl>.instance.LoadAlreadyExisting();
@@ -28,8 +28,6 @@ public class SocialControl {
 					MonoSingletonNoCreate<GameCenterControl>.instance.LoadAlreadyExisting();
 					break;
 			}
-		} else if (failCallBack != null) {
-			failCallBack(null);
 		}
 	}
 
@@ -38,7 +36,7 @@ public class SocialControl {
 	public static void LinkAccount(string socialAccountType, delegateNetworkData callBack = null, delegateNetworkData failCallBack = null) {
 		Debug.Log("LinkAccount() : " + socialAccountType);
 		
-		if (VerifyInternetForSocialAction(false)) {
+		if (VerifyInternetForSocialAction(false, failCallBack)) {
 			switch (socialAccountType) {
 				case SocialAccountType.Facebook:
 					MonoSingletonNoCreate<FacebookControl>.instance.LinkAccount();
@@ -48,8 +46,6 @@ public class SocialControl {
 					MonoSingletonNoCreate<GameCenterControl>.instance.LinkAccount();
 					break;
 			}
-		} else if (failCallBack != null) {
-			failCallBack(null);
 		}
 	}
 
@@ -58,7 +54,7 @@ public class SocialControl {
 	public static void UnLinkAccount(string socialAccountType, delegateNetworkData callBack = null, delegateNetworkData failCallBack = null) {
 		Debug.Log("UnLinkAccount() : " + socialAccountType);
 		
-		if (VerifyInternetForSocialAction(false)) {
+		if (VerifyInternetForSocialAction(false, failCallBack)) {
 			switch (socialAccountType) {
 				case SocialAccountType.Facebook:
 					MonoSingletonNoCreate<FacebookControl>.instance.UnLinkAccount();
@@ -68,14 +64,12 @@ public class SocialControl {
 					MonoSingletonNoCreate<GameCenterControl>.instance.UnLinkAccount();
 					break;
 			}
-		} else if (failCallBack != null) {
-			failCallBack(null);
 		}
 	}
 	#endregion
 
 	//-------------------------------------------------
-	private static bool VerifyInternetForSocialAction(bool doFullCheck = false) {
+	private static bool VerifyInternetForSocialAction(bool doFullCheck = false, delegateNetworkData failCallBack = null) {
 		if (!InternetConnectionControl.reevaluateConnection(doFullCheck)) {
 			Popup_OK_Dialog poqd = (Popup_OK_Dialog) HUDManager.instance.GetPopupPrefabWithName("OK_Dialog");
 			if (poqd != null) {
@@ -85,6 +79,9 @@ public class SocialControl {
 				// behaves correctly over the splash.
 				HUDManager.instance.ShowPopup("OK_Dialog", false, MonoSingletonNoCreate<SplashScreen>.instance.IsShown());
 				
+			}
+			if (failCallBack != null) {
+				failCallBack(null);
 			}
 			return false;
 		}
