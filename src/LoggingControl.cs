@@ -60,7 +60,7 @@ public static class LoggingControl
 			return;
 		}
 		Hashtable dataObj = new Hashtable();
-		dataObj["batch"] = new List<string>(entries);
+		dataObj["batch"] = entries;
 		MonoSingletonNoCreate<NetworkControl>.instance.sendData(CTrans.METRICS, dataObj);
 		batchControl.purgeDataObjs();
 	}
